@@ -1,0 +1,7 @@
+/// <summary>
+/// The body is a single byte.
+/// </summary>
+public class CannonBrokenData
+{
+    public byte place;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class DontDestoryComponent : MonoBehaviour
+{
+    void Start()
+    {
+        // This takes effect in Start and keeps the GameObject across scene loads.
+        DontDestroyOnLoad(gameObject);
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class RotateSample : MonoBehaviour
+{
+	void Start()
+	{
+		// Rotates a quarter turn on x and back forever, overshooting slightly, after a short
+		// delay.
+		iTween.RotateBy(gameObject, iTween.Hash("x", .25, "easeType", "easeInOutBack", "loopType", "pingPong", "delay", .4f));
+	}
+}
