@@ -93,7 +93,7 @@ public class EggReplay : GUIBase
         }
         else
         {
-            MonoBehaviourSingleton<GameSystem.SpineManager>.Instance.Play(animGraph, "dan", animName, 70, false, sa=> {
+            MonoBehaviourSingleton<SpineManager>.Instance.Play(animGraph, "dan", animName, 70, false, sa=> {
                 eggSa = sa;
                 ac = a => {
                     playAnimController.selectedPage = "finish";

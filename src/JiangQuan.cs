@@ -273,13 +273,13 @@ public class JiangQuan : GUIBase
                             ? (object)new
                             {
                                 kind = info.kind,
-                                mills = TimerTool.GetUnixTime(DateTime.Now)
+                                mills = TimerTool.GetUnixTime(DateTime.Now)*1000
                             }
                             : new
                             {
                                 adid = adid,
                                 kind = info.kind,
-                                mills = TimerTool.GetUnixTime(DateTime.Now)
+                                mills = TimerTool.GetUnixTime(DateTime.Now)*1000
                             };
                         string sign = EncyrptUtils.encodeQuery(query);
                         var eData = new { kv = MonoBehaviourSingleton<GameManager>.Instance.accountManager.userInfoData.kv, sign = sign };

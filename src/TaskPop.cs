@@ -248,8 +248,8 @@ public class TaskPop : GUIBase
         {
             // 次数用完后，持续看广告，但不发送倒计时，计算本地倒计时时间
             freeCoinsData.countdown =
-                Convert.ToInt32((TimerTool.GetUnixTime(DateTime.Today) + 86400 * 1000 -
-                                 TimerTool.GetUnixTime(DateTime.Now)) / 1000);
+                Convert.ToInt32((TimerTool.GetUnixTime(DateTime.Today) + 86400 -
+                                 TimerTool.GetUnixTime(DateTime.Now)));
         }
 
         freeCoinsBtn.title = TimerTool.GetHHMMSSTime(freeCoinsData.countdown);

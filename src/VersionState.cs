@@ -9,7 +9,7 @@ public class VersionState : IState
     public void Exit()
     {
         // The loading panel is closed only on leaving this state, not on entry.
-        GUIManager.Close("LoadingUIPanel");
+        GUIManager.Close("LoadingLayer");
     }
 
     public void LateUpdate()
