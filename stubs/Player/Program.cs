@@ -87,7 +87,26 @@ namespace Player
                 case "quit":
                     return false;
                 case "wait":
-                    EngineLoop.RunRealtime(float.Parse(rest, CultureInfo.InvariantCulture));
+                    EngineLoop.RunRealtime(Number(rest));
+                    break;
+                case "screen":
+                    Console.Write(ScreenCommands.Screen());
+                    break;
+                case "tap":
+                    ScreenCommands.Tap(rest);
+                    break;
+                case "type":
+                    string[] input = rest.Split(' ', 2);
+                    ScreenCommands.Type(input[0], input.Length > 1 ? input[1] : "");
+                    break;
+                case "drag":
+                    string[] drag = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    ScreenCommands.Drag(drag[0], Number(drag[1]), Number(drag[2]), Number(drag[3]), Number(drag[4]));
+                    break;
+                case "native":
+                    string[] message = rest.Split(' ', 2);
+                    AndroidBridge.Send(message[0], message.Length > 1 ? message[1] : "");
+                    EngineLoop.Tick();
                     break;
                 default:
                     Console.WriteLine("unknown command: " + words[0]);
@@ -95,6 +114,11 @@ namespace Player
             }
             Console.Out.Flush();
             return true;
+        }
+
+        static float Number(string text)
+        {
+            return float.Parse(text, CultureInfo.InvariantCulture);
         }
     }
 }
