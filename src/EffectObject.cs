@@ -74,6 +74,7 @@ public class EffectObject
     public EffectObject(GameObject can, GameObject _target = null)
     {
         battery = can;
+        EffectID = can.name;
         assetBundleName = string.Format(effectBundlePath, EffectID.ToLower());
 
         if (EffectManager.resourceprefeb.ContainsKey(assetBundleName))

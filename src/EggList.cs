@@ -91,10 +91,13 @@ public class EggList : GUIBase
         else
         {
             control.selectedPage = "not_end";
-            // Keeps the text field of the unfinished row for the timer; it shows countdown + 1
+            // Keeps the text field of the first unfinished row for the timer; it shows countdown + 1
             // because the timer has already decremented once.
-            countdownText = com.GetChild("endtime").asTextField;
-            countdownText.text = TimerTool.GetHHMMSSTime(countdown + 1);
+            if (index == listData.FindIndex(d => !d.finish))
+            {
+                countdownText = com.GetChild("endtime").asTextField;
+                countdownText.text = TimerTool.GetHHMMSSTime(countdown + 1);
+            }
         }
         com.GetChild("hour").asTextField.text = data.startHour + "点-" + data.endHour + "点";
         // Each row is assumed to hold exactly five egg details.

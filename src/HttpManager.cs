@@ -280,7 +280,7 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
                         www.SetRequestHeader("Repeated-Submission", nonce);
                         // The device number is sent only to one host, matched by a substring of
                         // the url.
-                        if (url.Contains("https://sdk-api.dalletra.com"))
+                        if (url.Contains("https://sdk-api.example"))
                         {
                             www.SetRequestHeader("App-DeviceNum", LocalDataManager.Instance.appInfo.deviceId);
                         }
@@ -349,7 +349,7 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
                         www.SetRequestHeader("Authorization", LocalDataManager.Instance.AccessToken);
                         var nonce = TimerTool.GetTimeSpan(DateTime.Now);
                         www.SetRequestHeader("Repeated-Submission", nonce);
-                        if (url.Contains("https://sdk-api.dalletra.com"))
+                        if (url.Contains("https://sdk-api.example"))
                         {
                             www.SetRequestHeader("App-DeviceNum", LocalDataManager.Instance.appInfo.deviceId);
                         }

@@ -98,14 +98,14 @@ public class JiangQuan : GUIBase
         {
             rmbBtn.title = freeCoinsData.countdown.ToString();
             // Removing first keeps a single countdown timer when the status is refreshed again.
-            MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("home_free_coins");
-            MonoBehaviourSingleton<TimerManager>.Instance.AddRepeatTimer("home_free_coins", 1f, delegate (object[] args)
+            MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("jiangquan_free_coins");
+            MonoBehaviourSingleton<TimerManager>.Instance.AddRepeatTimer("jiangquan_free_coins", 1f, delegate (object[] args)
             {
                 // Counts down once per second locally; at zero it flips to claimable without
                 // asking the server.
                 if (freeCoinsData.countdown <= 0)
                 {
-                    MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("home_free_coins");
+                    MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("jiangquan_free_coins");
                     freeCoinsData.state = 1;
                     RefreshFreeBtn();
                 }
@@ -436,6 +436,7 @@ public class JiangQuan : GUIBase
         // The "info" prefix also matches the per-period countdowns, so all of them stop with the
         // panel.
         MonoBehaviourSingleton<TimerManager>.Instance.ClearTimerWithPrefix("info");
+        MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("jiangquan_free_coins");
         GameEventManager.UnregisterEvent(GameEventTypes.EVENT_COINS_CHANGE, setUserInfo);
         GameEventManager.UnregisterEvent(GameEventTypes.EVENT_JEWELS_CHANGE, setUserInfo);
     }

@@ -108,7 +108,7 @@ internal class JiangQuanInfo : GUIBase
                 {
                     // The response can arrive after this screen is closed. The view lookup stops
                     // the callback from touching destroyed widgets.
-                    if (GUIManager.GetView("JiangQuan") == null) return;
+                    if (GUIManager.GetView("JiangQuanInfo") == null) return;
                     
                     freeCoinsData = model.Content;
                     RefreshFreeBtn();
@@ -136,14 +136,14 @@ internal class JiangQuanInfo : GUIBase
             rmbBtn.title = freeCoinsData.countdown.ToString();
             // The old timer is removed first so a second refresh cannot run two ticks that each
             // decrement the same countdown.
-            MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("home_free_coins");
-            MonoBehaviourSingleton<TimerManager>.Instance.AddRepeatTimer("home_free_coins", 1f, args =>
+            MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("jiangquaninfo_free_coins");
+            MonoBehaviourSingleton<TimerManager>.Instance.AddRepeatTimer("jiangquaninfo_free_coins", 1f, args =>
             {
                 // When the countdown reaches zero, the state is switched to 1 locally and the
                 // button is redrawn without asking the server again.
                 if (freeCoinsData.countdown <= 0)
                 {
-                    MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("home_free_coins");
+                    MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("jiangquaninfo_free_coins");
                     freeCoinsData.state = 1;
                     RefreshFreeBtn();
                     return;
@@ -528,6 +528,7 @@ internal class JiangQuanInfo : GUIBase
     {
         base.OnDestroy();
         MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("jiangquaninfo");
+        MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("jiangquaninfo_free_coins");
         GameEventManager.UnregisterEvent(GameEventTypes.EVENT_COINS_CHANGE, setUserInfo);
         GameEventManager.UnregisterEvent(GameEventTypes.EVENT_JEWELS_CHANGE, setUserInfo);
     }

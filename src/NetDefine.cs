@@ -223,6 +223,7 @@ public class EngineLauncher : MonoBehaviourSingleton<EngineLauncher>
         MonoBehaviourSingleton<AudioManager>.CreateInstance();
         MonoBehaviourSingleton<SceneManager>.CreateInstance();
         MonoBehaviourSingleton<GameManager>.CreateInstance();
+        MonoBehaviourSingleton<ProxyManager>.Instance.load();
         GUIManager.Open("Qidong", "Qidong");
     }
 
@@ -238,6 +239,8 @@ public class EngineLauncher : MonoBehaviourSingleton<EngineLauncher>
         MonoBehaviourSingleton<WebRequestManager>.CreateInstance();
         MonoBehaviourSingleton<HttpRequestManager>.CreateInstance();
         MonoBehaviourSingleton<ZipAssetManager>.CreateInstance();
+        if (GameLauncher.Instance.isPublished)
+            MonoBehaviourSingleton<GameUpdaterManager>.CreateInstance();
 
         MonoBehaviourSingleton<GameEventManager>.CreateInstance();
 

@@ -13,7 +13,7 @@ public class NumberUtils
         // table.
         string result = Regex.Replace(Regex.Replace(num.ToString("#L#E#D#C#K#E#D#C#J#E#D#C#I#E#D#C#H#E#D#C#G#E#D#C#F#E#D#C#.0B0A"),
          @"((?<=-|^)[^1-9]*)|((?'z'0)[0A-E]*((?=[1-9])|(?'-z'(?=[F-L\.]|$))))|((?'b'[F-L])(?'z'0)[0A-L]*((?=[1-9])|(?'-z'(?=[\.]|$))))",
-         "${b}${z}"), ".", m => "负 空零一二三四五六七八九空空空空空空空分角十百千万亿兆京垓秭穰"[m.Value[0] - '-'].ToString());
+         "${b}${z}"), ".", m => "负 空零一二三四五六七八九空空空空空空空分角十百千万亿兆京垓秭穰"[m.Value[0] - '-'].ToString()).TrimEnd();
         // 10 to 19 reads as "十X" rather than "一十X", so the leading "一" is removed.
         if (num >= 10 && num < 20)
         {
@@ -48,7 +48,7 @@ public class NumberUtils
     /// </summary>
     public static string ConvertToChinese(double dou)
     {
-        string[] nums = new string[] { "", "一", "二", "三", "四", "五", "六", "七", "八", "九" };
+        string[] nums = new string[] { "零", "一", "二", "三", "四", "五", "六", "七", "八", "九" };
         string[] unit = new string[] { "", "十", "百", "千", "万", "十", "百", "千", "亿", "十", "百", "千", "兆" };
 
         string strNum = dou.ToString();
@@ -78,17 +78,17 @@ public class NumberUtils
                 nPos++;
             }
         }
-        // Zero maps to an empty entry, so zero digits vanish instead of becoming "零".
         for (int i = 0; i < 10; i++)
         {
             strRes = strRes.Replace(i.ToString(), nums[i]);
         }
-        strRes = Regex.Replace(strRes, "[零]+仟", "零");
+        strRes = Regex.Replace(strRes, "[零]+千", "零");
         strRes = Regex.Replace(strRes, "[零]+百", "零");
         strRes = Regex.Replace(strRes, "[零]+十", "零");
         strRes = Regex.Replace(strRes, "[零]+亿", "亿");
         strRes = Regex.Replace(strRes, "[零]+万", "万");
         strRes = Regex.Replace(strRes, "[零]+", "零");
+        strRes = Regex.Replace(strRes, "(?<=.)零$", "");
         strRes = Regex.Replace(strRes, "亿[万|千|百|十]+", "亿");
         strRes = Regex.Replace(strRes, "万[千|百|十]+", "万");
         strRes = Regex.Replace(strRes, "仟[百|十]+", "千");

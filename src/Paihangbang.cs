@@ -118,10 +118,10 @@ public class Paihangbang : GUIBase
                 playerself.GetChild("awardnum").asTextField.text = rankMe.score.ToString();
             }
 
-            // awardNum is in hundredths, so 1250 shows as 12.5元; unlike the list rows, this always
-            // formats as money even when awardType is 16.
+            // As in the list rows: gold (awardType 16) shows raw, otherwise hundredths as 元, so
+            // 1250 shows as 12.5元.
             double quan = rankMe.awardNum / 100.0;
-            playerself.GetChild("quannum").asTextField.text = quan.ToString("0.##") + "元";
+            playerself.GetChild("quannum").asTextField.text = rankMe.awardType == 16 ? rankMe.awardNum.ToString() : quan.ToString("0.##") + "元";
         }
     }
 

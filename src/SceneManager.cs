@@ -128,7 +128,7 @@ public class SceneManager : ManagerTemplateBase<SceneManager>
     {
         AssetLoadManager.OnDispose();
         yield return null;
-        GameEventManager.RaiseEvent(GameEventTypes.ExitScene);
+        GameEventManager.RaiseEvent(GameEventTypes.ExitScene, LastSceneName);
         // Replaces the old scene before its bundle is unloaded with true, which also destroys
         // objects loaded from it.
         UnityEngine.SceneManagement.SceneManager.LoadScene("empty");

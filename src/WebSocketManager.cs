@@ -135,6 +135,9 @@ public class WebSocketManager : ManagerTemplateBase<WebSocketManager>
                     arr = arr.Concat(BitConverter.GetBytes(ch).Reverse().ToArray()).ToArray();
                 }
                 return arr;
+            // Object fields take no bytes, as the reader expects.
+            case "Object":
+                return new byte[0];
             // A List is a 2-byte count, then each element's fields with no marker; other generic
             // types yield no bytes. A custom object is marker 1, then its fields. The reader turns
             // a count of 0 into null, so an empty list arrives as null.

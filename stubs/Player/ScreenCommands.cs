@@ -129,7 +129,7 @@ namespace Player
             }
             if (textField != null)
             {
-                AppendText(sb, textField.text);
+                AppendText(sb, textField.parsedText);
             }
             if (loader != null && !string.IsNullOrEmpty(loader.url))
             {

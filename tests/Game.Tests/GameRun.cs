@@ -45,6 +45,15 @@ namespace Game.Tests
             return Player.Program.LoadFirstScene(published);
         }
 
+        /// <summary>Starts the game and logs in as a first-time player: the privacy guide's consent, then the WORLD state.</summary>
+        public void LogIn()
+        {
+            Start();
+            RunUntil(() => GUIManager.GetView("PrivacyGuide") != null, "the privacy guide");
+            Find("PrivacyGuide/sureBtn").Click();
+            RunUntil(() => GameStateManager.CurrentStateType == StateEnum.WORLD, "the WORLD state");
+        }
+
         /// <summary>Runs frames for that much game time.</summary>
         public static void Run(float seconds)
         {

@@ -11,7 +11,7 @@ namespace UnityEngine
     /// <summary>
     /// The frame loop. A frame (Tick) runs: time and input, posted actions (Post, UnitySendMessage),
     /// per-frame engine jobs (async loads), Start of new scripts, Update, coroutines, OnTick,
-    /// LateUpdate, end-of-frame coroutines, then the objects destroyed during the frame.
+    /// LateUpdate, OnGUI, end-of-frame coroutines, then the objects destroyed during the frame.
     /// </summary>
     public static class EngineLoop
     {
@@ -62,6 +62,7 @@ namespace UnityEngine
                 StepCoroutines(false);
                 RaiseTick();
                 CallStarted(snapshot, "LateUpdate");
+                CallStarted(snapshot, "OnGUI");
                 StepCoroutines(true);
                 ProcessDestroyQueue();
                 behaviours.RemoveAll(b => b.isDestroyed);

@@ -1,0 +1,149 @@
+using System.Collections.Generic;
+using System.IO;
+using FairyGUI;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Scenes, Spine, audio and icons loaded from the bundles under StreamingAssets (or the update
+    /// folder), and the web image cache.
+    /// </summary>
+    public class AssetsTests
+    {
+        static void ToHome(GameRun run)
+        {
+            run.Start();
+            GameRun.RunUntil(() => GUIManager.GetView("PrivacyGuide") != null, "PrivacyGuide");
+            GameRun.Find("PrivacyGuide/sureBtn").Click();
+            GameRun.RunUntil(() => GUIManager.GetView("HomeLayer") != null, "HomeLayer");
+        }
+
+        [Fact]
+        public void SceneChangesRaiseExitAndEnterWithNamesAndHomeSceneOpensHomeLayer()
+        {
+            using (var run = new GameRun())
+            {
+                var events = new List<string>();
+                double barAtEnter = -1;
+                GameEventManager.RegisterEvent(GameEventTypes.ExitScene, (t, a) => events.Add("exit " + a[0]));
+                GameEventManager.RegisterEvent(GameEventTypes.EnterScene, (t, a) =>
+                {
+                    events.Add("enter " + a[0]);
+                    if (barAtEnter < 0)
+                    {
+                        barAtEnter = ((GProgressBar)GameRun.Find("TransferLayer/processbar")).value;
+                    }
+                });
+                ToHome(run);
+                // The first exit names the scene before (none in a fresh process).
+                Assert.Equal(2, events.Count);
+                Assert.Equal("enter HomeScene", events[1]);
+                Assert.Equal(100, barAtEnter);
+
+                // As FightWorldState does: leaving home names HomeScene.
+                events.Clear();
+                SceneManager.ChangeScene("GameScene");
+                GameRun.RunUntil(() => events.Count == 2, "GameScene entered");
+                Assert.Equal(new[] { "exit HomeScene", "enter GameScene" }, events);
+                Assert.Equal("GameScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            }
+        }
+
+        [Fact]
+        public void SpinePreLoadObjGivesDanAndPlayedAnimationCompletes()
+        {
+            using (new GameRun())
+            {
+                GameObject dan = null;
+                SpineManager.Instance.PreLoadObj("dan", o => dan = o);
+                GameRun.RunUntil(() => dan != null, "dan");
+                Assert.NotNull(dan.GetComponent<Spine.Unity.SkeletonAnimation>());
+
+                // As EggReplay plays its egg.
+                Spine.Unity.SkeletonAnimation played = null;
+                bool completed = false;
+                SpineManager.Instance.Play(new GGraph(), "dan", "open", 70, false, sa =>
+                {
+                    played = sa;
+                    sa.state.Complete += e => completed = true;
+                });
+                GameRun.RunUntil(() => completed, "Complete");
+                Assert.Equal("open", played.AnimationName);
+            }
+        }
+
+        [Fact]
+        public void CoinSoundPlaysFromBundleAndMusicSwitchSilencesIt()
+        {
+            using (var run = new GameRun())
+            {
+                ToHome(run);
+                AudioManager.Instance.Play("audio-coin");
+                AudioSource coin = PlayingCoin();
+                Assert.Equal(1f, coin.volume);
+
+                GUIManager.Open("GameSetting", "GameSetting");
+                GameRun.Find("GameSetting/btnMusic").Click();
+                GameRun.Run(1.5f);
+                AudioManager.Instance.Play("audio-coin");
+                Assert.Equal(0f, PlayingCoin().volume);
+            }
+        }
+
+        static AudioSource PlayingCoin()
+        {
+            foreach (AudioSource source in AudioManager.Instance.GetComponentsInChildren<AudioSource>())
+            {
+                if (source.isPlaying && source.clip != null && source.clip.name == "audio-coin")
+                {
+                    return source;
+                }
+            }
+            Assert.Fail("audio-coin is not playing");
+            return null;
+        }
+
+        [Fact]
+        public void LoaderIconLoadsFromUpdatedBundleAndFailsForMissingAsset()
+        {
+            using (var run = new GameRun())
+            {
+                string bundle = Path.Combine(run.DataPath, Utility.PlatformName, "ui", "shop.bundle");
+                Directory.CreateDirectory(Path.GetDirectoryName(bundle));
+                File.WriteAllText(bundle, "{\"assets\":[{\"name\":\"gold\",\"type\":\"Texture2D\"}]}");
+                IconManager.CreateInstance();
+                GUIManager.AddPackage("Common");
+                GComponent dialog = UIPackage.CreateObject("Common", "OneBtnMessageDialog").asCom;
+                GRoot.inst.AddChild(dialog);
+                GLoader icon = dialog.GetChild("icon").asLoader;
+                GLoader award = dialog.GetChild("award").asLoader;
+                Assert.IsType<IconGLoader>(icon);
+
+                icon.url = "shop_gold.png";
+                award.url = "shop_silver.png";
+                GameRun.RunUntil(() => icon.texture != null && award.loadFailed, "icons");
+                Assert.Equal("gold", icon.texture.nativeTexture.name);
+                Assert.Null(award.texture);
+            }
+        }
+
+        [Fact]
+        public void WebImageIsCachedUnderCallersFolderAndNeverOutsideIt()
+        {
+            using (var run = new GameRun())
+            {
+                string cache = Path.Combine(run.DataPath, "Cache");
+                int done = 0;
+                HttpManager.Instance.GetNTextureFromUrl("https://img.example/avatar/10086.png", new GLoader(), "head", w => done++);
+                HttpManager.Instance.GetNTextureFromUrl("https://img.example/../../../escaped.png", new GLoader(), "head", w => done++);
+                GameRun.RunUntil(() => done == 2, "downloads");
+
+                Assert.True(File.Exists(Path.Combine(cache, "head", "img.example", "avatar", "10086.png")));
+                string[] written = Directory.GetFiles(run.DataPath, "*.png", SearchOption.AllDirectories);
+                Assert.Single(written);
+            }
+        }
+    }
+}

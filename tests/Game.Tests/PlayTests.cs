@@ -1,0 +1,294 @@
+using System;
+using System.IO;
+using System.Linq;
+using FairyGUI;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Tickets, ranking, egg list, tasks, free coins by ad and rewarded ads, opened from the home
+    /// screen as the player opens them.
+    /// </summary>
+    public class PlayTests
+    {
+        private static JObject Data()
+        {
+            return JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
+        }
+
+        private static void Home(GameRun run)
+        {
+            run.LogIn();
+            GameRun.RunUntil(() => GUIManager.GetView("HomeLayer") != null && GUIManager.GetView("AccountInfo") != null, "the home screen");
+        }
+
+        private static int Count(GameRun run, string request)
+        {
+            return run.Server.Requests.Count(r => r.StartsWith(request, StringComparison.Ordinal));
+        }
+
+        private static string Text(string path)
+        {
+            GObject obj = GameRun.Find(path);
+            return obj is GButton ? obj.asButton.title : obj.text;
+        }
+
+        /// <summary>Opens the ticket list from home and, when index >= 0, that period's button.</summary>
+        private static void OpenTickets(int index = -1)
+        {
+            GameRun.Find("HomeLayer/jiangchi").Click();
+            GameRun.RunUntil(() => GUIManager.GetView("JiangQuan") != null && GameRun.Find("JiangQuan/list").asList.numItems > 0, "the ticket periods");
+            if (index >= 0)
+            {
+                GameRun.Find("JiangQuan/list/" + index + "/button").Click();
+                GameRun.RunUntil(() => GUIManager.GetView("JiangQuanInfo") != null && !string.IsNullOrEmpty(Text("JiangQuanInfo/win")), "the period's result");
+            }
+        }
+
+        [Fact]
+        public void TicketListShowsEachStateAndTheFreeTicketIsClaimedAndTheListReloaded()
+        {
+            using (var run = new GameRun())
+            {
+                Home(run);
+                OpenTickets();
+                GList list = GameRun.Find("JiangQuan/list").asList;
+                // Drawn, drawing, waiting, free ticket, waiting: the button's page follows the state.
+                Assert.Equal(new[] { 0, 3, 2, 1, 2 }, Enumerable.Range(0, 5).Select(i => list.GetChildAt(i).asCom.GetChild("button").asCom.GetController("c1").selectedIndex));
+                Assert.Equal("已开奖", Text("JiangQuan/list/0/state"));
+                Assert.Equal("待开奖:02:00:00", Text("JiangQuan/list/3/state"));
+                Assert.Equal("50", Text("JiangQuan/list/3/num"));
+                Assert.True(GameRun.Find("JiangQuan/jqtip").visible);
+
+                GameRun.Find("JiangQuan/list/3/button").Click();
+                GameRun.RunUntil(() => GUIManager.GetView("AwardTipsPop") != null, "the free ticket popup");
+                int lists = Count(run, "POST /luckyday/api/lottery/period-list");
+                GameRun.Find("AwardTipsPop/putong").Click();
+                GameRun.RunUntil(() => Count(run, "POST /luckyday/api/lottery/period-list") == lists + 1, "the list reloaded");
+                Assert.Equal(1, Count(run, "POST /luckyday/api/lottery/free-lottery {\"kv\":\"kv-10086\",\"sign\":"));
+                Assert.Equal(0, Count(run, "POST /luckyday/api/ad/apply"));
+            }
+        }
+
+        [Fact]
+        public void BuyingTicketsIsLimitedByTheGoldAndSendsTheCount()
+        {
+            JObject data = Data();
+            data["GET /luckyday/api/user/info"]["data"]["goldCoin"] = 250;
+            data["GET /luckyday/api/user/account"]["data"]["goldCoin"] = 250;
+            using (var run = new GameRun(data.ToString()))
+            {
+                Home(run);
+                OpenTickets(2);
+                Assert.Equal("1张卡券", Text("JiangQuanInfo/buy"));
+                Assert.False(GameRun.Find("JiangQuanInfo/min").Click());
+                Assert.True(GameRun.Find("JiangQuanInfo/plus").Click());
+                Assert.Equal("2张卡券", Text("JiangQuanInfo/buy"));
+                Assert.Equal("花费200金币", Text("JiangQuanInfo/cost"));
+                // 3 tickets would cost 300 of the 250 gold.
+                Assert.False(GameRun.Find("JiangQuanInfo/plus").Click());
+
+                GameRun.Find("JiangQuanInfo/buy").Click();
+                GameRun.RunUntil(() => Text("JiangQuanInfo/mycount") == "3", "my ticket total");
+                Assert.Equal(1, Count(run, "POST /luckyday/api/lottery/exchange {\"count\":2,\"period\":202612130}"));
+                GameRun.RunUntil(() => Text("JiangQuanInfo/buy") == "1张卡券", "the count reset after the account refresh");
+            }
+
+            data["GET /luckyday/api/user/info"]["data"]["goldCoin"] = 50;
+            data["GET /luckyday/api/user/account"]["data"]["goldCoin"] = 50;
+            using (var run = new GameRun(data.ToString()))
+            {
+                Home(run);
+                OpenTickets(2);
+                Assert.Equal("获得更多金币", Text("JiangQuanInfo/buy"));
+                GameRun.Find("JiangQuanInfo/buy").Click();
+                // Back to the cards: the ticket windows close and nothing is bought.
+                Assert.Null(GUIManager.GetView("JiangQuanInfo"));
+                Assert.Null(GUIManager.GetView("JiangQuan"));
+                Assert.Equal(0, Count(run, "POST /luckyday/api/lottery/exchange"));
+            }
+        }
+
+        [Fact]
+        public void OnlyTheWinnerCanClaimAndTheClaimIsSentAfterThePopupCloses()
+        {
+            JObject data = Data();
+            JObject lost = (JObject)data["POST /luckyday/api/lottery/result/202612120"].DeepClone();
+            lost["data"]["userId"] = 20001;
+            lost["data"]["nk"] = "发财猫";
+            lost["data"]["period"] = 202612122;
+            data["POST /luckyday/api/lottery/result/202612122"] = lost;
+            JObject period = (JObject)data["POST /luckyday/api/lottery/period-list"]["data"]["opened"][0].DeepClone();
+            period["period"] = 202612122;
+            ((JArray)data["POST /luckyday/api/lottery/period-list"]["data"]["opened"]).Add(period);
+            using (var run = new GameRun(data.ToString()))
+            {
+                Home(run);
+                OpenTickets(2);
+                GameRun.RunUntil(() => Text("JiangQuanInfo/name") == "发财猫", "the other winner");
+                Assert.Equal("好运继续", Text("JiangQuanInfo/getaward"));
+                Assert.False(GameRun.Find("JiangQuanInfo/awardbg").visible);
+                int lists = Count(run, "POST /luckyday/api/lottery/period-list");
+                GameRun.Find("JiangQuanInfo/getaward").Click();
+                Assert.Null(GUIManager.GetView("JiangQuanInfo"));
+                Assert.Null(GUIManager.GetView("SimpleAwardTipsPop"));
+
+                GameRun.RunUntil(() => Count(run, "POST /luckyday/api/lottery/period-list") == lists + 1, "the list reloaded on close");
+                GameRun.Find("JiangQuan/list/0/button").Click();
+                GameRun.RunUntil(() => GUIManager.GetView("JiangQuanInfo") != null && Text("JiangQuanInfo/getaward") == "领取奖励", "my win");
+                Assert.True(GameRun.Find("JiangQuanInfo/awardbg").visible);
+                GameRun.Find("JiangQuanInfo/getaward").Click();
+                Assert.Equal("100元", Text("SimpleAwardTipsPop/di/title"));
+                Assert.Equal(0, Count(run, "POST /luckyday/api/lottery/receive/"));
+                GameRun.Find("SimpleAwardTipsPop/sure").Click();
+                GameRun.RunUntil(() => GUIManager.GetView("JiangQuanInfo") == null, "the period closed after the claim");
+                Assert.Equal(1, Count(run, "POST /luckyday/api/lottery/receive/202612120"));
+                Assert.Equal(0, Count(run, "POST /luckyday/api/lottery/receive/202612122"));
+            }
+        }
+
+        [Fact]
+        public void FreeCoinsAreRefusedWhileCoolingAndAtTheDailyCapThenClaimedWhenReady()
+        {
+            JObject data = Data();
+            data["GET /luckyday/api/free-award/gold"]["data"]["state"] = 0;
+            data["GET /luckyday/api/free-award/gold"]["data"]["countdown"] = 3;
+            using (var run = new GameRun(data.ToString()))
+            {
+                Home(run);
+                GameRun.RunUntil(() => GameRun.Find("AccountInfo/Diamondbutton").grayed, "the cooling top bar");
+                OpenTickets();
+                GameRun.RunUntil(() => GameRun.Find("JiangQuan/Diamondbutton").grayed, "the cooling ticket screen");
+                GameRun.Find("JiangQuan/Diamondbutton").Click();
+                Assert.Equal("正在冷却中", Text("MessageDialog/messageLabel"));
+                GameRun.Find("JiangQuan/close").Click();
+
+                // The top bar's own countdown goes on and turns the button ready without asking.
+                GameRun.Run(5);
+                Assert.Equal("增加", Text("AccountInfo/Diamondbutton"));
+                Assert.Equal(0, Count(run, "POST /luckyday/api/ad/apply"));
+                GameRun.Find("AccountInfo/Diamondbutton").Click();
+                GameRun.RunUntil(() => GUIManager.GetView("SimpleAwardTipsPop") != null, "the free coins");
+                Assert.Equal("500", Text("SimpleAwardTipsPop/di/title"));
+                Assert.Equal(1, Count(run, "POST /luckyday/api/free-award/receive/gold {\"kv\":\"kv-10086\",\"body\":"));
+            }
+
+            data["GET /luckyday/api/free-award/gold"]["data"]["state"] = -1;
+            using (var run = new GameRun(data.ToString()))
+            {
+                Home(run);
+                GameRun.Find("HomeLayer/meiribang/meiribang").Click();
+                GameRun.RunUntil(() => GUIManager.GetView("Paihangbang") != null && Text("Paihangbang/freeCoinsBtn") != "增加", "the capped ranking button");
+                // Capped: the button counts down to midnight.
+                Assert.Matches(@"^\d\d:\d\d:\d\d$", Text("Paihangbang/freeCoinsBtn"));
+                Assert.True(GameRun.Find("Paihangbang/freeCoinsBtn/titleBg").visible);
+                GameRun.Find("Paihangbang/freeCoinsBtn").Click();
+                Assert.Equal("今日免费金币已达上限", Text("MessageDialog/messageLabel"));
+                Assert.Equal(0, Count(run, "POST /luckyday/api/ad/apply"));
+            }
+        }
+
+        [Fact]
+        public void RewardedAdGoesThroughTheBridgeAndARefusedAdShowsItsMessage()
+        {
+            using (var run = new GameRun(null, "{\"ShowRewardAd\": {\"success\": 0, \"params\": \"广告加载失败\"}}"))
+            {
+                Home(run);
+                GameRun.Find("AccountInfo/task").Click();
+                GameRun.RunUntil(() => GUIManager.GetView("TaskPop") != null && Text("TaskPop/freeCoinsBtn") == "免费金币", "the task window");
+                GameRun.Find("TaskPop/freeCoinsBtn").Click();
+                GameRun.RunUntil(() => GUIManager.GetView("MessageDialog") != null, "the refusal");
+                Assert.Equal("广告加载失败", Text("MessageDialog/messageLabel"));
+                Assert.Equal(1, Count(run, "POST /luckyday/api/ad/apply {\"token\":\"kv-10086\",\"sign\":"));
+                object[] args;
+                lock (AndroidBridge.Calls)
+                {
+                    args = AndroidBridge.Calls.Single(c => c.Key == "ShowRewardAd").Value;
+                }
+                Assert.Equal(new object[] { 1001, 8, "sc-1001", 10086 }, args);
+                Assert.Equal(0, Count(run, "POST /luckyday/api/free-award/receive/gold"));
+            }
+        }
+
+        [Fact]
+        public void TaskClaimReloadsTheTasksAndGoReturnsToTheCards()
+        {
+            using (var run = new GameRun())
+            {
+                Home(run);
+                GameRun.Find("AccountInfo/task").Click();
+                GameRun.RunUntil(() => GUIManager.GetView("TaskPop") != null && GameRun.Find("TaskPop/list").asList.numItems == 2, "the task groups");
+                Assert.Equal("ui://TaskPop/xinren", GameRun.Find("TaskPop/list/0/icon").asLoader.url);
+                GComponent row = GameRun.Find("TaskPop/list/0/tasklist/1").asCom;
+                Assert.Equal(1, row.GetController("c1").selectedIndex);
+                row.GetChild("jindu").text = "stale";
+
+                GameRun.Find("TaskPop/list/0/tasklist/1/get").Click();
+                GameRun.RunUntil(() => Text("TaskPop/list/0/tasklist/1/jindu") == "(3/3)", "the tasks reloaded");
+                Assert.Equal(1, Count(run, "POST /luckyday/api/task/finish/502"));
+                Assert.Equal(2, Count(run, "GET /luckyday/api/task/group-info"));
+
+                GameRun.Find("TaskPop/list/1/tasklist/1/go").Click();
+                Assert.Null(GUIManager.GetView("TaskPop"));
+            }
+        }
+
+        [Fact]
+        public void RankingShowsTheRowsOfItsDay()
+        {
+            using (var run = new GameRun())
+            {
+                Home(run);
+                GameRun.Find("HomeLayer/meiribang/meiribang").Click();
+                GameRun.RunUntil(() => GUIManager.GetView("Paihangbang") != null && GameRun.Find("Paihangbang/list").asList.numItems == 10, "today's ranking");
+                Assert.EndsWith("后发榜", Text("Paihangbang/fabang"));
+                Assert.Equal("ui://Paihangbang/1", GameRun.Find("Paihangbang/list/0/pai").asLoader.url);
+                Assert.False(GameRun.Find("Paihangbang/list/3/pai").visible);
+                Assert.Equal("小锦鲤", Text("Paihangbang/list/2/name"));
+                Assert.Equal("-", Text("Paihangbang/list/9/quannum"));
+                Assert.Equal("8", Text("Paihangbang/self/num"));
+                Assert.Equal("2000", Text("Paihangbang/self/quannum"));
+
+                GameRun.Find("Paihangbang/last").Click();
+                GameRun.RunUntil(() => Text("Paihangbang/list/2/name") == "幸运玩家", "yesterday's ranking");
+                Assert.Equal(1, GameRun.Find("Paihangbang").asCom.GetController("c1").selectedIndex);
+                Assert.Equal("3", Text("Paihangbang/self/num"));
+                Assert.Equal("3.8元", Text("Paihangbang/self/quannum"));
+
+                GameRun.Find("Paihangbang/zuori").Click();
+                GameRun.RunUntil(() => Text("Paihangbang/list/2/name") == "小锦鲤", "today's ranking again");
+            }
+        }
+
+        [Fact]
+        public void EggListCountsDownTheOpenHourAndReplaysAnEgg()
+        {
+            using (var run = new GameRun())
+            {
+                Home(run);
+                GameRun.Find("HomeLayer/caidan/caidan").Click();
+                GameRun.RunUntil(() => GUIManager.GetView("EggList") != null && GameRun.Find("EggList/eggList").asList.numItems == 3, "the egg hours");
+                Assert.Equal("end", GameRun.Find("EggList/eggList/0").asCom.GetController("isEnd").selectedPage);
+                GameRun.Run(3);
+                // The first unfinished hour (30 minutes left) counts down; the later hour does not.
+                Assert.StartsWith("00:29:5", Text("EggList/eggList/1/endtime"));
+                Assert.True(string.IsNullOrEmpty(Text("EggList/eggList/2/endtime")));
+
+                GameRun.Find("EggList/ruleBtn").Click();
+                GameRun.Find("EggRule/okBtn").Click();
+                Assert.Null(GUIManager.GetView("EggRule"));
+
+                GameRun.Find("EggList/eggList/0/egg2/playBtn").Click();
+                Assert.Equal("发财猫", Text("EggReplay/name"));
+                Assert.Equal("￥10", Text("EggReplay/value"));
+                GameRun.RunUntil(() => GameRun.Find("EggReplay").asCom.GetController("play_animation").selectedPage == "finish", "the replay");
+                GameRun.Find("EggReplay/goBtn").Click();
+                Assert.Null(GUIManager.GetView("EggReplay"));
+                Assert.Null(GUIManager.GetView("EggList"));
+            }
+        }
+    }
+}
