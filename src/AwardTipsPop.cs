@@ -283,8 +283,6 @@ public class AwardTipsPop : GUIBase
             }
             else
             {
-                FlyGold(1);
-                PlayDongHua(1);
                 MonoBehaviourSingleton<TimerManager>.Instance.AddOnceTimer("showTiXian", 3, _ =>
                 {
                     GUIManager.Destroy(this);
@@ -462,13 +460,12 @@ public class AwardTipsPop : GUIBase
                 MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000268");
                 MonoBehaviourSingleton<GameManager>.Instance.ShowRewardAd(9, (code, adid) =>
                {
-                   // The amount is doubled before the ad result is checked, so a failed ad still
-                   // shows the doubled figure.
-                   var a = GameConvert.IntConvert(number.data);
-                   number.text = GetRealCount(awardType, a * 2);
-                   number.data = a * 2;
+                   // Only a watched ad doubles the amount shown.
                    if (code == 1)
                    {
+                       var a = GameConvert.IntConvert(number.data);
+                       number.text = GetRealCount(awardType, a * 2);
+                       number.data = a * 2;
                        cbk?.Invoke(adid);
                        FindChildren("getaward").visible = false;
                    }

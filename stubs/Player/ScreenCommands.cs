@@ -88,7 +88,7 @@ namespace Player
             for (int i = 0; i < com.numChildren; i++)
             {
                 GObject child = com.GetChildAt(i);
-                if (child == null || !child.visible)
+                if (child == null || !child.effectiveVisible)
                 {
                     continue;
                 }

@@ -192,8 +192,8 @@ namespace Game.Tests
         {
             DebugLevel level = DebugLogger.debugLevel;
             List<string> lines = new List<string>();
-            // Only this test's lines: other runs may still log from their threads.
-            Application.LogCallback onLog = (text, stack, type) => { if (text.Contains("calls-")) lines.Add(type + " " + text); };
+            // Only this test's own lines (a game run's ExceptHandler may still echo errors as "[ExceptHandler] ...").
+            Application.LogCallback onLog = (text, stack, type) => { if (text.Contains("calls-") && !text.StartsWith("[")) lines.Add(type + " " + text); };
             Application.logMessageReceived += onLog;
             try
             {

@@ -23,6 +23,7 @@ namespace Game.Tests
         {
             EngineLoop.Reset();
             GUIManager.DestroyAll();
+            CacheManager.Instance.Clear();
             DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataPath);
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);

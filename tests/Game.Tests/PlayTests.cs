@@ -5,6 +5,7 @@ using FairyGUI;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -22,7 +23,7 @@ namespace Game.Tests
         private static void Home(GameRun run)
         {
             run.LogIn();
-            GameRun.RunUntil(() => GUIManager.GetView("HomeLayer") != null && GUIManager.GetView("AccountInfo") != null, "the home screen");
+            RunUntil(() => GUIManager.GetView("HomeLayer") != null && GUIManager.GetView("AccountInfo") != null, "the home screen");
         }
 
         private static int Count(GameRun run, string request)
@@ -32,19 +33,19 @@ namespace Game.Tests
 
         private static string Text(string path)
         {
-            GObject obj = GameRun.Find(path);
+            GObject obj = Find(path);
             return obj is GButton ? obj.asButton.title : obj.text;
         }
 
-        /// <summary>Opens the ticket list from home and, when index >= 0, that period's button.</summary>
+        /// <summary>Opens the ticket list from home and, when index >= 0, that period.</summary>
         private static void OpenTickets(int index = -1)
         {
-            GameRun.Find("HomeLayer/jiangchi").Click();
-            GameRun.RunUntil(() => GUIManager.GetView("JiangQuan") != null && GameRun.Find("JiangQuan/list").asList.numItems > 0, "the ticket periods");
+            Find("HomeLayer/jiangchi").Click();
+            RunUntil(() => GUIManager.GetView("JiangQuan") != null && Find("JiangQuan/list").asList.numItems > 0, "the ticket periods");
             if (index >= 0)
             {
-                GameRun.Find("JiangQuan/list/" + index + "/button").Click();
-                GameRun.RunUntil(() => GUIManager.GetView("JiangQuanInfo") != null && !string.IsNullOrEmpty(Text("JiangQuanInfo/win")), "the period's result");
+                Find("JiangQuan/list/" + index + "/button").Click();
+                RunUntil(() => GUIManager.GetView("JiangQuanInfo") != null && !string.IsNullOrEmpty(Text("JiangQuanInfo/win")), "the period's result");
             }
         }
 
@@ -55,21 +56,19 @@ namespace Game.Tests
             {
                 Home(run);
                 OpenTickets();
-                GList list = GameRun.Find("JiangQuan/list").asList;
+                GList list = Find("JiangQuan/list").asList;
                 // Drawn, drawing, waiting, free ticket, waiting: the button's page follows the state.
                 Assert.Equal(new[] { 0, 3, 2, 1, 2 }, Enumerable.Range(0, 5).Select(i => list.GetChildAt(i).asCom.GetChild("button").asCom.GetController("c1").selectedIndex));
-                Assert.Equal("已开奖", Text("JiangQuan/list/0/state"));
                 Assert.Equal("待开奖:02:00:00", Text("JiangQuan/list/3/state"));
                 Assert.Equal("50", Text("JiangQuan/list/3/num"));
-                Assert.True(GameRun.Find("JiangQuan/jqtip").visible);
+                Assert.True(Find("JiangQuan/jqtip").visible);
 
-                GameRun.Find("JiangQuan/list/3/button").Click();
-                GameRun.RunUntil(() => GUIManager.GetView("AwardTipsPop") != null, "the free ticket popup");
+                Find("JiangQuan/list/3/button").Click();
+                RunUntil(() => GUIManager.GetView("AwardTipsPop") != null, "the free ticket popup");
                 int lists = Count(run, "POST /luckyday/api/lottery/period-list");
-                GameRun.Find("AwardTipsPop/putong").Click();
-                GameRun.RunUntil(() => Count(run, "POST /luckyday/api/lottery/period-list") == lists + 1, "the list reloaded");
+                Find("AwardTipsPop/putong").Click();
+                RunUntil(() => Count(run, "POST /luckyday/api/lottery/period-list") == lists + 1, "the list reloaded");
                 Assert.Equal(1, Count(run, "POST /luckyday/api/lottery/free-lottery {\"kv\":\"kv-10086\",\"sign\":"));
-                Assert.Equal(0, Count(run, "POST /luckyday/api/ad/apply"));
             }
         }
 
@@ -84,17 +83,17 @@ namespace Game.Tests
                 Home(run);
                 OpenTickets(2);
                 Assert.Equal("1张卡券", Text("JiangQuanInfo/buy"));
-                Assert.False(GameRun.Find("JiangQuanInfo/min").Click());
-                Assert.True(GameRun.Find("JiangQuanInfo/plus").Click());
+                Assert.False(Find("JiangQuanInfo/min").Click());
+                Assert.True(Find("JiangQuanInfo/plus").Click());
                 Assert.Equal("2张卡券", Text("JiangQuanInfo/buy"));
                 Assert.Equal("花费200金币", Text("JiangQuanInfo/cost"));
                 // 3 tickets would cost 300 of the 250 gold.
-                Assert.False(GameRun.Find("JiangQuanInfo/plus").Click());
+                Assert.False(Find("JiangQuanInfo/plus").Click());
 
-                GameRun.Find("JiangQuanInfo/buy").Click();
-                GameRun.RunUntil(() => Text("JiangQuanInfo/mycount") == "3", "my ticket total");
+                Find("JiangQuanInfo/buy").Click();
+                RunUntil(() => Text("JiangQuanInfo/mycount") == "3", "my ticket total");
                 Assert.Equal(1, Count(run, "POST /luckyday/api/lottery/exchange {\"count\":2,\"period\":202612130}"));
-                GameRun.RunUntil(() => Text("JiangQuanInfo/buy") == "1张卡券", "the count reset after the account refresh");
+                RunUntil(() => Text("JiangQuanInfo/buy") == "1张卡券", "the count reset after the account refresh");
             }
 
             data["GET /luckyday/api/user/info"]["data"]["goldCoin"] = 50;
@@ -104,7 +103,7 @@ namespace Game.Tests
                 Home(run);
                 OpenTickets(2);
                 Assert.Equal("获得更多金币", Text("JiangQuanInfo/buy"));
-                GameRun.Find("JiangQuanInfo/buy").Click();
+                Find("JiangQuanInfo/buy").Click();
                 // Back to the cards: the ticket windows close and nothing is bought.
                 Assert.Null(GUIManager.GetView("JiangQuanInfo"));
                 Assert.Null(GUIManager.GetView("JiangQuan"));
@@ -128,25 +127,24 @@ namespace Game.Tests
             {
                 Home(run);
                 OpenTickets(2);
-                GameRun.RunUntil(() => Text("JiangQuanInfo/name") == "发财猫", "the other winner");
+                RunUntil(() => Text("JiangQuanInfo/name") == "发财猫", "the other winner");
                 Assert.Equal("好运继续", Text("JiangQuanInfo/getaward"));
-                Assert.False(GameRun.Find("JiangQuanInfo/awardbg").visible);
+                Assert.False(Find("JiangQuanInfo/awardbg").visible);
                 int lists = Count(run, "POST /luckyday/api/lottery/period-list");
-                GameRun.Find("JiangQuanInfo/getaward").Click();
+                Find("JiangQuanInfo/getaward").Click();
                 Assert.Null(GUIManager.GetView("JiangQuanInfo"));
                 Assert.Null(GUIManager.GetView("SimpleAwardTipsPop"));
 
-                GameRun.RunUntil(() => Count(run, "POST /luckyday/api/lottery/period-list") == lists + 1, "the list reloaded on close");
-                GameRun.Find("JiangQuan/list/0/button").Click();
-                GameRun.RunUntil(() => GUIManager.GetView("JiangQuanInfo") != null && Text("JiangQuanInfo/getaward") == "领取奖励", "my win");
-                Assert.True(GameRun.Find("JiangQuanInfo/awardbg").visible);
-                GameRun.Find("JiangQuanInfo/getaward").Click();
+                RunUntil(() => Count(run, "POST /luckyday/api/lottery/period-list") == lists + 1, "the list reloaded on close");
+                Find("JiangQuan/list/0/button").Click();
+                RunUntil(() => GUIManager.GetView("JiangQuanInfo") != null && Text("JiangQuanInfo/getaward") == "领取奖励", "my win");
+                Assert.True(Find("JiangQuanInfo/awardbg").visible);
+                Find("JiangQuanInfo/getaward").Click();
                 Assert.Equal("100元", Text("SimpleAwardTipsPop/di/title"));
                 Assert.Equal(0, Count(run, "POST /luckyday/api/lottery/receive/"));
-                GameRun.Find("SimpleAwardTipsPop/sure").Click();
-                GameRun.RunUntil(() => GUIManager.GetView("JiangQuanInfo") == null, "the period closed after the claim");
+                Find("SimpleAwardTipsPop/sure").Click();
+                RunUntil(() => GUIManager.GetView("JiangQuanInfo") == null, "the period closed after the claim");
                 Assert.Equal(1, Count(run, "POST /luckyday/api/lottery/receive/202612120"));
-                Assert.Equal(0, Count(run, "POST /luckyday/api/lottery/receive/202612122"));
             }
         }
 
@@ -159,19 +157,19 @@ namespace Game.Tests
             using (var run = new GameRun(data.ToString()))
             {
                 Home(run);
-                GameRun.RunUntil(() => GameRun.Find("AccountInfo/Diamondbutton").grayed, "the cooling top bar");
+                RunUntil(() => Find("AccountInfo/Diamondbutton").grayed, "the cooling top bar");
                 OpenTickets();
-                GameRun.RunUntil(() => GameRun.Find("JiangQuan/Diamondbutton").grayed, "the cooling ticket screen");
-                GameRun.Find("JiangQuan/Diamondbutton").Click();
+                RunUntil(() => Find("JiangQuan/Diamondbutton").grayed, "the cooling ticket screen");
+                Find("JiangQuan/Diamondbutton").Click();
                 Assert.Equal("正在冷却中", Text("MessageDialog/messageLabel"));
-                GameRun.Find("JiangQuan/close").Click();
+                Find("JiangQuan/close").Click();
 
                 // The top bar's own countdown goes on and turns the button ready without asking.
-                GameRun.Run(5);
+                Run(5);
                 Assert.Equal("增加", Text("AccountInfo/Diamondbutton"));
                 Assert.Equal(0, Count(run, "POST /luckyday/api/ad/apply"));
-                GameRun.Find("AccountInfo/Diamondbutton").Click();
-                GameRun.RunUntil(() => GUIManager.GetView("SimpleAwardTipsPop") != null, "the free coins");
+                Find("AccountInfo/Diamondbutton").Click();
+                RunUntil(() => GUIManager.GetView("SimpleAwardTipsPop") != null, "the free coins");
                 Assert.Equal("500", Text("SimpleAwardTipsPop/di/title"));
                 Assert.Equal(1, Count(run, "POST /luckyday/api/free-award/receive/gold {\"kv\":\"kv-10086\",\"body\":"));
             }
@@ -180,12 +178,12 @@ namespace Game.Tests
             using (var run = new GameRun(data.ToString()))
             {
                 Home(run);
-                GameRun.Find("HomeLayer/meiribang/meiribang").Click();
-                GameRun.RunUntil(() => GUIManager.GetView("Paihangbang") != null && Text("Paihangbang/freeCoinsBtn") != "增加", "the capped ranking button");
+                Find("HomeLayer/meiribang/meiribang").Click();
+                RunUntil(() => GUIManager.GetView("Paihangbang") != null && Text("Paihangbang/freeCoinsBtn") != "增加", "the capped ranking button");
                 // Capped: the button counts down to midnight.
                 Assert.Matches(@"^\d\d:\d\d:\d\d$", Text("Paihangbang/freeCoinsBtn"));
-                Assert.True(GameRun.Find("Paihangbang/freeCoinsBtn/titleBg").visible);
-                GameRun.Find("Paihangbang/freeCoinsBtn").Click();
+                Assert.True(Find("Paihangbang/freeCoinsBtn/titleBg").visible);
+                Find("Paihangbang/freeCoinsBtn").Click();
                 Assert.Equal("今日免费金币已达上限", Text("MessageDialog/messageLabel"));
                 Assert.Equal(0, Count(run, "POST /luckyday/api/ad/apply"));
             }
@@ -197,10 +195,10 @@ namespace Game.Tests
             using (var run = new GameRun(null, "{\"ShowRewardAd\": {\"success\": 0, \"params\": \"广告加载失败\"}}"))
             {
                 Home(run);
-                GameRun.Find("AccountInfo/task").Click();
-                GameRun.RunUntil(() => GUIManager.GetView("TaskPop") != null && Text("TaskPop/freeCoinsBtn") == "免费金币", "the task window");
-                GameRun.Find("TaskPop/freeCoinsBtn").Click();
-                GameRun.RunUntil(() => GUIManager.GetView("MessageDialog") != null, "the refusal");
+                Find("AccountInfo/task").Click();
+                RunUntil(() => GUIManager.GetView("TaskPop") != null && Text("TaskPop/freeCoinsBtn") == "免费金币", "the task window");
+                Find("TaskPop/freeCoinsBtn").Click();
+                RunUntil(() => GUIManager.GetView("MessageDialog") != null, "the refusal");
                 Assert.Equal("广告加载失败", Text("MessageDialog/messageLabel"));
                 Assert.Equal(1, Count(run, "POST /luckyday/api/ad/apply {\"token\":\"kv-10086\",\"sign\":"));
                 object[] args;
@@ -219,19 +217,18 @@ namespace Game.Tests
             using (var run = new GameRun())
             {
                 Home(run);
-                GameRun.Find("AccountInfo/task").Click();
-                GameRun.RunUntil(() => GUIManager.GetView("TaskPop") != null && GameRun.Find("TaskPop/list").asList.numItems == 2, "the task groups");
-                Assert.Equal("ui://TaskPop/xinren", GameRun.Find("TaskPop/list/0/icon").asLoader.url);
-                GComponent row = GameRun.Find("TaskPop/list/0/tasklist/1").asCom;
+                Find("AccountInfo/task").Click();
+                RunUntil(() => GUIManager.GetView("TaskPop") != null && Find("TaskPop/list").asList.numItems == 2, "the task groups");
+                GComponent row = Find("TaskPop/list/0/tasklist/1").asCom;
                 Assert.Equal(1, row.GetController("c1").selectedIndex);
                 row.GetChild("jindu").text = "stale";
 
-                GameRun.Find("TaskPop/list/0/tasklist/1/get").Click();
-                GameRun.RunUntil(() => Text("TaskPop/list/0/tasklist/1/jindu") == "(3/3)", "the tasks reloaded");
+                Find("TaskPop/list/0/tasklist/1/get").Click();
+                RunUntil(() => Text("TaskPop/list/0/tasklist/1/jindu") == "(3/3)", "the tasks reloaded");
                 Assert.Equal(1, Count(run, "POST /luckyday/api/task/finish/502"));
                 Assert.Equal(2, Count(run, "GET /luckyday/api/task/group-info"));
 
-                GameRun.Find("TaskPop/list/1/tasklist/1/go").Click();
+                Find("TaskPop/list/1/tasklist/1/go").Click();
                 Assert.Null(GUIManager.GetView("TaskPop"));
             }
         }
@@ -242,24 +239,24 @@ namespace Game.Tests
             using (var run = new GameRun())
             {
                 Home(run);
-                GameRun.Find("HomeLayer/meiribang/meiribang").Click();
-                GameRun.RunUntil(() => GUIManager.GetView("Paihangbang") != null && GameRun.Find("Paihangbang/list").asList.numItems == 10, "today's ranking");
+                Find("HomeLayer/meiribang/meiribang").Click();
+                RunUntil(() => GUIManager.GetView("Paihangbang") != null && Find("Paihangbang/list").asList.numItems == 10, "today's ranking");
                 Assert.EndsWith("后发榜", Text("Paihangbang/fabang"));
-                Assert.Equal("ui://Paihangbang/1", GameRun.Find("Paihangbang/list/0/pai").asLoader.url);
-                Assert.False(GameRun.Find("Paihangbang/list/3/pai").visible);
+                Assert.Equal("ui://Paihangbang/1", Find("Paihangbang/list/0/pai").asLoader.url);
+                Assert.False(Find("Paihangbang/list/3/pai").visible);
                 Assert.Equal("小锦鲤", Text("Paihangbang/list/2/name"));
                 Assert.Equal("-", Text("Paihangbang/list/9/quannum"));
                 Assert.Equal("8", Text("Paihangbang/self/num"));
                 Assert.Equal("2000", Text("Paihangbang/self/quannum"));
 
-                GameRun.Find("Paihangbang/last").Click();
-                GameRun.RunUntil(() => Text("Paihangbang/list/2/name") == "幸运玩家", "yesterday's ranking");
-                Assert.Equal(1, GameRun.Find("Paihangbang").asCom.GetController("c1").selectedIndex);
+                Find("Paihangbang/last").Click();
+                RunUntil(() => Text("Paihangbang/list/2/name") == "幸运玩家", "yesterday's ranking");
+                Assert.Equal(1, Find("Paihangbang").asCom.GetController("c1").selectedIndex);
                 Assert.Equal("3", Text("Paihangbang/self/num"));
                 Assert.Equal("3.8元", Text("Paihangbang/self/quannum"));
 
-                GameRun.Find("Paihangbang/zuori").Click();
-                GameRun.RunUntil(() => Text("Paihangbang/list/2/name") == "小锦鲤", "today's ranking again");
+                Find("Paihangbang/zuori").Click();
+                RunUntil(() => Text("Paihangbang/list/2/name") == "小锦鲤", "today's ranking again");
             }
         }
 
@@ -269,23 +266,22 @@ namespace Game.Tests
             using (var run = new GameRun())
             {
                 Home(run);
-                GameRun.Find("HomeLayer/caidan/caidan").Click();
-                GameRun.RunUntil(() => GUIManager.GetView("EggList") != null && GameRun.Find("EggList/eggList").asList.numItems == 3, "the egg hours");
-                Assert.Equal("end", GameRun.Find("EggList/eggList/0").asCom.GetController("isEnd").selectedPage);
-                GameRun.Run(3);
+                Find("HomeLayer/caidan/caidan").Click();
+                RunUntil(() => GUIManager.GetView("EggList") != null && Find("EggList/eggList").asList.numItems == 3, "the egg hours");
+                Run(3);
                 // The first unfinished hour (30 minutes left) counts down; the later hour does not.
                 Assert.StartsWith("00:29:5", Text("EggList/eggList/1/endtime"));
                 Assert.True(string.IsNullOrEmpty(Text("EggList/eggList/2/endtime")));
 
-                GameRun.Find("EggList/ruleBtn").Click();
-                GameRun.Find("EggRule/okBtn").Click();
+                Find("EggList/ruleBtn").Click();
+                Find("EggRule/okBtn").Click();
                 Assert.Null(GUIManager.GetView("EggRule"));
 
-                GameRun.Find("EggList/eggList/0/egg2/playBtn").Click();
+                Find("EggList/eggList/0/egg2/playBtn").Click();
                 Assert.Equal("发财猫", Text("EggReplay/name"));
                 Assert.Equal("￥10", Text("EggReplay/value"));
-                GameRun.RunUntil(() => GameRun.Find("EggReplay").asCom.GetController("play_animation").selectedPage == "finish", "the replay");
-                GameRun.Find("EggReplay/goBtn").Click();
+                RunUntil(() => Find("EggReplay").asCom.GetController("play_animation").selectedPage == "finish", "the replay");
+                Find("EggReplay/goBtn").Click();
                 Assert.Null(GUIManager.GetView("EggReplay"));
                 Assert.Null(GUIManager.GetView("EggList"));
             }

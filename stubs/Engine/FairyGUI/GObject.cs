@@ -431,7 +431,9 @@ namespace FairyGUI
         public void TouchBegin(Vector2 pos)
         {
             Stage.inst.touchTarget = this;
-            for (GObject p = this; p != null; p = p.parent)
+            touchStopped = false;
+            touchStopped = DispatchTouch("onTouchBegin", pos);
+            for (GObject p = this; p != null; p = touchStopped ? null : p.parent)
             {
                 GComponent c = p as GComponent;
                 if (c != null && c.scrollPane != null)
@@ -439,13 +441,15 @@ namespace FairyGUI
                     c.scrollPane.OnTouchBegin(pos);
                 }
             }
-            DispatchTouch("onTouchBegin", pos);
         }
+
+        /// <summary>A handler stopped the touch's onTouchBegin: its moves and end stay with this object and its own scroll pane, as the ancestors never took the touch.</summary>
+        bool touchStopped;
 
         /// <summary>Moves the pressed pointer to pos: drags the scroll panes above, then onTouchMove.</summary>
         public void TouchMove(Vector2 pos)
         {
-            for (GObject p = this; p != null; p = p.parent)
+            for (GObject p = this; p != null; p = touchStopped ? null : p.parent)
             {
                 GComponent c = p as GComponent;
                 if (c != null && c.scrollPane != null)
@@ -460,7 +464,7 @@ namespace FairyGUI
         public void TouchEnd(Vector2 pos)
         {
             DispatchTouch("onTouchEnd", pos);
-            for (GObject p = this; p != null; p = p.parent)
+            for (GObject p = this; p != null; p = touchStopped ? null : p.parent)
             {
                 GComponent c = p as GComponent;
                 if (c != null && c.scrollPane != null)
@@ -471,20 +475,28 @@ namespace FairyGUI
             Stage.inst.touchTarget = null;
         }
 
-        void DispatchTouch(string type, Vector2 pos)
+        bool DispatchTouch(string type, Vector2 pos)
         {
             EventContext context = new EventContext();
             context.type = type;
             context.initiator = this;
             context.inputEvent.x = pos.x;
             context.inputEvent.y = pos.y;
-            BubbleContext(context);
+            if (touchStopped)
+            {
+                DispatchContext(context);
+            }
+            else
+            {
+                BubbleContext(context);
+            }
             EventContext stageContext = new EventContext();
             stageContext.type = type;
             stageContext.initiator = this;
             stageContext.inputEvent.x = pos.x;
             stageContext.inputEvent.y = pos.y;
             Stage.inst.DispatchContext(stageContext);
+            return context.stopped;
         }
 
         // ---- tweens ----

@@ -11,7 +11,8 @@ namespace UnityEngine
     /// <summary>
     /// The frame loop. A frame (Tick) runs: time and input, posted actions (Post, UnitySendMessage),
     /// per-frame engine jobs (async loads), Start of new scripts, Update, coroutines, OnTick,
-    /// LateUpdate, OnGUI, end-of-frame coroutines, then the objects destroyed during the frame.
+    /// LateUpdate, OnPostRender (scripts beside a Camera), OnGUI, end-of-frame coroutines, then the
+    /// objects destroyed during the frame.
     /// </summary>
     public static class EngineLoop
     {
@@ -62,6 +63,7 @@ namespace UnityEngine
                 StepCoroutines(false);
                 RaiseTick();
                 CallStarted(snapshot, "LateUpdate");
+                CallPostRender(snapshot);
                 CallStarted(snapshot, "OnGUI");
                 StepCoroutines(true);
                 ProcessDestroyQueue();
@@ -370,6 +372,18 @@ namespace UnityEngine
                 if (IsRunning(mb) && mb.started)
                 {
                     Scripts.Call(mb, method);
+                }
+            }
+        }
+
+        /// <summary>Cameras draw nothing, but each frame's render still ends: scripts beside a Camera get OnPostRender.</summary>
+        private static void CallPostRender(MonoBehaviour[] scripts)
+        {
+            foreach (MonoBehaviour mb in scripts)
+            {
+                if (IsRunning(mb) && mb.started && mb.GetComponent<Camera>() != null)
+                {
+                    Scripts.Call(mb, "OnPostRender");
                 }
             }
         }
