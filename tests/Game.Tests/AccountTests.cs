@@ -16,10 +16,6 @@ namespace Game.Tests
     /// </summary>
     public class AccountTests
     {
-        static JObject Data()
-        {
-            return JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
-        }
 
         static string Alert()
         {
@@ -59,7 +55,7 @@ namespace Game.Tests
         [Fact]
         public void CashOutChecksRefuseInOrderWithTheirMessagesBeforeTheTipOpens()
         {
-            JObject data = Data();
+            JObject data = GameRun.DefaultData();
             // Balance 1.5, 5 cards; each option fails the next check in the code's order.
             data["POST /platform/api/trans/fragment/convertAllList"]["data"] = JArray.Parse(@"[
                 {rmbAmount: 5, awardsName: 'a', extParam: {needCardCount: 10}, repoNum: 0, todayUserExchangeMax: 0},
@@ -126,7 +122,7 @@ namespace Game.Tests
                 GameRun.Run(6.5f);
                 Assert.True(sure.enabled);
 
-                JObject other = Data();
+                JObject other = GameRun.DefaultData();
                 other["POST /member/api/login/accessToken"]["data"]["accessToken"] = "token-20001";
                 other["GET /luckyday/api/user/info"]["data"]["uid"] = 20001;
                 using (ServerHost second = ServerHost.Start(run.Write("other.json", other.ToString())))
@@ -211,7 +207,7 @@ namespace Game.Tests
         [Fact]
         public void ForcedUpdateHasNoCloseAndItsDownloadFeedsTheProgressBar()
         {
-            JObject data = Data();
+            JObject data = GameRun.DefaultData();
             data["POST /platform/api/app/version"]["data"]["force"] = 1;
             using (var run = new GameRun(data.ToString()))
             {

@@ -12,14 +12,6 @@ namespace Game.Tests
     /// </summary>
     public class AssetsTests
     {
-        static void ToHome(GameRun run)
-        {
-            run.Start();
-            GameRun.RunUntil(() => GUIManager.GetView("PrivacyGuide") != null, "PrivacyGuide");
-            GameRun.Find("PrivacyGuide/sureBtn").Click();
-            GameRun.RunUntil(() => GUIManager.GetView("HomeLayer") != null, "HomeLayer");
-        }
-
         [Fact]
         public void SceneChangesRaiseExitAndEnterWithNamesAndHomeSceneOpensHomeLayer()
         {
@@ -36,7 +28,7 @@ namespace Game.Tests
                         barAtEnter = ((GProgressBar)GameRun.Find("TransferLayer/processbar")).value;
                     }
                 });
-                ToHome(run);
+                run.ToHome();
                 // The first exit names the scene before (none in a fresh process).
                 Assert.Equal(2, events.Count);
                 Assert.Equal("enter HomeScene", events[1]);
@@ -79,7 +71,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                ToHome(run);
+                run.ToHome();
                 AudioManager.Instance.Play("audio-coin");
                 AudioSource coin = PlayingCoin();
                 Assert.Equal(1f, coin.volume);

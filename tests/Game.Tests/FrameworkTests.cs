@@ -15,7 +15,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                CoreFlow.ToHome(run);
+                run.ToHome();
                 Assert.True(GameRun.Find("HomeLayer/meiribang/meiribang").Click());
                 GTextField date = null;
                 GameRun.RunUntil(() => GUIManager.GetView("Paihangbang") != null
@@ -41,7 +41,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                CoreFlow.ToHome(run);
+                run.ToHome();
                 GList list = GameRun.Find("HomeLayer/jiangchilist").asList;
                 int page = list.scrollPane.currentPageY;
 

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using FairyGUI;
+using Newtonsoft.Json.Linq;
 using Server;
 using UnityEngine;
 using Xunit;
@@ -53,6 +55,26 @@ namespace Game.Tests
             RunUntil(() => GUIManager.GetView("PrivacyGuide") != null, "the privacy guide");
             Find("PrivacyGuide/sureBtn").Click();
             RunUntil(() => GameStateManager.CurrentStateType == StateEnum.WORLD, "the WORLD state");
+        }
+
+        /// <summary>Logs in and waits for the home screen with its ticket strip filled.</summary>
+        public void ToHome()
+        {
+            LogIn();
+            RunUntil(() => GUIManager.GetView("HomeLayer") != null
+                && Find("HomeLayer/jiangchilist").asList.numItems > 0, "HomeLayer with its tickets");
+        }
+
+        /// <summary>How many requests the server logged that start with this text ("POST /path").</summary>
+        public int Count(string request)
+        {
+            return Server.Requests.Count(r => r.StartsWith(request, StringComparison.Ordinal));
+        }
+
+        /// <summary>The server's default data, for a test to change before it starts a run.</summary>
+        public static JObject DefaultData()
+        {
+            return JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
         }
 
         /// <summary>Runs frames for that much game time.</summary>

@@ -15,10 +15,6 @@ namespace Game.Tests
     /// </summary>
     public class HomeTests
     {
-        private static JObject Data()
-        {
-            return JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
-        }
 
         /// <summary>Logs in (as a player who has scratched before, when returning) and waits for the server's cards.</summary>
         private static void Home(GameRun run, bool returning)
@@ -32,10 +28,6 @@ namespace Game.Tests
             RunUntil(() => GUIManager.GetView("HomeLayer") != null && Find("HomeLayer/playlist").asList.numItems == 3, "the cards");
         }
 
-        private static int Count(GameRun run, string request)
-        {
-            return run.Server.Requests.Count(r => r.StartsWith(request, StringComparison.Ordinal));
-        }
 
         /// <summary>The tier page in the middle of the carousel (pages are named by tier).</summary>
         private static string Centred()
@@ -76,10 +68,10 @@ namespace Game.Tests
 
                 // A doublable card offers the plain claim after 3 s.
                 Run(3.1f);
-                Assert.Equal(0, Count(run, "POST /luckyday/api/card/receive"));
+                Assert.Equal(0, run.Count("POST /luckyday/api/card/receive"));
                 Assert.True(Find("AwardTipsPop/lingqu").Click());
                 RunUntil(() => Find("HomeLayer/playlist/1/wanfalist/shu/award").asLoader.url == "ui://HomeLayer/shu6", "the tier's next card");
-                Assert.Equal(1, Count(run, "POST /luckyday/api/card/receive"));
+                Assert.Equal(1, run.Count("POST /luckyday/api/card/receive"));
                 Assert.Equal("300", Find("HomeLayer/playlist/1/wanfalist/shu/name9").text);
             }
         }
@@ -87,7 +79,7 @@ namespace Game.Tests
         [Fact]
         public void PaidCardWithTooLittleGoldIsRefusedAndTurnsToACheaperTierWhereItUnlocks()
         {
-            JObject data = Data();
+            JObject data = DefaultData();
             data["GET /luckyday/api/user/info"]["data"]["goldCoin"] = 3000;
             data["GET /luckyday/api/user/account"]["data"]["goldCoin"] = 3000;
             using (var run = new GameRun(data.ToString()))
@@ -101,18 +93,18 @@ namespace Game.Tests
                 Touch("HomeLayer/playlist/3/wanfalist/0/zhezhaobtn");
                 Assert.Equal("金币不足", Find("MessageDialog/messageLabel").text);
                 RunUntil(() => Centred() == "2", "tier 2 centred");
-                Assert.Equal(0, Count(run, "POST /luckyday/api/card/unlock"));
+                Assert.Equal(0, run.Count("POST /luckyday/api/card/unlock"));
 
                 Touch("HomeLayer/playlist/2/wanfalist/0/zhezhaobtn");
                 Assert.Equal("-1000", Find("AccountInfo/n45").text);
-                RunUntil(() => Count(run, "POST /luckyday/api/card/unlock") == 1, "the unlock");
+                RunUntil(() => run.Count("POST /luckyday/api/card/unlock") == 1, "the unlock");
             }
         }
 
         [Fact]
         public void EggCardOpensOnTheThirdTapThenShowsTheRemainingAwardsAndFreesTheCarousel()
         {
-            JObject data = Data();
+            JObject data = DefaultData();
             data["GET /luckyday/api/card/info"]["data"]["haveEggAward"] = true;
             data["GET /luckyday/api/card/info"]["data"]["eggAward"] = JObject.Parse(
                 "{\"awardNum\":500,\"free\":false,\"logId\":7002,\"remainingAwards\":[800,300],\"timeline\":0}");
@@ -127,11 +119,11 @@ namespace Game.Tests
                 Find("HomeLayer/playlist/1/wanfalist/shu/clickDan").Click();
                 Find("HomeLayer/playlist/1/wanfalist/shu/clickDan").Click();
                 Wait(0.5f);
-                Assert.Equal(0, Count(run, "POST /luckyday/api/card/egg/receive"));
+                Assert.Equal(0, run.Count("POST /luckyday/api/card/egg/receive"));
                 Find("HomeLayer/playlist/1/wanfalist/shu/clickDan").Click();
                 Find("HomeLayer/playlist/1/wanfalist/shu/clickDan").Click();
                 RunUntil(() => card.GetController("c1").selectedIndex == 1, "the remaining awards after the reveal");
-                Assert.Equal(1, Count(run, "POST /luckyday/api/card/egg/receive"));
+                Assert.Equal(1, run.Count("POST /luckyday/api/card/egg/receive"));
                 RunUntil(() => !card.GetChild("caidanka").visible && Find("HomeLayer/wanfa").touchable, "the egg card gone and the carousel free");
             }
         }
@@ -139,12 +131,12 @@ namespace Game.Tests
         [Fact]
         public void YesterdaysRankRewardIsOfferedOnlyOnCode200AndConfirmingClaimsIt()
         {
-            JObject data = Data();
+            JObject data = DefaultData();
             data["GET /luckyday/api/score/yester/rank-me"]["code"] = 404;
             using (var run = new GameRun(data.ToString()))
             {
                 Home(run, true);
-                RunUntil(() => Count(run, "GET /luckyday/api/score/yester/rank-me") == 1, "the reward check");
+                RunUntil(() => run.Count("GET /luckyday/api/score/yester/rank-me") == 1, "the reward check");
                 Wait(1);
                 Assert.Null(GUIManager.GetView("OneBtnMessageDialog"));
             }
@@ -153,9 +145,9 @@ namespace Game.Tests
                 Home(run, true);
                 RunUntil(() => GUIManager.GetView("OneBtnMessageDialog") != null, "the reward dialog");
                 Assert.Equal("3", Find("OneBtnMessageDialog/messageLabel1").text);
-                Assert.Equal(0, Count(run, "GET /luckyday/api/score/yester/receive"));
+                Assert.Equal(0, run.Count("GET /luckyday/api/score/yester/receive"));
                 Find("OneBtnMessageDialog/button").Click();
-                RunUntil(() => Count(run, "GET /luckyday/api/score/yester/receive") == 1, "the claim");
+                RunUntil(() => run.Count("GET /luckyday/api/score/yester/receive") == 1, "the claim");
                 RunUntil(() => GUIManager.GetView("OneBtnMessageDialog") == null, "the dialog closed");
             }
         }

@@ -15,10 +15,6 @@ namespace Game.Tests
     /// </summary>
     public class LoginTests
     {
-        private static int Count(GameRun run, string request)
-        {
-            return run.Server.Requests.Count(r => r.StartsWith(request, StringComparison.Ordinal));
-        }
 
         private static int BridgeCalls(string method)
         {
@@ -42,8 +38,8 @@ namespace Game.Tests
             {
                 run.Start();
                 GameRun.RunUntil(() => GUIManager.GetView("PrivacyGuide") != null, "PrivacyGuide");
-                Assert.Equal(1, Count(run, "POST /platform/api/app/version"));
-                Assert.Equal(0, Count(run, "POST /member/api/login/deviceLogin"));
+                Assert.Equal(1, run.Count("POST /platform/api/app/version"));
+                Assert.Equal(0, run.Count("POST /member/api/login/deviceLogin"));
 
                 GameRun.Find("PrivacyGuide/sureBtn").Click();
                 GameRun.RunUntil(() => GameStateManager.CurrentStateType == StateEnum.WORLD
@@ -54,8 +50,8 @@ namespace Game.Tests
                 int token = Array.IndexOf(requests, "POST /member/api/login/accessToken {\"type\":1,\"requestToken\":\"req-10086\"}");
                 int info = Array.IndexOf(requests, "GET /luckyday/api/user/info");
                 Assert.True(login >= 0 && token > login && info > token, string.Join("\n", requests));
-                Assert.Equal(1, Count(run, "POST /member/api/user/info/userBindStatus"));
-                Assert.Equal(1, Count(run, "GET /luckyday/api/user/account"));
+                Assert.Equal(1, run.Count("POST /member/api/user/info/userBindStatus"));
+                Assert.Equal(1, run.Count("GET /luckyday/api/user/account"));
                 Assert.Contains(requests, r => r.StartsWith("POST /am/log/v1/json") && r.Contains("A_FWDZY0006000228"));
 
                 GameManager game = MonoBehaviourSingleton<GameManager>.Instance;
@@ -73,7 +69,7 @@ namespace Game.Tests
                     && GameStateManager.CurrentStateType == StateEnum.WORLD, "WORLD on the second start");
                 Assert.Null(GUIManager.GetView("PrivacyGuide"));
                 Assert.Equal(0, BridgeCalls("CheckPermission"));
-                Assert.Equal(2, Count(run, "POST /member/api/login/deviceLogin"));
+                Assert.Equal(2, run.Count("POST /member/api/login/deviceLogin"));
             }
         }
 
@@ -92,7 +88,7 @@ namespace Game.Tests
                 Assert.Equal(StateEnum.LOGIN, GameStateManager.CurrentStateType);
                 Assert.NotNull(GUIManager.GetView("Qidong"));
                 Assert.Null(MonoBehaviourSingleton<GameManager>.Instance.accountManager);
-                Assert.Equal(0, Count(run, "POST /member/api/login/accessToken"));
+                Assert.Equal(0, run.Count("POST /member/api/login/accessToken"));
             }
         }
 
@@ -114,8 +110,8 @@ namespace Game.Tests
                 GameRun.RunUntil(() => GUIManager.GetView("HomeLayer") != null, "HomeLayer");
                 GameRun.Run(1);
                 Assert.Same(first, game.accountManager);
-                Assert.Equal(1, Count(run, "GET /luckyday/api/user/info"));
-                Assert.Equal(1, Count(run, "POST /member/api/user/info/userBindStatus"));
+                Assert.Equal(1, run.Count("GET /luckyday/api/user/info"));
+                Assert.Equal(1, run.Count("POST /member/api/user/info/userBindStatus"));
                 Assert.Equal(1, BridgeCalls("OnLogin"));
             }
         }

@@ -15,10 +15,6 @@ namespace Game.Tests
     /// </summary>
     public class PlayTests
     {
-        private static JObject Data()
-        {
-            return JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
-        }
 
         private static void Home(GameRun run)
         {
@@ -26,10 +22,6 @@ namespace Game.Tests
             RunUntil(() => GUIManager.GetView("HomeLayer") != null && GUIManager.GetView("AccountInfo") != null, "the home screen");
         }
 
-        private static int Count(GameRun run, string request)
-        {
-            return run.Server.Requests.Count(r => r.StartsWith(request, StringComparison.Ordinal));
-        }
 
         private static string Text(string path)
         {
@@ -65,17 +57,17 @@ namespace Game.Tests
 
                 Find("JiangQuan/list/3/button").Click();
                 RunUntil(() => GUIManager.GetView("AwardTipsPop") != null, "the free ticket popup");
-                int lists = Count(run, "POST /luckyday/api/lottery/period-list");
+                int lists = run.Count("POST /luckyday/api/lottery/period-list");
                 Find("AwardTipsPop/putong").Click();
-                RunUntil(() => Count(run, "POST /luckyday/api/lottery/period-list") == lists + 1, "the list reloaded");
-                Assert.Equal(1, Count(run, "POST /luckyday/api/lottery/free-lottery {\"kv\":\"kv-10086\",\"sign\":"));
+                RunUntil(() => run.Count("POST /luckyday/api/lottery/period-list") == lists + 1, "the list reloaded");
+                Assert.Equal(1, run.Count("POST /luckyday/api/lottery/free-lottery {\"kv\":\"kv-10086\",\"sign\":"));
             }
         }
 
         [Fact]
         public void BuyingTicketsIsLimitedByTheGoldAndSendsTheCount()
         {
-            JObject data = Data();
+            JObject data = DefaultData();
             data["GET /luckyday/api/user/info"]["data"]["goldCoin"] = 250;
             data["GET /luckyday/api/user/account"]["data"]["goldCoin"] = 250;
             using (var run = new GameRun(data.ToString()))
@@ -92,7 +84,7 @@ namespace Game.Tests
 
                 Find("JiangQuanInfo/buy").Click();
                 RunUntil(() => Text("JiangQuanInfo/mycount") == "3", "my ticket total");
-                Assert.Equal(1, Count(run, "POST /luckyday/api/lottery/exchange {\"count\":2,\"period\":202612130}"));
+                Assert.Equal(1, run.Count("POST /luckyday/api/lottery/exchange {\"count\":2,\"period\":202612130}"));
                 RunUntil(() => Text("JiangQuanInfo/buy") == "1张卡券", "the count reset after the account refresh");
             }
 
@@ -107,14 +99,14 @@ namespace Game.Tests
                 // Back to the cards: the ticket windows close and nothing is bought.
                 Assert.Null(GUIManager.GetView("JiangQuanInfo"));
                 Assert.Null(GUIManager.GetView("JiangQuan"));
-                Assert.Equal(0, Count(run, "POST /luckyday/api/lottery/exchange"));
+                Assert.Equal(0, run.Count("POST /luckyday/api/lottery/exchange"));
             }
         }
 
         [Fact]
         public void OnlyTheWinnerCanClaimAndTheClaimIsSentAfterThePopupCloses()
         {
-            JObject data = Data();
+            JObject data = DefaultData();
             JObject lost = (JObject)data["POST /luckyday/api/lottery/result/202612120"].DeepClone();
             lost["data"]["userId"] = 20001;
             lost["data"]["nk"] = "发财猫";
@@ -130,28 +122,28 @@ namespace Game.Tests
                 RunUntil(() => Text("JiangQuanInfo/name") == "发财猫", "the other winner");
                 Assert.Equal("好运继续", Text("JiangQuanInfo/getaward"));
                 Assert.False(Find("JiangQuanInfo/awardbg").visible);
-                int lists = Count(run, "POST /luckyday/api/lottery/period-list");
+                int lists = run.Count("POST /luckyday/api/lottery/period-list");
                 Find("JiangQuanInfo/getaward").Click();
                 Assert.Null(GUIManager.GetView("JiangQuanInfo"));
                 Assert.Null(GUIManager.GetView("SimpleAwardTipsPop"));
 
-                RunUntil(() => Count(run, "POST /luckyday/api/lottery/period-list") == lists + 1, "the list reloaded on close");
+                RunUntil(() => run.Count("POST /luckyday/api/lottery/period-list") == lists + 1, "the list reloaded on close");
                 Find("JiangQuan/list/0/button").Click();
                 RunUntil(() => GUIManager.GetView("JiangQuanInfo") != null && Text("JiangQuanInfo/getaward") == "领取奖励", "my win");
                 Assert.True(Find("JiangQuanInfo/awardbg").visible);
                 Find("JiangQuanInfo/getaward").Click();
                 Assert.Equal("100元", Text("SimpleAwardTipsPop/di/title"));
-                Assert.Equal(0, Count(run, "POST /luckyday/api/lottery/receive/"));
+                Assert.Equal(0, run.Count("POST /luckyday/api/lottery/receive/"));
                 Find("SimpleAwardTipsPop/sure").Click();
                 RunUntil(() => GUIManager.GetView("JiangQuanInfo") == null, "the period closed after the claim");
-                Assert.Equal(1, Count(run, "POST /luckyday/api/lottery/receive/202612120"));
+                Assert.Equal(1, run.Count("POST /luckyday/api/lottery/receive/202612120"));
             }
         }
 
         [Fact]
         public void FreeCoinsAreRefusedWhileCoolingAndAtTheDailyCapThenClaimedWhenReady()
         {
-            JObject data = Data();
+            JObject data = DefaultData();
             data["GET /luckyday/api/free-award/gold"]["data"]["state"] = 0;
             data["GET /luckyday/api/free-award/gold"]["data"]["countdown"] = 3;
             using (var run = new GameRun(data.ToString()))
@@ -167,11 +159,11 @@ namespace Game.Tests
                 // The top bar's own countdown goes on and turns the button ready without asking.
                 Run(5);
                 Assert.Equal("增加", Text("AccountInfo/Diamondbutton"));
-                Assert.Equal(0, Count(run, "POST /luckyday/api/ad/apply"));
+                Assert.Equal(0, run.Count("POST /luckyday/api/ad/apply"));
                 Find("AccountInfo/Diamondbutton").Click();
                 RunUntil(() => GUIManager.GetView("SimpleAwardTipsPop") != null, "the free coins");
                 Assert.Equal("500", Text("SimpleAwardTipsPop/di/title"));
-                Assert.Equal(1, Count(run, "POST /luckyday/api/free-award/receive/gold {\"kv\":\"kv-10086\",\"body\":"));
+                Assert.Equal(1, run.Count("POST /luckyday/api/free-award/receive/gold {\"kv\":\"kv-10086\",\"body\":"));
             }
 
             data["GET /luckyday/api/free-award/gold"]["data"]["state"] = -1;
@@ -185,7 +177,7 @@ namespace Game.Tests
                 Assert.True(Find("Paihangbang/freeCoinsBtn/titleBg").visible);
                 Find("Paihangbang/freeCoinsBtn").Click();
                 Assert.Equal("今日免费金币已达上限", Text("MessageDialog/messageLabel"));
-                Assert.Equal(0, Count(run, "POST /luckyday/api/ad/apply"));
+                Assert.Equal(0, run.Count("POST /luckyday/api/ad/apply"));
             }
         }
 
@@ -200,14 +192,14 @@ namespace Game.Tests
                 Find("TaskPop/freeCoinsBtn").Click();
                 RunUntil(() => GUIManager.GetView("MessageDialog") != null, "the refusal");
                 Assert.Equal("广告加载失败", Text("MessageDialog/messageLabel"));
-                Assert.Equal(1, Count(run, "POST /luckyday/api/ad/apply {\"token\":\"kv-10086\",\"sign\":"));
+                Assert.Equal(1, run.Count("POST /luckyday/api/ad/apply {\"token\":\"kv-10086\",\"sign\":"));
                 object[] args;
                 lock (AndroidBridge.Calls)
                 {
                     args = AndroidBridge.Calls.Single(c => c.Key == "ShowRewardAd").Value;
                 }
                 Assert.Equal(new object[] { 1001, 8, "sc-1001", 10086 }, args);
-                Assert.Equal(0, Count(run, "POST /luckyday/api/free-award/receive/gold"));
+                Assert.Equal(0, run.Count("POST /luckyday/api/free-award/receive/gold"));
             }
         }
 
@@ -225,8 +217,8 @@ namespace Game.Tests
 
                 Find("TaskPop/list/0/tasklist/1/get").Click();
                 RunUntil(() => Text("TaskPop/list/0/tasklist/1/jindu") == "(3/3)", "the tasks reloaded");
-                Assert.Equal(1, Count(run, "POST /luckyday/api/task/finish/502"));
-                Assert.Equal(2, Count(run, "GET /luckyday/api/task/group-info"));
+                Assert.Equal(1, run.Count("POST /luckyday/api/task/finish/502"));
+                Assert.Equal(2, run.Count("GET /luckyday/api/task/group-info"));
 
                 Find("TaskPop/list/1/tasklist/1/go").Click();
                 Assert.Null(GUIManager.GetView("TaskPop"));

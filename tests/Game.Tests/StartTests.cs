@@ -34,7 +34,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                CoreFlow.ToHome(run);
+                run.ToHome();
                 GUIManager.Destroy("HomeLayer");
                 SceneManager.roomData.enterRoomData = null;
 
@@ -77,25 +77,6 @@ namespace Game.Tests
 
                 Assert.Equal(new[] { "first", "second 1", "second 2" }, calls);
             }
-        }
-    }
-
-    /// <summary>
-    /// Steps of the game that several tests start from.
-    /// </summary>
-    internal static class CoreFlow
-    {
-        /// <summary>
-        /// Starts the game, agrees to the privacy guide and waits for the home screen with its
-        /// ticket list filled.
-        /// </summary>
-        public static void ToHome(GameRun run)
-        {
-            run.Start();
-            GameRun.RunUntil(() => GUIManager.GetView("PrivacyGuide") != null, "PrivacyGuide");
-            GameRun.Find("PrivacyGuide/sureBtn").Click();
-            GameRun.RunUntil(() => GUIManager.GetView("HomeLayer") != null
-                && GameRun.Find("HomeLayer/jiangchilist").asList.numItems > 0, "HomeLayer with its tickets");
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                CoreFlow.ToHome(run);
+                run.ToHome();
                 // HomeLayer found its rank text by the path meiribang/paiming.
                 GameRun.RunUntil(() => GameRun.Find("HomeLayer/meiribang/paiming").text == "NO.8", "rank on home");
 
