@@ -67,7 +67,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CoinSoundPlaysFromBundleAndMusicSwitchSilencesIt()
+        public void CoinSoundPlaysFromBundleFocusPausesMusicAndMusicSwitchSilencesIt()
         {
             using (var run = new GameRun())
             {
@@ -75,6 +75,12 @@ namespace Game.Tests
                 AudioManager.Instance.Play("audio-coin");
                 AudioSource coin = PlayingCoin();
                 Assert.Equal(1f, coin.volume);
+
+                AudioManager.Instance.Play("audio-coin", true, true);
+                EngineLoop.SetFocus(false);
+                Assert.False(AudioManager.Instance.BgmAudio.isPlaying);
+                EngineLoop.SetFocus(true);
+                Assert.True(AudioManager.Instance.BgmAudio.isPlaying);
 
                 GUIManager.Open("GameSetting", "GameSetting");
                 GameRun.Find("GameSetting/btnMusic").Click();

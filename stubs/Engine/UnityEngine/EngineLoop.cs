@@ -104,6 +104,18 @@ namespace UnityEngine
             });
         }
 
+        /// <summary>The application gains or loses focus: every running script gets OnApplicationFocus(focus).</summary>
+        public static void SetFocus(bool focus)
+        {
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+            {
+                if (IsRunning(mb))
+                {
+                    Scripts.CallMessage(mb, "OnApplicationFocus", focus);
+                }
+            }
+        }
+
         /// <summary>Runs frames of 1/60 s in real time for that long (stops early when Application.Quit was called).</summary>
         public static void RunRealtime(float seconds)
         {
