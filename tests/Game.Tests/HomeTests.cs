@@ -15,7 +15,6 @@ namespace Game.Tests
     /// </summary>
     public class HomeTests
     {
-
         /// <summary>Logs in (as a player who has scratched before, when returning) and waits for the server's cards.</summary>
         private static void Home(GameRun run, bool returning)
         {
@@ -27,7 +26,6 @@ namespace Game.Tests
             run.LogIn();
             RunUntil(() => GUIManager.GetView("HomeLayer") != null && Find("HomeLayer/playlist").asList.numItems == 3, "the cards");
         }
-
 
         /// <summary>The tier page in the middle of the carousel (pages are named by tier).</summary>
         private static string Centred()
@@ -149,6 +147,35 @@ namespace Game.Tests
                 Find("OneBtnMessageDialog/button").Click();
                 RunUntil(() => run.Count("GET /luckyday/api/score/yester/receive") == 1, "the claim");
                 RunUntil(() => GUIManager.GetView("OneBtnMessageDialog") == null, "the dialog closed");
+            }
+        }
+
+        [Fact]
+        public void AllCardJumpsToTheChosenTierAndTheme()
+        {
+            using (var run = new GameRun())
+            {
+                Home(run, true);
+                Assert.True(Find("HomeLayer/quanbu").Click());
+                RunUntil(() => GUIManager.GetView("AllCard") != null, "the card overview");
+                Assert.True(Find("AllCard/playlist/2/list/1").Click());
+                Run(1);
+                Assert.Null(GUIManager.GetView("AllCard"));
+                Assert.Equal("2", Centred());
+                Assert.Equal("haidao", Find("HomeLayer/playlist/2/wanfalist").asCom.GetChildAt(0).name);
+            }
+        }
+
+        [Fact]
+        public void WinnerButtonListsTheWinners()
+        {
+            using (var run = new GameRun())
+            {
+                Home(run, true);
+                RunUntil(() => Find("HorseLamp/winnerBtn").Click(), "the winner button");
+                RunUntil(() => GUIManager.GetView("WinnerList") != null && Find("WinnerList/list").asList.numItems == 20, "the winners");
+                Assert.Equal("好运来", Find("WinnerList/list/0/userName").text);
+                Assert.Equal("ui://Common/quan", Find("WinnerList/list/0/moneyIcon").asLoader.url);
             }
         }
     }
