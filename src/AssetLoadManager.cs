@@ -64,11 +64,6 @@ public class AssetBundleLoadAssetFullOperation : AssetBundleLoadAssetOperation
         m_type = type;
     }
 
-    public string error
-    {
-        get { return m_error; }
-    }
-
     public string BundleName
     {
         get { return m_bundleName; }

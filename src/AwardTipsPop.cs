@@ -283,6 +283,8 @@ public class AwardTipsPop : GUIBase
             }
             else
             {
+                FlyGold(1);
+                PlayDongHua(1);
                 MonoBehaviourSingleton<TimerManager>.Instance.AddOnceTimer("showTiXian", 3, _ =>
                 {
                     GUIManager.Destroy(this);

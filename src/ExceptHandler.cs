@@ -3,8 +3,8 @@ using System.Threading.Tasks;
 using UnityEngine;
 
 /// <summary>
-/// Sends unhandled exceptions and the engine's error log to DebugLogger. The upload address given
-/// to Init is kept but nothing is uploaded: no log server exists for it.
+/// Sends unhandled exceptions and the engine's error log to DebugLogger. Nothing is uploaded to
+/// the address given to Init: no log server exists for it.
 /// </summary>
 public static class ExceptHandler
 {
@@ -12,11 +12,8 @@ public static class ExceptHandler
     [ThreadStatic]
     private static bool s_forwarding;
 
-    public static string uploadUrl { get; private set; }
-
     public static void Init(string url)
     {
-        uploadUrl = url;
         if (s_installed)
         {
             return;

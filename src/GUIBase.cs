@@ -50,21 +50,12 @@ public class GUIBase : Window
     /// </summary>
     public void SetEventListener(GObject target, EventListenerType type, EventCallback1 callback)
     {
-        if (target == null)
-        {
-            throw new ArgumentNullException(nameof(target), "SetEventListener(" + type + ") on a missing object in " + name);
-        }
         GetListener(target, type).Add(callback);
     }
 
     public void SetEventListener(string path, EventListenerType type, EventCallback1 callback)
     {
-        GObject target = FindChildren(path);
-        if (target == null)
-        {
-            throw new ArgumentException("SetEventListener: no child \"" + path + "\" in " + name, nameof(path));
-        }
-        SetEventListener(target, type, callback);
+        SetEventListener(FindChildren(path), type, callback);
     }
 
     private static EventListener GetListener(GObject target, EventListenerType type)

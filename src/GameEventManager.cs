@@ -17,10 +17,6 @@ public class GameEventManager : MonoBehaviourSingleton<GameEventManager>
     /// </summary>
     public static void RegisterEvent(GameEventTypes eventType, GameEventCallback callback)
     {
-        if (callback == null)
-        {
-            return;
-        }
         Dictionary<GameEventTypes, List<GameEventCallback>> handlers = Instance.m_handlers;
         List<GameEventCallback> list;
         if (!handlers.TryGetValue(eventType, out list))
@@ -40,7 +36,7 @@ public class GameEventManager : MonoBehaviourSingleton<GameEventManager>
     public static void UnregisterEvent(GameEventTypes eventType, GameEventCallback callback)
     {
         // No instance means no handlers; an unregister in a teardown must not create one.
-        if (!HasInstance || callback == null)
+        if (!HasInstance)
         {
             return;
         }

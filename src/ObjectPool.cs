@@ -20,7 +20,7 @@ public class ObjectPool<T> where T : IPoolableObject
     public ObjectPool(int capacity)
     {
         m_capacity = capacity;
-        m_items = new Stack<T>(capacity > 0 ? capacity : 0);
+        m_items = new Stack<T>(capacity);
     }
 
     public T Fetch()
@@ -37,10 +37,6 @@ public class ObjectPool<T> where T : IPoolableObject
     /// </summary>
     public void Put(T item)
     {
-        if (item == null)
-        {
-            return;
-        }
         item.Reset();
         if (m_items.Count < m_capacity)
         {

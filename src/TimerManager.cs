@@ -67,7 +67,7 @@ public class TimerManager : MonoBehaviourSingleton<TimerManager>
     public void RemoveTimer(string key)
     {
         Timer timer;
-        if (key != null && m_timers.TryGetValue(key, out timer))
+        if (m_timers.TryGetValue(key, out timer))
         {
             m_timers.Remove(key);
             timer.removed = true;
@@ -99,7 +99,7 @@ public class TimerManager : MonoBehaviourSingleton<TimerManager>
     public void PauseTimer(string key, bool pause)
     {
         Timer timer;
-        if (key != null && m_timers.TryGetValue(key, out timer))
+        if (m_timers.TryGetValue(key, out timer))
         {
             timer.paused = pause;
         }
@@ -107,11 +107,6 @@ public class TimerManager : MonoBehaviourSingleton<TimerManager>
 
     private void AddTimer(string key, float interval, TimerCallback callback, long count, object[] args)
     {
-        if (key == null || callback == null)
-        {
-            DebugLogger.LogError("[TimerManager]: a timer needs a key and a callback");
-            return;
-        }
         RemoveTimer(key);
         Timer timer = new Timer();
         timer.key = key;

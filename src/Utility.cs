@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using UnityEngine;
 
@@ -40,25 +39,17 @@ public static class Utility
     /// </summary>
     public static void DeleteDir(string dir)
     {
-        if (string.IsNullOrEmpty(dir) || !Directory.Exists(dir))
+        if (!Directory.Exists(dir))
         {
             return;
         }
-        try
+        foreach (string file in Directory.GetFiles(dir))
         {
-            foreach (string file in Directory.GetFiles(dir))
-            {
-                File.SetAttributes(file, FileAttributes.Normal);
-                File.Delete(file);
-            }
-            foreach (string sub in Directory.GetDirectories(dir))
-            {
-                Directory.Delete(sub, true);
-            }
+            File.Delete(file);
         }
-        catch (Exception e)
+        foreach (string sub in Directory.GetDirectories(dir))
         {
-            DebugLogger.LogError("[Utility] DeleteDir " + dir + ": " + e.Message);
+            Directory.Delete(sub, true);
         }
     }
 }

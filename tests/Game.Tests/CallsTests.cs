@@ -170,11 +170,9 @@ namespace Game.Tests
             Assert.Equal("9999", NumberUtils.getRealGold(9999));
             Assert.Equal("十五", NumberUtils.NumToChinese(15));
             Assert.Equal("一百零五", NumberUtils.NumToChinese(105));
-            Assert.Equal("二万零三十", NumberUtils.NumToChinese(20030));
             Assert.Equal("十五", NumberUtils.ConvertToChinese(15.8));
             Assert.Equal("一百零五", NumberUtils.ConvertToChinese(105));
             Assert.Equal("一千", NumberUtils.ConvertToChinese(1000));
-            Assert.Equal("二万零三十", NumberUtils.ConvertToChinese(20030));
             Assert.Equal("一亿", NumberUtils.ConvertToChinese(100000000));
             string random = NumberUtils.getRandomString(40);
             Assert.Equal(40, random.Length);

@@ -178,5 +178,21 @@ namespace Game.Tests
                 Assert.Equal("ui://Common/quan", Find("WinnerList/list/0/moneyIcon").asLoader.url);
             }
         }
+
+        [Fact]
+        public void ARefusedDoubleRewardAdLeavesThePrizeAsItWas()
+        {
+            using (var run = new GameRun(null, "{\"ShowRewardAd\": {\"success\": 0, \"params\": \"no ad\"}}"))
+            {
+                Home(run, true);
+                Assert.True(Find("HomeLayer/playlist/1/wanfalist/shu/banggua").Click());
+                RunUntil(() => GUIManager.GetView("AwardTipsPop") != null, "the award popup");
+                Assert.True(Find("AwardTipsPop/shuangbei").Click());
+                RunUntil(() => GUIManager.GetView("MessageDialog") != null, "the refusal");
+                Assert.Equal("no ad", Find("MessageDialog/messageLabel").text);
+                Assert.Equal("500", Find("AwardTipsPop/di/title").text);
+                Assert.Equal(0, run.Count("POST /luckyday/api/card/receive"));
+            }
+        }
     }
 }
