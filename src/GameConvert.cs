@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// Tolerant conversions of untyped values (JSON values, GObject.data, text). They never throw:
@@ -11,11 +10,7 @@ public static class GameConvert
     public static int IntConvert(object value)
     {
         long number = LongConvert(value);
-        if (number > int.MaxValue || number < int.MinValue)
-        {
-            return 0;
-        }
-        return (int)number;
+        return number > int.MaxValue || number < int.MinValue ? 0 : (int)number;
     }
 
     /// <summary>
@@ -23,42 +18,13 @@ public static class GameConvert
     /// </summary>
     public static long LongConvert(object value)
     {
-        value = Unwrap(value);
-        if (value == null)
+        long number;
+        if (long.TryParse(StringConvert(value).Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
         {
-            return 0;
+            return number;
         }
-        if (value is bool)
-        {
-            return (bool)value ? 1 : 0;
-        }
-        string text = value as string;
-        if (text != null)
-        {
-            long parsed;
-            if (long.TryParse(text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out parsed))
-            {
-                return parsed;
-            }
-            return Truncate(DoubleConvert(text));
-        }
-        if (value is float || value is double || value is decimal)
-        {
-            return Truncate(DoubleConvert(value));
-        }
-        IConvertible convertible = value as IConvertible;
-        if (convertible != null)
-        {
-            try
-            {
-                return convertible.ToInt64(CultureInfo.InvariantCulture);
-            }
-            catch (Exception)
-            {
-                return 0;
-            }
-        }
-        return LongConvert(value.ToString());
+        double real = DoubleConvert(value);
+        return real >= long.MaxValue || real <= long.MinValue ? 0 : (long)real;
     }
 
     public static float FloatConvert(object value)
@@ -66,111 +32,45 @@ public static class GameConvert
         return (float)DoubleConvert(value);
     }
 
+    /// <summary>
+    /// A bool gives 1 or 0.
+    /// </summary>
     public static double DoubleConvert(object value)
     {
-        value = Unwrap(value);
-        if (value == null)
+        string text = StringConvert(value).Trim();
+        bool flag;
+        if (bool.TryParse(text, out flag))
         {
-            return 0;
+            return flag ? 1 : 0;
         }
-        if (value is bool)
+        double number;
+        if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number)
+            && !double.IsNaN(number) && !double.IsInfinity(number))
         {
-            return (bool)value ? 1 : 0;
+            return number;
         }
-        string text = value as string;
-        if (text != null)
-        {
-            double parsed;
-            if (double.TryParse(text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out parsed)
-                && !double.IsNaN(parsed) && !double.IsInfinity(parsed))
-            {
-                return parsed;
-            }
-            return 0;
-        }
-        IConvertible convertible = value as IConvertible;
-        if (convertible != null)
-        {
-            try
-            {
-                return convertible.ToDouble(CultureInfo.InvariantCulture);
-            }
-            catch (Exception)
-            {
-                return 0;
-            }
-        }
-        return DoubleConvert(value.ToString());
+        return 0;
     }
 
     /// <summary>
-    /// true for a true bool, "true" in any case, or a number other than 0.
+    /// true for "true" in any case (or a true bool), or a number other than 0.
     /// </summary>
     public static bool BoolConvert(object value)
     {
-        value = Unwrap(value);
-        if (value == null)
-        {
-            return false;
-        }
-        if (value is bool)
-        {
-            return (bool)value;
-        }
-        string text = value as string;
-        if (text != null)
-        {
-            bool parsed;
-            if (bool.TryParse(text.Trim(), out parsed))
-            {
-                return parsed;
-            }
-        }
-        return DoubleConvert(value) != 0;
+        bool flag;
+        return bool.TryParse(StringConvert(value).Trim(), out flag) ? flag : DoubleConvert(value) != 0;
     }
 
     /// <summary>
-    /// null gives "".
+    /// null gives ""; numbers and JSON values are written as invariant text.
     /// </summary>
     public static string StringConvert(object value)
     {
-        value = Unwrap(value);
-        if (value == null)
-        {
-            return string.Empty;
-        }
         IFormattable formattable = value as IFormattable;
         if (formattable != null)
         {
             return formattable.ToString(null, CultureInfo.InvariantCulture);
         }
-        return value.ToString();
-    }
-
-    /// <summary>
-    /// A JSON value gives its plain value; another JSON token gives its text.
-    /// </summary>
-    private static object Unwrap(object value)
-    {
-        JValue jsonValue = value as JValue;
-        if (jsonValue != null)
-        {
-            return jsonValue.Value;
-        }
-        JToken token = value as JToken;
-        if (token != null)
-        {
-            return token.ToString();
-        }
-        return value;
-    }
-
-    private static long Truncate(double number)
-    {
-        if (double.IsNaN(number) || number >= long.MaxValue || number <= long.MinValue)
-        {
-            return 0;
-        }
-        return (long)number;
+        return value == null ? string.Empty : value.ToString();
     }
 }
