@@ -211,14 +211,6 @@ public class GUIManager : MonoBehaviourSingleton<GUIManager>
         }
     }
 
-    /// <summary>
-    /// The names of the views kept now, shown or hidden.
-    /// </summary>
-    public static List<string> ViewNames()
-    {
-        return new List<string>(views.Keys);
-    }
-
     private static bool IsOpen(string name, GUIBase view)
     {
         GUIBase kept;

@@ -266,8 +266,10 @@ namespace Player
         /// </summary>
         public static void Tap(string path)
         {
-            GObject obj = Resolve(path);
-            obj.Click();
+            if (!Resolve(path).Click())
+            {
+                throw new InvalidOperationException(path + " is not shown or not touchable");
+            }
             RunFrames(FramesAfterAction);
         }
 

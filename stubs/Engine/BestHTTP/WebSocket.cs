@@ -86,19 +86,6 @@ namespace BestHTTP.WebSocket
             }
         }
 
-        public void Send(string message)
-        {
-            if (!IsOpen || message == null)
-            {
-                return;
-            }
-            byte[] bytes = Encoding.UTF8.GetBytes(message);
-            lock (sendLock)
-            {
-                sending = sending.ContinueWith(_ => socket.SendAsync(new ArraySegment<byte>(bytes), WebSocketMessageType.Text, true, CancellationToken.None)).Unwrap();
-            }
-        }
-
         /// <summary>Sends the close frame; OnClosed follows when the server answers it.</summary>
         public void Close()
         {

@@ -16,11 +16,6 @@ namespace DragonBones
         /// <summary>0 plays for ever.</summary>
         public int playTimes { get; internal set; }
 
-        public float totalTime
-        {
-            get { return Duration; }
-        }
-
         public int currentPlayTimes
         {
             get { return (int)(time / Duration); }
@@ -41,21 +36,6 @@ namespace DragonBones
         public float timeScale = 1f;
 
         public string lastAnimationName { get; private set; }
-
-        public AnimationState lastAnimationState
-        {
-            get { return current; }
-        }
-
-        public bool isPlaying
-        {
-            get { return current != null && current.isPlaying && !current.isCompleted; }
-        }
-
-        public bool isCompleted
-        {
-            get { return current != null && current.isCompleted; }
-        }
 
         /// <summary>playTimes -1 (the data's default) and 0 loop for ever; n plays n times.</summary>
         public AnimationState Play(string animationName = null, int playTimes = -1)

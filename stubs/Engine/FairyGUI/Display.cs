@@ -103,28 +103,10 @@ namespace FairyGUI
         {
             go.AddComponent<UIContentScaler>();
         }
-
-        public EventListener onTouchBegin { get { return GetEventListener("onTouchBegin"); } }
         public EventListener onTouchMove { get { return GetEventListener("onTouchMove"); } }
-        public EventListener onTouchEnd { get { return GetEventListener("onTouchEnd"); } }
 
         /// <summary>The object that the current touch began on (null when no touch is down).</summary>
         public GObject touchTarget { get; internal set; }
-
-        public bool isTouchOnUI
-        {
-            get { return touchTarget != null; }
-        }
-
-        /// <summary>The pointer in UI coordinates (origin top-left): Input.mousePosition with y flipped.</summary>
-        public Vector2 touchPosition
-        {
-            get
-            {
-                Vector3 m = Input.mousePosition;
-                return new Vector2(m.x, Screen.height - m.y);
-            }
-        }
     }
 
     public class StageCamera : MonoBehaviour
@@ -149,26 +131,7 @@ namespace FairyGUI
 
     public class UIContentScaler : MonoBehaviour
     {
-        public enum ScaleMode
-        {
-            ConstantPixelSize,
-            ScaleWithScreenSize,
-            ConstantPhysicalSize
-        }
-
-        public enum ScreenMatchMode
-        {
-            MatchWidthOrHeight,
-            MatchWidth,
-            MatchHeight
-        }
-
         public static float scaleFactor = 1;
-
-        public ScaleMode scaleMode;
-        public ScreenMatchMode screenMatchMode;
-        public int designResolutionX = 720;
-        public int designResolutionY = 1280;
 
     }
 
@@ -182,22 +145,7 @@ namespace FairyGUI
             nativeTexture = texture;
         }
 
-        public int width
-        {
-            get { return nativeTexture != null ? nativeTexture.width : 0; }
-        }
-
-        public int height
-        {
-            get { return nativeTexture != null ? nativeTexture.height : 0; }
-        }
-
         public void Unload()
-        {
-            nativeTexture = null;
-        }
-
-        public void Dispose()
         {
             nativeTexture = null;
         }
@@ -212,15 +160,6 @@ namespace FairyGUI
     public static class FontManager
     {
         static readonly Dictionary<string, BaseFont> fonts = new Dictionary<string, BaseFont>();
-
-        public static void RegisterFont(BaseFont font, string alias = null)
-        {
-            fonts[font.name ?? alias] = font;
-            if (alias != null)
-            {
-                fonts[alias] = font;
-            }
-        }
 
         /// <summary>A font by name; an unknown name gives a new font (the device fonts are not read).</summary>
         public static BaseFont GetFont(string name)
@@ -239,9 +178,6 @@ namespace FairyGUI
     public static class UIConfig
     {
         public static string defaultFont = "";
-        public static bool bringWindowToFrontOnClick = true;
-        public static Color modalLayerColor = new Color(0f, 0f, 0f, 0.4f);
-        public static int defaultScrollStep = 25;
         public static int touchDragSensitivity = 10;
     }
 
@@ -249,16 +185,11 @@ namespace FairyGUI
     {
         public int left;
         public int right;
-        public int top;
-        public int bottom;
     }
 
     public enum RelationType
     {
-        Left_Left, Left_Center, Left_Right, Center_Center, Right_Left, Right_Center, Right_Right,
-        Top_Top, Top_Middle, Top_Bottom, Middle_Middle, Bottom_Top, Bottom_Middle, Bottom_Bottom,
-        Width, Height, LeftExt_Left, LeftExt_Right, RightExt_Left, RightExt_Right,
-        TopExt_Top, TopExt_Bottom, BottomExt_Top, BottomExt_Bottom, Size
+        Size
     }
 
     public enum ButtonMode
@@ -271,35 +202,13 @@ namespace FairyGUI
     public enum ListSelectionMode
     {
         Single,
-        Multiple,
-        Multiple_SingleClick,
         None
     }
 
     public enum ListLayoutType
     {
         SingleColumn,
-        SingleRow,
-        FlowHorizontal,
-        FlowVertical,
-        Pagination
-    }
-
-    public enum FillType
-    {
-        None,
-        Scale,
-        ScaleMatchHeight,
-        ScaleMatchWidth,
-        ScaleFree,
-        ScaleNoBorder
-    }
-
-    public enum AlignType
-    {
-        Left,
-        Center,
-        Right
+        SingleRow
     }
 
 }

@@ -1,7 +1,6 @@
 // Stand-in for FairyGUI: events (EventDispatcher, EventListener, EventContext, InputEvent) with bubbling through the GObject tree.
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace FairyGUI
 {
@@ -12,11 +11,6 @@ namespace FairyGUI
     {
         public float x;
         public float y;
-
-        public Vector2 position
-        {
-            get { return new Vector2(x, y); }
-        }
     }
 
     public class EventContext
@@ -28,7 +22,6 @@ namespace FairyGUI
         public InputEvent inputEvent { get; internal set; }
         public bool isDefaultPrevented { get; private set; }
         internal bool stopped;
-        internal bool touchCaptured;
 
         public EventContext()
         {
@@ -38,21 +31,6 @@ namespace FairyGUI
         public void StopPropagation()
         {
             stopped = true;
-        }
-
-        public void PreventDefault()
-        {
-            isDefaultPrevented = true;
-        }
-
-        public void CaptureTouch()
-        {
-            touchCaptured = true;
-        }
-
-        public void UncaptureTouch()
-        {
-            touchCaptured = false;
         }
     }
 
@@ -69,11 +47,6 @@ namespace FairyGUI
             this.type = type;
         }
 
-        public bool isEmpty
-        {
-            get { return _callbacks.Count == 0; }
-        }
-
         public void Add(EventCallback0 callback)
         {
             AddDelegate(callback);
@@ -82,11 +55,6 @@ namespace FairyGUI
         public void Add(EventCallback1 callback)
         {
             AddDelegate(callback);
-        }
-
-        public void Remove(EventCallback0 callback)
-        {
-            _callbacks.Remove(callback);
         }
 
         public void Remove(EventCallback1 callback)
@@ -138,12 +106,6 @@ namespace FairyGUI
             return context.isDefaultPrevented;
         }
 
-        /// <summary>Dispatches the event on the owner and then on its ancestors.</summary>
-        public bool BubbleCall(object data = null)
-        {
-            return owner.BubbleEvent(type, data);
-        }
-
         internal void Invoke(EventContext context)
         {
             if (_callbacks.Count == 0)
@@ -187,26 +149,6 @@ namespace FairyGUI
             return listener;
         }
 
-        public void AddEventListener(string type, EventCallback0 callback)
-        {
-            GetEventListener(type).Add(callback);
-        }
-
-        public void AddEventListener(string type, EventCallback1 callback)
-        {
-            GetEventListener(type).Add(callback);
-        }
-
-        public void RemoveEventListener(string type, EventCallback0 callback)
-        {
-            GetEventListener(type).Remove(callback);
-        }
-
-        public void RemoveEventListener(string type, EventCallback1 callback)
-        {
-            GetEventListener(type).Remove(callback);
-        }
-
         public void RemoveEventListeners()
         {
             if (_listeners != null)
@@ -218,20 +160,9 @@ namespace FairyGUI
             }
         }
 
-        public bool hasEventListeners(string type)
-        {
-            EventListener listener;
-            return _listeners != null && _listeners.TryGetValue(type, out listener) && !listener.isEmpty;
-        }
-
         public bool DispatchEvent(string type)
         {
             return DispatchEvent(type, null, null);
-        }
-
-        public bool DispatchEvent(string type, object data)
-        {
-            return DispatchEvent(type, data, null);
         }
 
         public bool DispatchEvent(string type, object data, object initiator)
@@ -257,16 +188,6 @@ namespace FairyGUI
         internal virtual EventDispatcher bubbleParent
         {
             get { return null; }
-        }
-
-        public bool BubbleEvent(string type, object data)
-        {
-            EventContext context = new EventContext();
-            context.type = type;
-            context.data = data;
-            context.initiator = this;
-            BubbleContext(context);
-            return context.isDefaultPrevented;
         }
 
         /// <summary>

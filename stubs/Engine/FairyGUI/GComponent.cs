@@ -16,8 +16,6 @@ namespace FairyGUI
         public bool opaque = true;
         public Margin margin;
         public List<Controller> Controllers { get { return _controllers; } }
-        public List<Controller> controllers { get { return _controllers; } }
-        public List<Transition> Transitions { get { return _transitions; } }
 
         /// <summary>Called after the children, controllers and transitions from the package XML exist.</summary>
         public virtual void ConstructFromXML(XML xml)
@@ -118,23 +116,6 @@ namespace FairyGUI
             return child;
         }
 
-        public void RemoveChildren()
-        {
-            RemoveChildren(0, -1, false);
-        }
-
-        public void RemoveChildren(int beginIndex, int endIndex, bool dispose)
-        {
-            if (endIndex < 0 || endIndex >= _children.Count)
-            {
-                endIndex = _children.Count - 1;
-            }
-            for (int i = beginIndex; i <= endIndex; i++)
-            {
-                RemoveChildAt(beginIndex, dispose);
-            }
-        }
-
         static void NotifyStage(GObject obj, bool added)
         {
             obj.OnStageChanged(added);
@@ -159,22 +140,6 @@ namespace FairyGUI
                 }
             }
             return null;
-        }
-
-        /// <summary>A descendant by a dot-separated path of names ("a.b.c").</summary>
-        public GObject GetChildByPath(string path)
-        {
-            GObject obj = this;
-            foreach (string part in path.Split('.'))
-            {
-                GComponent com = obj as GComponent;
-                obj = com != null ? com.GetChild(part) : null;
-                if (obj == null)
-                {
-                    return null;
-                }
-            }
-            return obj;
         }
 
         public GObject GetChildAt(int index)
@@ -235,11 +200,6 @@ namespace FairyGUI
         public Controller GetController(string name)
         {
             return _controllers.Find(c => c.name == name);
-        }
-
-        public Controller GetControllerAt(int index)
-        {
-            return _controllers[index];
         }
 
         internal void AddTransition(Transition transition)
@@ -303,11 +263,6 @@ namespace FairyGUI
         }
 
         public EventListener onChanged { get { return GetEventListener("onChanged"); } }
-
-        public int pageCount
-        {
-            get { return _pages.Count; }
-        }
 
         /// <summary>Changing the index raises onChanged.</summary>
         public int selectedIndex
@@ -377,26 +332,6 @@ namespace FairyGUI
             SetSelectedIndex(i < 0 ? 0 : i);
         }
 
-        public int previsousIndex
-        {
-            get { return _previousIndex; }
-        }
-
-        public string previousPage
-        {
-            get { return _previousIndex >= 0 && _previousIndex < _pages.Count ? _pages[_previousIndex] : null; }
-        }
-
-        public string GetPageName(int index)
-        {
-            return _pages[index];
-        }
-
-        public bool HasPage(string aName)
-        {
-            return _pages.Contains(aName);
-        }
-
     }
 
     public delegate void PlayCompleteCallback(GObject owner);
@@ -434,11 +369,6 @@ namespace FairyGUI
             Play(1, 0, null);
         }
 
-        public void Play(PlayCompleteCallback onComplete)
-        {
-            Play(1, 0, onComplete);
-        }
-
         public void Play(int times, float delay, PlayCompleteCallback onComplete)
         {
             Stop(true, true);
@@ -449,11 +379,6 @@ namespace FairyGUI
             _onComplete = onComplete;
             _tick = OnTick;
             UIClock.Add(_tick);
-        }
-
-        public void SetPaused(bool paused)
-        {
-            _paused = paused;
         }
 
         public void Stop()

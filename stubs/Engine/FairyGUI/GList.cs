@@ -26,8 +26,6 @@ namespace FairyGUI
         public ListItemRenderer itemRenderer;
         public ListSelectionMode selectionMode = ListSelectionMode.Single;
         public ListLayoutType layout;
-        public int lineCount;
-        public int columnCount;
         public bool foldInvisibleItems;
         public bool scrollItemToViewOnClick = true;
 
@@ -97,35 +95,9 @@ namespace FairyGUI
             return AddChild(GetFromPool(null));
         }
 
-        public GObject AddItemFromPool(string url)
-        {
-            return AddChild(GetFromPool(url));
-        }
-
         public void RemoveChildToPoolAt(int index)
         {
             ReturnToPool(RemoveChildAt(index));
-        }
-
-        public void RemoveChildrenToPool()
-        {
-            RemoveChildrenToPool(0, -1);
-        }
-
-        public void RemoveChildrenToPool(int beginIndex, int endIndex)
-        {
-            if (endIndex < 0 || endIndex >= numChildren)
-            {
-                endIndex = numChildren - 1;
-            }
-            for (int i = beginIndex; i <= endIndex; i++)
-            {
-                RemoveChildToPoolAt(beginIndex);
-            }
-            if (_virtual)
-            {
-                _items.Clear();
-            }
         }
 
         // ---- items ----
@@ -232,15 +204,6 @@ namespace FairyGUI
             return Mod(scrollPane.currentPageX + index, _items.Count);
         }
 
-        public int ItemIndexToChildIndex(int index)
-        {
-            if (!_virtual || !_loop || _items.Count == 0)
-            {
-                return index;
-            }
-            return Mod(index - scrollPane.currentPageX, _items.Count);
-        }
-
         /// <summary>Scrolls so that the item is in view: a looping list with snapItemOffsetX > 0 keeps the previous item at child 0 and this one at child 1.</summary>
         public void ScrollToView(int index, bool ani = false, bool setFirst = false)
         {
@@ -254,51 +217,6 @@ namespace FairyGUI
 
         public void ResizeToFit(int itemCount, int minSize = 0)
         {
-        }
-
-        // ---- selection ----
-
-        public int selectedIndex
-        {
-            get
-            {
-                for (int i = 0; i < numChildren; i++)
-                {
-                    GButton b = GetChildAt(i) as GButton;
-                    if (b != null && b.selected)
-                    {
-                        return ChildIndexToItemIndex(i);
-                    }
-                }
-                return _lastSelected;
-            }
-            set
-            {
-                ClearSelection();
-                if (value >= 0)
-                {
-                    AddSelection(value, false);
-                }
-            }
-        }
-
-        public void AddSelection(int index, bool scrollItToView)
-        {
-            if (selectionMode == ListSelectionMode.Single)
-            {
-                ClearSelection();
-            }
-            _lastSelected = index;
-            int ci = ItemIndexToChildIndex(index);
-            GButton b = ci >= 0 && ci < numChildren ? GetChildAt(ci) as GButton : null;
-            if (b != null)
-            {
-                b.selected = true;
-            }
-            if (scrollItToView)
-            {
-                ScrollToView(index);
-            }
         }
 
         public void ClearSelection()
@@ -382,13 +300,6 @@ namespace FairyGUI
         public float snapItemOffsetX;
 
         public bool touchEffect = true;
-        public bool bouncebackEffect = true;
-        public bool inertiaDisabled;
-        public bool pageMode;
-        public bool snapToItem;
-        public bool mouseWheelEnabled = true;
-        public float decelerationRate = 0.967f;
-        public int scrollStep = 25;
 
         int _page;
         bool _dragging;
@@ -403,13 +314,6 @@ namespace FairyGUI
 
         public EventListener onScroll { get { return GetEventListener("onScroll"); } }
         public EventListener onScrollEnd { get { return GetEventListener("onScrollEnd"); } }
-        public EventListener onPullDownRelease { get { return GetEventListener("onPullDownRelease"); } }
-        public EventListener onPullUpRelease { get { return GetEventListener("onPullUpRelease"); } }
-
-        public bool isDragged
-        {
-            get { return _dragging; }
-        }
 
         GList ownerList
         {
@@ -429,9 +333,6 @@ namespace FairyGUI
                 return list != null ? Math.Max(1, list.numItems) : 1;
             }
         }
-
-        public float viewWidth { get { return owner.width; } }
-        public float viewHeight { get { return owner.height; } }
         public int currentPageX
         {
             get { return _page; }
@@ -443,71 +344,10 @@ namespace FairyGUI
             get { return _page; }
             set { SetPage(value); }
         }
-
-        public void SetCurrentPageX(int value, bool ani)
-        {
-            SetPage(value);
-        }
-
-        public void SetCurrentPageY(int value, bool ani)
-        {
-            SetPage(value);
-        }
-
-        public float posX
-        {
-            get { return _page * viewWidth; }
-            set { SetPosX(value, false); }
-        }
-
-        public float posY
-        {
-            get { return _page * viewHeight; }
-            set { SetPosY(value, false); }
-        }
-
-        public void SetPosX(float value, bool ani)
-        {
-            SetPage(viewWidth > 0 ? (int)Math.Round(value / viewWidth) : 0);
-        }
-
-        public void SetPosY(float value, bool ani)
-        {
-            SetPage(viewHeight > 0 ? (int)Math.Round(value / viewHeight) : 0);
-        }
-
-        public float percX
-        {
-            get { return pageCount > 1 ? (float)_page / (pageCount - 1) : 0; }
-            set { SetPercX(value, false); }
-        }
-
-        public float percY
-        {
-            get { return percX; }
-            set { SetPercY(value, false); }
-        }
-
-        public void SetPercX(float value, bool ani)
-        {
-            SetPage((int)Math.Round(value * (pageCount - 1)));
-        }
-
-        public void SetPercY(float value, bool ani)
-        {
-            SetPercX(value, ani);
-        }
-
-        public void ScrollLeft() { ScrollBy(-1); }
         public void ScrollLeft(float ratio, bool ani = false) { ScrollBy(-Steps(ratio)); }
-        public void ScrollRight() { ScrollBy(1); }
         public void ScrollRight(float ratio, bool ani = false) { ScrollBy(Steps(ratio)); }
-        public void ScrollUp() { ScrollBy(-1); }
         public void ScrollUp(float ratio, bool ani = false) { ScrollBy(-Steps(ratio)); }
-        public void ScrollDown() { ScrollBy(1); }
         public void ScrollDown(float ratio, bool ani = false) { ScrollBy(Steps(ratio)); }
-        public void ScrollTop(bool ani = false) { SetPage(0); }
-        public void ScrollBottom(bool ani = false) { SetPage(pageCount - 1); }
 
         static int Steps(float ratio)
         {

@@ -116,11 +116,6 @@ namespace FairyGUI
             set { SetPosition(value.x, value.y, value.z); }
         }
 
-        public void SetXY(float xv, float yv)
-        {
-            SetPosition(xv, yv, _z);
-        }
-
         public void SetPosition(float xv, float yv, float zv)
         {
             _x = xv;
@@ -170,43 +165,10 @@ namespace FairyGUI
             set { _scale = new Vector2(_scale.x, value); }
         }
 
-        public void SetScale(float sx, float sy)
-        {
-            _scale = new Vector2(sx, sy);
-        }
-
-        public Vector2 pivot
-        {
-            get { return _pivot; }
-            set { _pivot = value; }
-        }
-
         public float pivotX
         {
             get { return _pivot.x; }
             set { _pivot = new Vector2(value, _pivot.y); }
-        }
-
-        public float pivotY
-        {
-            get { return _pivot.y; }
-            set { _pivot = new Vector2(_pivot.x, value); }
-        }
-
-        public void SetPivot(float xv, float yv, bool asAnchor = false)
-        {
-            _pivot = new Vector2(xv, yv);
-        }
-
-        public void Center(bool restraint = false)
-        {
-            GComponent r = parent ?? GRoot.inst;
-            SetXY((int)((r.width - _width) / 2), (int)((r.height - _height) / 2));
-        }
-
-        public void MakeFullScreen()
-        {
-            SetSize(GRoot.inst.width, GRoot.inst.height);
         }
 
         public void AddRelation(GObject target, RelationType relationType, bool usePercent = false)
@@ -306,8 +268,6 @@ namespace FairyGUI
         public GLoader asLoader { get { return this as GLoader; } }
         public GGraph asGraph { get { return this as GGraph; } }
         public GGroup asGroup { get { return this as GGroup; } }
-        public GImage asImage { get { return this as GImage; } }
-        public GMovieClip asMovieClip { get { return this as GMovieClip; } }
         public GProgressBar asProgress { get { return this as GProgressBar; } }
 
         // ---- life ----
@@ -365,9 +325,6 @@ namespace FairyGUI
         public EventListener onTouchBegin { get { return GetEventListener("onTouchBegin"); } }
         public EventListener onTouchMove { get { return GetEventListener("onTouchMove"); } }
         public EventListener onTouchEnd { get { return GetEventListener("onTouchEnd"); } }
-        public EventListener onRollOver { get { return GetEventListener("onRollOver"); } }
-        public EventListener onAddedToStage { get { return GetEventListener("onAddedToStage"); } }
-        public EventListener onRemovedFromStage { get { return GetEventListener("onRemovedFromStage"); } }
         // A click: a toggle or radio button changes its state first, then onClick runs here and on each
         // ancestor (a list on the way raises onClickItem with the item).
         /// <summary>The group this object belongs to (the package XML's group="name" attribute names a sibling GGroup).</summary>
@@ -514,21 +471,6 @@ namespace FairyGUI
         public GTweener TweenMoveY(float endValue, float duration)
         {
             return GTween.To(_y, endValue, duration).SetTarget(this, TweenPropType.Y);
-        }
-
-        public GTweener TweenScale(Vector2 endValue, float duration)
-        {
-            return GTween.To(_scale, endValue, duration).SetTarget(this, TweenPropType.Scale);
-        }
-
-        public GTweener TweenFade(float endValue, float duration)
-        {
-            return GTween.To(alpha, endValue, duration).SetTarget(this, TweenPropType.Alpha);
-        }
-
-        public GTweener TweenRotate(float endValue, float duration)
-        {
-            return GTween.To(rotation, endValue, duration).SetTarget(this, TweenPropType.Rotation);
         }
     }
 }

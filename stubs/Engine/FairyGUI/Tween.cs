@@ -1,4 +1,4 @@
-// Stand-in for FairyGUI: the UI clock on EngineLoop.OnTick, Timers, GTween/GTweener (linear, whatever the ease) and TypingEffect.
+// Stand-in for FairyGUI: the UI clock on EngineLoop.OnTick, GTween/GTweener (linear, whatever the ease) and TypingEffect.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -44,7 +44,6 @@ namespace FairyGUI
         static void OnReset()
         {
             handlers.Clear();
-            Timers.inst.Clear();
             GTween.Clear();
             GRoot.Reset();
             Stage.inst.touchTarget = null;
@@ -53,125 +52,10 @@ namespace FairyGUI
         }
     }
 
-    public delegate void TimerCallback(object param);
-
-    public class Timers
-    {
-        class Entry
-        {
-            public float interval;
-            public int repeat;
-            public TimerCallback callback;
-            public object param;
-            public float elapsed;
-        }
-
-        static Timers _inst;
-        readonly List<Entry> _entries = new List<Entry>();
-        bool _hooked;
-
-        public static Timers inst
-        {
-            get
-            {
-                if (_inst == null)
-                {
-                    _inst = new Timers();
-                }
-                return _inst;
-            }
-        }
-
-        /// <summary>Calls the callback every interval seconds of engine time; repeat 0 = until removed. Adding a callback again replaces it.</summary>
-        public void Add(float interval, int repeat, TimerCallback callback)
-        {
-            Add(interval, repeat, callback, null);
-        }
-
-        public void Add(float interval, int repeat, TimerCallback callback, object callbackParam)
-        {
-            if (callback == null)
-            {
-                return;
-            }
-            Remove(callback);
-            Entry e = new Entry();
-            e.interval = interval;
-            e.repeat = repeat;
-            e.callback = callback;
-            e.param = callbackParam;
-            _entries.Add(e);
-            if (!_hooked)
-            {
-                _hooked = true;
-                UIClock.Add(Update);
-            }
-        }
-
-        public void CallLater(TimerCallback callback)
-        {
-            Add(0.001f, 1, callback);
-        }
-
-        public void AddUpdate(TimerCallback callback)
-        {
-            Add(0, 0, callback);
-        }
-
-        public bool Exists(TimerCallback callback)
-        {
-            return _entries.Exists(e => e.callback == callback);
-        }
-
-        public void Remove(TimerCallback callback)
-        {
-            _entries.RemoveAll(e => e.callback == callback);
-        }
-
-        internal void Clear()
-        {
-            _entries.Clear();
-            _hooked = false;
-        }
-
-        void Update()
-        {
-            float dt = Time.deltaTime;
-            foreach (Entry e in _entries.ToArray())
-            {
-                if (!_entries.Contains(e))
-                {
-                    continue;
-                }
-                e.elapsed += dt;
-                if (e.elapsed < e.interval)
-                {
-                    continue;
-                }
-                e.elapsed = e.interval > 0 ? e.elapsed - e.interval : 0;
-                if (e.repeat > 0 && --e.repeat == 0)
-                {
-                    _entries.Remove(e);
-                }
-                e.callback(e.param);
-            }
-        }
-    }
-
     public enum EaseType
     {
-        Linear,
-        SineIn, SineOut, SineInOut,
-        QuadIn, QuadOut, QuadInOut,
-        CubicIn, CubicOut, CubicInOut,
-        QuartIn, QuartOut, QuartInOut,
-        QuintIn, QuintOut, QuintInOut,
-        ExpoIn, ExpoOut, ExpoInOut,
-        CircIn, CircOut, CircInOut,
-        ElasticIn, ElasticOut, ElasticInOut,
-        BackIn, BackOut, BackInOut,
-        BounceIn, BounceOut, BounceInOut,
-        Custom
+        SineOut, SineInOut,
+        BackOut
     }
 
     public enum TweenPropType
@@ -189,8 +73,6 @@ namespace FairyGUI
         ScaleY,
         Scale,
         Rotation,
-        RotationX,
-        RotationY,
         Alpha,
         Progress
     }
@@ -243,11 +125,6 @@ namespace FairyGUI
             return Start(new Vector4(startValue.x, startValue.y, 0, 0), new Vector4(endValue.x, endValue.y, 0, 0), duration);
         }
 
-        public static GTweener To(Vector3 startValue, Vector3 endValue, float duration)
-        {
-            return Start(new Vector4(startValue.x, startValue.y, startValue.z, 0), new Vector4(endValue.x, endValue.y, endValue.z, 0), duration);
-        }
-
         static GTweener Start(Vector4 start, Vector4 end, float duration)
         {
             GTweener t = new GTweener(start, end, duration);
@@ -262,11 +139,6 @@ namespace FairyGUI
             UIClock.Remove(t.Update);
         }
 
-        public static bool IsTweening(object target)
-        {
-            return active.Exists(t => t.target == target && !t.completed);
-        }
-
         public static void Kill(object target)
         {
             Kill(target, false);
@@ -277,17 +149,6 @@ namespace FairyGUI
             foreach (GTweener t in active.ToArray())
             {
                 if (t.target == target)
-                {
-                    t.Kill(complete);
-                }
-            }
-        }
-
-        public static void Kill(object target, TweenPropType propType, bool complete)
-        {
-            foreach (GTweener t in active.ToArray())
-            {
-                if (t.target == target && t.propType == propType)
                 {
                     t.Kill(complete);
                 }
@@ -355,27 +216,10 @@ namespace FairyGUI
             return this;
         }
 
-        public GTweener SetTarget(object value)
-        {
-            return SetTarget(value, TweenPropType.None);
-        }
-
         public GTweener SetTarget(object value, TweenPropType propType)
         {
             target = value;
             this.propType = propType;
-            return this;
-        }
-
-        public GTweener OnUpdate(GTweenCallback callback)
-        {
-            _onUpdate = callback;
-            return this;
-        }
-
-        public GTweener OnUpdate(GTweenCallback1 callback)
-        {
-            _onUpdate1 = callback;
             return this;
         }
 
@@ -528,29 +372,6 @@ namespace FairyGUI
             _printed++;
             _textField.text = _fullText.Substring(0, _printed);
             return true;
-        }
-
-        public void PrintAll(float interval)
-        {
-            Timers.inst.Add(interval, 0, PrintTimer);
-        }
-
-        void PrintTimer(object param)
-        {
-            if (!Print())
-            {
-                Timers.inst.Remove(PrintTimer);
-            }
-        }
-
-        public void Cancel()
-        {
-            Timers.inst.Remove(PrintTimer);
-            if (_started)
-            {
-                _started = false;
-                _textField.text = _fullText;
-            }
         }
     }
 }

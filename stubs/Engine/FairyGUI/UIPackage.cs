@@ -63,19 +63,9 @@ namespace FairyGUI
             return name != null && packages.TryGetValue(name, out pkg) ? pkg : null;
         }
 
-        public static void RemovePackage(string packageIdOrName)
-        {
-            packages.Remove(packageIdOrName);
-        }
-
         public static string GetItemURL(string pkgName, string resName)
         {
             return "ui://" + pkgName + "/" + resName;
-        }
-
-        public static string NormalizeURL(string url)
-        {
-            return url;
         }
 
         /// <summary>Splits "ui://Pkg/Item" into its package and item names (false for anything else).</summary>
@@ -95,11 +85,6 @@ namespace FairyGUI
             pkgName = rest.Substring(0, slash);
             resName = rest.Substring(slash + 1);
             return true;
-        }
-
-        public bool HasItem(string resName)
-        {
-            return _items.ContainsKey(resName);
         }
 
         public static GObject CreateObject(string pkgName, string resName)
@@ -128,11 +113,6 @@ namespace FairyGUI
                 return null;
             }
             return CreateObject(pkgName, resName, userClass);
-        }
-
-        public GObject CreateObject(string resName)
-        {
-            return CreateObject(resName, (Type)null);
         }
 
         public GObject CreateObject(string resName, Type userClass)
@@ -297,12 +277,6 @@ namespace FairyGUI
         {
             Type t;
             return extensions.TryGetValue(url, out t) ? t : null;
-        }
-
-        public static void Clear()
-        {
-            extensions.Clear();
-            loaderType = null;
         }
     }
 }

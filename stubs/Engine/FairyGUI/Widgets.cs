@@ -58,9 +58,6 @@ namespace FairyGUI
             }
         }
 
-        public Color titleColor = Color.black;
-        public int titleFontSize = 12;
-
         /// <summary>Only toggle (Check) and radio buttons keep a selected state.</summary>
         public bool selected
         {
@@ -95,11 +92,6 @@ namespace FairyGUI
             {
                 _selected = value;
             }
-        }
-
-        public GTextField GetTextField()
-        {
-            return GetChild("title") as GTextField;
         }
 
         /// <summary>Simulates a click: the state change of a toggle/radio button, then onClick (here and on ancestors).</summary>
@@ -164,14 +156,7 @@ namespace FairyGUI
     public class TextFormat
     {
         public int size = 12;
-        public string font;
         public Color color = Color.black;
-        public bool bold;
-        public bool italic;
-        public bool underline;
-        public int lineSpacing;
-        public int letterSpacing;
-        public AlignType align;
     }
 
     public class GTextField : GObject
@@ -181,7 +166,6 @@ namespace FairyGUI
 
         public TextFormat textFormat = new TextFormat();
         public bool UBBEnabled;
-        public bool singleLine;
         public override string text
         {
             get { return _text; }
@@ -204,12 +188,6 @@ namespace FairyGUI
         {
             get { return textFormat.size; }
             set { textFormat.size = value; }
-        }
-
-        public Dictionary<string, string> templateVars
-        {
-            get { return _templateVars; }
-            set { _templateVars = value; }
         }
 
         public GTextField SetVar(string name, string value)
@@ -281,11 +259,7 @@ namespace FairyGUI
     {
         public string promptText;
         public int maxLength;
-        public bool editable = true;
-        public bool displayAsPassword;
         public EventListener onChanged { get { return GetEventListener("onChanged"); } }
-        public EventListener onFocusIn { get { return GetEventListener("onFocusIn"); } }
-        public EventListener onFocusOut { get { return GetEventListener("onFocusOut"); } }
         public override string text
         {
             get { return _text; }
@@ -294,15 +268,6 @@ namespace FairyGUI
                 value = value ?? string.Empty;
                 _text = maxLength > 0 && value.Length > maxLength ? value.Substring(0, maxLength) : value;
             }
-        }
-
-        /// <summary>Typing as the player does: focus, set the text (cut to maxLength), onChanged, focus out.</summary>
-        public void TypeText(string value)
-        {
-            onFocusIn.Call();
-            text = value;
-            onChanged.Call();
-            onFocusOut.Call();
         }
 
         internal override void Setup(XML xml)
@@ -329,13 +294,6 @@ namespace FairyGUI
         string _url;
         NTexture _texture;
         bool _external;
-
-        public FillType fill;
-        public bool autoSize;
-        public bool showErrorSign = true;
-        public Color color = Color.white;
-        public bool playing = true;
-        public int frame;
 
         /// <summary>True when the last external load failed.</summary>
         public bool loadFailed { get; private set; }
@@ -432,25 +390,13 @@ namespace FairyGUI
 
     public class GImage : GObject
     {
-        public Color color = Color.white;
-        public FlipType flip;
         public NTexture texture;
-    }
-
-    public enum FlipType
-    {
-        None,
-        Horizontal,
-        Vertical,
-        Both
     }
 
     public class GMovieClip : GObject
     {
         public bool playing = true;
         public int frame;
-        public float timeScale = 1;
-        public Color color = Color.white;
 
     }
 
@@ -460,18 +406,10 @@ namespace FairyGUI
 
     public class GGraph : GObject
     {
-        public Color color = Color.white;
-
         /// <summary>Shows a native display object (usually a GoWrapper) in place of the graph; displayObject returns it.</summary>
         public void SetNativeObject(DisplayObject obj)
         {
             SetDisplayObject(obj);
-        }
-
-        public void DrawRect(float aWidth, float aHeight, int lineSize, Color lineColor, Color fillColor)
-        {
-            SetSize(aWidth, aHeight);
-            color = fillColor;
         }
 
     }
@@ -492,26 +430,6 @@ namespace FairyGUI
             }
         }
 
-        public double max
-        {
-            get { return _max; }
-            set
-            {
-                _max = value;
-                UpdateTitle();
-            }
-        }
-
-        public double min
-        {
-            get { return _min; }
-            set
-            {
-                _min = value;
-                UpdateTitle();
-            }
-        }
-
         /// <summary>The percentage, also written to a child text field named "title".</summary>
         public int percent
         {
@@ -525,12 +443,6 @@ namespace FairyGUI
             {
                 tf.text = percent + "%";
             }
-        }
-
-        public GTweener TweenValue(double newValue, float duration)
-        {
-            GTween.Kill(this, TweenPropType.Progress, false);
-            return GTween.To((float)_value, (float)newValue, duration).SetTarget(this, TweenPropType.Progress);
         }
 
         internal override void Setup(XML xml)

@@ -1,6 +1,5 @@
 // Stand-in for FairyGUI: Window and GRoot (the stage's root: shown windows and popups, ordered by sortingOrder).
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace FairyGUI
@@ -10,9 +9,6 @@ namespace FairyGUI
         GComponent _contentPane;
         GObject _closeButton;
         bool _inited;
-
-        public bool modal;
-        public bool bringToFontOnClick = true;
 
         public Window()
         {
@@ -77,11 +73,6 @@ namespace FairyGUI
             get { return parent != null; }
         }
 
-        public bool isTop
-        {
-            get { return parent != null && parent.GetChildIndex(this) == parent.numChildren - 1; }
-        }
-
         public void Show()
         {
             GRoot.inst.ShowWindow(this);
@@ -99,11 +90,6 @@ namespace FairyGUI
         {
             GRoot r = parent as GRoot ?? GRoot.inst;
             r.HideWindowImmediately(this);
-        }
-
-        public void BringToFront()
-        {
-            GRoot.inst.BringToFront(this);
         }
 
         public void Init()
@@ -169,9 +155,6 @@ namespace FairyGUI
     public class GRoot : GComponent
     {
         static GRoot _inst;
-        public static float contentScaleFactor = 1;
-
-        readonly List<GObject> _popups = new List<GObject>();
 
         /// <summary>The root of the stage. EngineLoop.Reset drops it (a new, empty one is made on next use).</summary>
         public static GRoot inst
@@ -201,25 +184,10 @@ namespace FairyGUI
 
         public float soundVolume = 1;
 
-        public void SetContentScaleFactor(int designResolutionX, int designResolutionY)
-        {
-            SetContentScaleFactor(designResolutionX, designResolutionY, UIContentScaler.ScreenMatchMode.MatchWidthOrHeight);
-        }
-
-        public void SetContentScaleFactor(int designResolutionX, int designResolutionY, UIContentScaler.ScreenMatchMode screenMatchMode)
-        {
-            SetSize(designResolutionX, designResolutionY);
-        }
-
         /// <summary>Adds the window on top of the windows with the same or lower sortingOrder; it gets OnInit (first time) and OnShown.</summary>
         public void ShowWindow(Window win)
         {
             AddChild(win);
-        }
-
-        public void HideWindow(Window win)
-        {
-            win.Hide();
         }
 
         public void HideWindowImmediately(Window win)
@@ -237,69 +205,6 @@ namespace FairyGUI
             {
                 win.Dispose();
             }
-        }
-
-        public void BringToFront(Window win)
-        {
-            if (win.parent == this)
-            {
-                AddChild(win);
-            }
-        }
-
-        public Window GetTopWindow()
-        {
-            for (int i = numChildren - 1; i >= 0; i--)
-            {
-                Window w = GetChildAt(i) as Window;
-                if (w != null)
-                {
-                    return w;
-                }
-            }
-            return null;
-        }
-
-        public void CloseAllWindows()
-        {
-            foreach (GObject c in GetChildren())
-            {
-                Window w = c as Window;
-                if (w != null)
-                {
-                    HideWindowImmediately(w);
-                }
-            }
-        }
-
-        public void ShowPopup(GObject popup)
-        {
-            ShowPopup(popup, null, false);
-        }
-
-        public void ShowPopup(GObject popup, GObject target, bool downward)
-        {
-            _popups.Remove(popup);
-            _popups.Add(popup);
-            AddChild(popup);
-        }
-
-        /// <summary>Hides the given popup, or every popup when null.</summary>
-        public void HidePopup(GObject popup = null)
-        {
-            foreach (GObject p in _popups.ToArray())
-            {
-                if (popup == null || p == popup)
-                {
-                    _popups.Remove(p);
-                    RemoveChild(p);
-                }
-            }
-        }
-
-        public bool hasAnyPopup
-        {
-            get { return _popups.Count > 0; }
         }
 
     }

@@ -72,8 +72,6 @@ namespace UnityEngine.Networking
     {
         private readonly string path;
 
-        public bool removeFileOnAbort { get; set; }
-
         public DownloadHandlerFile(string path)
         {
             this.path = path;

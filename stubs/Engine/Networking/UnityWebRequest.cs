@@ -48,11 +48,6 @@ namespace UnityEngine.Networking
 
         public string error { get; private set; }
 
-        public float downloadProgress
-        {
-            get { return isDone ? 1f : 0f; }
-        }
-
         public UnityWebRequest()
         {
             method = kHttpVerbGET;
@@ -115,26 +110,9 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), upload);
         }
 
-        public static UnityWebRequest Post(string uri, WWWForm formData)
-        {
-            return Post(uri, formData.sections);
-        }
-
         public void SetRequestHeader(string name, string value)
         {
             requestHeaders[name] = value;
-        }
-
-        public string GetRequestHeader(string name)
-        {
-            string value;
-            return requestHeaders.TryGetValue(name, out value) ? value : null;
-        }
-
-        public string GetResponseHeader(string name)
-        {
-            string value;
-            return responseHeaders != null && responseHeaders.TryGetValue(name, out value) ? value : null;
         }
 
         /// <summary>
@@ -186,10 +164,6 @@ namespace UnityEngine.Networking
             }
             isDone = true;
             operation.Finish();
-        }
-
-        public void Abort()
-        {
         }
 
         public void Dispose()

@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine's WWW (obsolete download class): a GET through the same web layer, yieldable until the reply has arrived.
 using System;
-using System.Collections.Generic;
-using System.Text;
 using UnityEngine.Networking;
 
 namespace UnityEngine
@@ -18,28 +16,11 @@ namespace UnityEngine
             request.SendWebRequest();
         }
 
-        public WWW(string url, WWWForm form)
-        {
-            this.url = url;
-            request = UnityWebRequest.Post(url, form);
-            request.SendWebRequest();
-        }
-
         public string url { get; private set; }
-
-        public bool isDone
-        {
-            get { return request.isDone; }
-        }
 
         public override bool keepWaiting
         {
             get { return !request.isDone; }
-        }
-
-        public float progress
-        {
-            get { return request.downloadProgress; }
         }
 
         /// <summary>Null while running or when the request succeeded.</summary>
@@ -64,25 +45,6 @@ namespace UnityEngine
             get { return request.isDone && request.downloadHandler.data != null ? request.downloadHandler.data : new byte[0]; }
         }
 
-        public string text
-        {
-            get { return request.isDone ? Encoding.UTF8.GetString(bytes) : ""; }
-        }
-
-        public Dictionary<string, string> responseHeaders
-        {
-            get
-            {
-                Dictionary<string, string> headers = new Dictionary<string, string>();
-                string type = request.GetResponseHeader("Content-Type");
-                if (type != null)
-                {
-                    headers["CONTENT-TYPE"] = type;
-                }
-                return headers;
-            }
-        }
-
         /// <summary>A Texture2D made from the downloaded image (blank pixels of the image's size).</summary>
         public Texture2D texture
         {
@@ -101,11 +63,6 @@ namespace UnityEngine
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
         {
             return AudioClip.Create(url, 44100, 1, 44100, stream);
-        }
-
-        public AudioClip GetAudioClip(bool threeD, bool stream)
-        {
-            return GetAudioClip(threeD, stream, AudioType.UNKNOWN);
         }
 
         public void Dispose()

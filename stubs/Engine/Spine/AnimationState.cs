@@ -27,16 +27,6 @@ namespace Spine
 
         public float AnimationEnd { get; set; }
 
-        public float TrackTime
-        {
-            get { return time; }
-        }
-
-        public bool IsComplete
-        {
-            get { return time >= AnimationEnd; }
-        }
-
         public override string ToString()
         {
             return AnimationName ?? "<none>";
@@ -97,14 +87,6 @@ namespace Spine
         public TrackEntry GetCurrent(int trackIndex)
         {
             return trackIndex < tracks.Count ? tracks[trackIndex] : null;
-        }
-
-        public void ClearTracks()
-        {
-            for (int i = 0; i < tracks.Count; i++)
-            {
-                ClearTrack(i);
-            }
         }
 
         public void ClearTrack(int trackIndex)

@@ -17,17 +17,11 @@ namespace Spine.Unity
             }
             return skeletonData;
         }
-
-        public void Clear()
-        {
-            skeletonData = null;
-        }
     }
 
     public class SkeletonRenderer : MonoBehaviour
     {
         public SkeletonDataAsset skeletonDataAsset;
-        public string initialSkinName;
 
         [NonSerialized]
         public bool valid;

@@ -10,11 +10,6 @@ namespace UnityEngine
     {
         private static readonly string[] TextExtensions = { ".json", ".txt", ".xml", ".bytes", ".csv", ".lua" };
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         public static T Load<T>(string path) where T : Object
         {
             return Load(path, typeof(T)) as T;
@@ -164,31 +159,6 @@ namespace UnityEngine
             }
         }
 
-        public string[] GetAllAssetNames()
-        {
-            List<string> names = new List<string>();
-            foreach (JObject e in entries)
-            {
-                names.Add((string)e["name"]);
-            }
-            return names.ToArray();
-        }
-
-        public bool Contains(string name)
-        {
-            return Find(name) != null;
-        }
-
-        public Object LoadAsset(string name)
-        {
-            return LoadAsset(name, typeof(Object));
-        }
-
-        public T LoadAsset<T>(string name) where T : Object
-        {
-            return LoadAsset(name, typeof(T)) as T;
-        }
-
         public Object LoadAsset(string name, Type type)
         {
             JObject entry = Find(name);
@@ -205,11 +175,6 @@ namespace UnityEngine
                 assets[key] = asset;
             }
             return asset != null && type.IsInstanceOfType(asset) ? asset : null;
-        }
-
-        public AssetBundleRequest LoadAssetAsync(string name)
-        {
-            return LoadAssetAsync(name, typeof(Object));
         }
 
         /// <summary>The asset is ready on the next frame.</summary>

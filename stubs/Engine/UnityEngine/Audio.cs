@@ -6,9 +6,7 @@ namespace UnityEngine
     public enum AudioType
     {
         UNKNOWN = 0,
-        MPEG = 13,
-        OGGVORBIS = 14,
-        WAV = 20
+        OGGVORBIS = 14
     }
 
     public class AudioClip : Object
@@ -17,7 +15,6 @@ namespace UnityEngine
         public float length { get; private set; } = 1f;
         public int frequency { get; private set; } = 44100;
         public int channels { get; private set; } = 1;
-        public int samples { get { return (int)(length * frequency); } }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
@@ -47,7 +44,6 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
 
         public bool isPlaying
         {
@@ -105,7 +101,5 @@ namespace UnityEngine
 
     public class AudioListener : Behaviour
     {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }

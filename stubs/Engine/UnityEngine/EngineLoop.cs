@@ -597,11 +597,6 @@ namespace UnityEngine
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction

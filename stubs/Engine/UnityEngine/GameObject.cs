@@ -7,8 +7,7 @@ namespace UnityEngine
 {
     public enum SendMessageOptions
     {
-        RequireReceiver,
-        DontRequireReceiver
+        RequireReceiver
     }
 
     public sealed class GameObject : Object
@@ -42,7 +41,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return cachedTransform; } }
-        public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public bool activeSelf { get { return active; } }
@@ -64,11 +62,6 @@ namespace UnityEngine
             }
             active = value;
             EngineLoop.RefreshActivation(this);
-        }
-
-        public bool CompareTag(string t)
-        {
-            return tag == t;
         }
 
         public T AddComponent<T>() where T : Component
@@ -147,11 +140,6 @@ namespace UnityEngine
                     child.gameObject.CollectComponents(type, result, true, includeInactive);
                 }
             }
-        }
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         }
 
         public void SendMessage(string methodName, object value)
@@ -285,12 +273,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go == null ? null : go.transform; } }
 
-        public string tag
-        {
-            get { return go.tag; }
-            set { go.tag = value; }
-        }
-
         internal override string GetObjectName()
         {
             return go == null ? base.GetObjectName() : go.name;
@@ -308,39 +290,14 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string t)
-        {
-            return go.tag == t;
-        }
-
         public T GetComponent<T>()
         {
             return go.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return go.GetComponent(type);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            return go.GetComponentInChildren<T>(includeInactive);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return go.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public void SendMessage(string methodName)
-        {
-            go.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            go.SendMessage(methodName, value);
         }
     }
 
@@ -506,28 +463,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         internal bool enabledFlag = true;
-
-        public bool enabled
-        {
-            get { return enabledFlag; }
-            set
-            {
-                if (enabledFlag == value)
-                {
-                    return;
-                }
-                enabledFlag = value;
-                if (go != null && go.inScene)
-                {
-                    EngineLoop.RefreshComponent(this);
-                }
-            }
-        }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledFlag && go != null && go.activeInHierarchy; }
-        }
     }
 
     /// <summary>Scripts: Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy are found by reflection and called by the frame loop.</summary>
@@ -553,19 +488,6 @@ namespace UnityEngine
             EngineLoop.AddCoroutine(c);
             c.Step();
             return c;
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.owner == this)
-            {
-                routine.Stop();
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            EngineLoop.StopCoroutines(this, routine);
         }
 
         public void StopAllCoroutines()

@@ -8,10 +8,8 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
         RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
+        RGBA32 = 4
     }
 
     public class Texture : Object
@@ -23,7 +21,6 @@ namespace UnityEngine
     /// <summary>A texture is a plain pixel array (row 0 at the bottom, as in Unity).</summary>
     public class Texture2D : Texture
     {
-        private static Texture2D white;
         private Color[] pixels;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
@@ -48,22 +45,6 @@ namespace UnityEngine
         public Color[] GetPixels()
         {
             return (Color[])pixels.Clone();
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null || colors.Length != pixels.Length)
-            {
-                throw new ArgumentException("SetPixels: the array size does not match the texture");
-            }
-            Array.Copy(colors, pixels, pixels.Length);
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, width - 1);
-            y = Mathf.Clamp(y, 0, height - 1);
-            return pixels.Length == 0 ? Color.clear : pixels[y * width + x];
         }
 
         public void SetPixel(int x, int y, Color color)
@@ -215,12 +196,6 @@ namespace UnityEngine
             }
         }
 
-        public bool Create()
-        {
-            created = true;
-            return true;
-        }
-
         public void Release()
         {
             created = false;
@@ -231,30 +206,20 @@ namespace UnityEngine
     {
         private readonly System.Collections.Generic.Dictionary<string, Texture> textures = new System.Collections.Generic.Dictionary<string, Texture>();
 
-        public Color color { get; set; } = Color.white;
-
         public void SetTexture(string name, Texture value)
         {
             textures[name] = value;
-        }
-
-        public Texture GetTexture(string name)
-        {
-            Texture t;
-            return textures.TryGetValue(name, out t) ? t : null;
         }
     }
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public Material material { get; set; } = new Material();
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public class Sprite : Object
@@ -335,8 +300,6 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(data, skip, data.Length - skip);
             }
         }
-
-        public byte[] bytes { get { return (byte[])data.Clone(); } }
 
         public override string ToString()
         {

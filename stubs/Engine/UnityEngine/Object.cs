@@ -29,19 +29,9 @@ namespace UnityEngine
             objectName = value ?? "";
         }
 
-        public int GetInstanceID()
-        {
-            return instanceId;
-        }
-
         internal static bool IsAlive(Object obj)
         {
             return !ReferenceEquals(obj, null) && !obj.isDestroyed;
-        }
-
-        public static implicit operator bool(Object obj)
-        {
-            return IsAlive(obj);
         }
 
         /// <summary>Unity's rule: a destroyed object equals null.</summary>
@@ -95,14 +85,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsAlive(obj))
-            {
-                EngineLoop.DestroyNow(obj);
-            }
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject;
@@ -116,24 +98,9 @@ namespace UnityEngine
             }
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return InstantiateInternal(original, null);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)InstantiateInternal(original, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            T copy = (T)InstantiateInternal(original, null);
-            if (parent != null)
-            {
-                TransformOf(copy).SetParent(parent, false);
-            }
-            return copy;
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object

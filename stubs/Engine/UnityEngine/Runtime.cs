@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: Time, Application, Screen, SleepTimeout, PlayerPrefs, Debug/ILogger, Input, JsonUtility, GUILayout, GUIUtility, Handheld.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using Newtonsoft.Json;
@@ -13,12 +12,9 @@ namespace UnityEngine
     /// <summary>Frame time: advances only through EngineLoop.Tick.</summary>
     public static class Time
     {
-        private static readonly Stopwatch clock = Stopwatch.StartNew();
-
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
 
         internal static void Advance(float dt)
         {
@@ -153,23 +149,14 @@ namespace UnityEngine
         }
 
         public static void SetString(string key, string value) { Write(key, new JValue(value ?? "")); }
-        public static void SetInt(string key, int value) { Write(key, new JValue((long)value)); }
         public static void SetFloat(string key, float value) { Write(key, new JValue((double)value)); }
 
         public static string GetString(string key) { return GetString(key, ""); }
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
 
         public static string GetString(string key, string defaultValue)
         {
             JToken t = Read(key, JTokenType.String);
             return t == null ? defaultValue : (string)t;
-        }
-
-        public static int GetInt(string key, int defaultValue)
-        {
-            JToken t = Read(key, JTokenType.Integer);
-            return t == null ? defaultValue : (int)t;
         }
 
         public static float GetFloat(string key, float defaultValue)
@@ -182,23 +169,11 @@ namespace UnityEngine
         {
             return Values()[key] != null;
         }
-
-        public static void DeleteKey(string key)
-        {
-            Write(key, null);
-        }
-
-        public static void DeleteAll()
-        {
-            Values().RemoveAll();
-            Save();
-        }
     }
 
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4
@@ -271,8 +246,6 @@ namespace UnityEngine
         public static void Log(object message) { unityLogger.Log(LogType.Log, message); }
         public static void LogWarning(object message) { unityLogger.Log(LogType.Warning, message); }
         public static void LogError(object message) { unityLogger.Log(LogType.Error, message); }
-        public static void LogFormat(string format, params object[] args) { unityLogger.LogFormat(LogType.Log, format, args); }
-        public static void LogWarningFormat(string format, params object[] args) { unityLogger.LogFormat(LogType.Warning, format, args); }
         public static void LogErrorFormat(string format, params object[] args) { unityLogger.LogFormat(LogType.Error, format, args); }
         public static void LogException(Exception exception) { unityLogger.LogException(exception); }
 
@@ -298,7 +271,6 @@ namespace UnityEngine
         }
 
         public static bool GetMouseButton(int button) { return button == 0 && pressed; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
 
         internal static void BeginFrame()
@@ -331,11 +303,6 @@ namespace UnityEngine
         public static T FromJson<T>(string json)
         {
             return string.IsNullOrEmpty(json) ? default(T) : JsonConvert.DeserializeObject<T>(json, settings);
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            JsonConvert.PopulateObject(json, objectToOverwrite, settings);
         }
 
         public static string ToJson(object obj)

@@ -12,12 +12,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded { get { return name != null; } }
-
-        public bool IsValid()
-        {
-            return name != null;
-        }
     }
 
     public static class SceneManager
@@ -47,11 +41,6 @@ namespace UnityEngine.SceneManagement
                 Activate(sceneName, mode);
                 return true;
             });
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return LoadSceneAsync(sceneName, LoadSceneMode.Single);
         }
 
         /// <summary>Progress goes 0.3, 0.6, 0.9 over three frames; the scene then loads (once allowSceneActivation is true).</summary>

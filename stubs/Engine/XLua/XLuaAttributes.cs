@@ -5,8 +5,7 @@ namespace XLua
 {
     public enum GenFlag
     {
-        No = 0,
-        GCOptimize = 1
+        No = 0
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Delegate | AttributeTargets.Interface)]

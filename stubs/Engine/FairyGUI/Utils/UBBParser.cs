@@ -14,10 +14,6 @@ namespace FairyGUI.Utils
         string _text;
         int _readPos;
 
-        public int defaultTagSize = 12;
-        public int smallFontSize = 10;
-        public int largeFontSize = 14;
-
         public UBBParser()
         {
             handlers = new Dictionary<string, TagHandler>();

@@ -21,19 +21,9 @@ namespace FairyGUI.Utils
             _element = element;
         }
 
-        internal XElement element
-        {
-            get { return _element; }
-        }
-
         public string name
         {
             get { return _element.Name.LocalName; }
-        }
-
-        public string text
-        {
-            get { return _element.Value; }
         }
 
         public bool HasAttribute(string attrName)
@@ -64,21 +54,11 @@ namespace FairyGUI.Utils
             return s != null && int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : defValue;
         }
 
-        public float GetAttributeFloat(string attrName)
-        {
-            return GetAttributeFloat(attrName, 0);
-        }
-
         public float GetAttributeFloat(string attrName, float defValue)
         {
             float v;
             string s = GetAttribute(attrName);
             return s != null && float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : defValue;
-        }
-
-        public bool GetAttributeBool(string attrName)
-        {
-            return GetAttributeBool(attrName, false);
         }
 
         public bool GetAttributeBool(string attrName, bool defValue)
@@ -96,17 +76,6 @@ namespace FairyGUI.Utils
         public XMLList Elements(string selector)
         {
             return new XMLList(_element.Elements(selector).Select(e => new XML(e)).ToList());
-        }
-
-        public XML GetNode(string selector)
-        {
-            XElement e = _element.Element(selector);
-            return e != null ? new XML(e) : null;
-        }
-
-        public XMLList.Enumerator GetEnumerator()
-        {
-            return Elements().GetEnumerator();
         }
 
         public XMLList.Enumerator GetEnumerator(string selector)
@@ -134,24 +103,9 @@ namespace FairyGUI.Utils
             rawList = list;
         }
 
-        public int Count
-        {
-            get { return rawList.Count; }
-        }
-
-        public XML this[int index]
-        {
-            get { return rawList[index]; }
-        }
-
         public Enumerator GetEnumerator()
         {
             return new Enumerator(rawList, null);
-        }
-
-        public Enumerator GetEnumerator(string selector)
-        {
-            return new Enumerator(rawList, selector);
         }
 
         public struct Enumerator
