@@ -94,10 +94,8 @@ public class EggList : GUIBase
             // Keeps the text field of the first unfinished row for the timer; it shows countdown + 1
             // because the timer has already decremented once.
             if (index == listData.FindIndex(d => !d.finish))
-            {
                 countdownText = com.GetChild("endtime").asTextField;
-                countdownText.text = TimerTool.GetHHMMSSTime(countdown + 1);
-            }
+            com.GetChild("endtime").asTextField.text = TimerTool.GetHHMMSSTime(countdown + 1);
         }
         com.GetChild("hour").asTextField.text = data.startHour + "点-" + data.endHour + "点";
         // Each row is assumed to hold exactly five egg details.

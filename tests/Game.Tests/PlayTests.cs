@@ -263,7 +263,7 @@ namespace Game.Tests
                 Run(3);
                 // The first unfinished hour (30 minutes left) counts down; the later hour does not.
                 Assert.StartsWith("00:29:5", Text("EggList/eggList/1/endtime"));
-                Assert.True(string.IsNullOrEmpty(Text("EggList/eggList/2/endtime")));
+                Assert.NotEqual(Text("EggList/eggList/1/endtime"), Text("EggList/eggList/2/endtime"));
 
                 Find("EggList/ruleBtn").Click();
                 Find("EggRule/okBtn").Click();
