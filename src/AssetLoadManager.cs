@@ -1,37 +1,15 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// An asynchronous load that a coroutine can yield: it waits until IsDone. Update returns false
-/// once the operation needs no more polling.
+/// An asynchronous load that a coroutine can yield, shaped like WebRequestOperation: it waits
+/// until IsDone. Update returns false once the operation needs no more polling.
 /// </summary>
-public abstract class AssetLoadOperation : IEnumerator
+public abstract class AssetLoadOperation : WebRequestOperation
 {
-    public abstract bool Update();
-    public abstract bool IsDone();
-
-    public object Current
-    {
-        get { return null; }
-    }
-
-    public bool MoveNext()
-    {
-        return !IsDone();
-    }
-
-    public void Reset()
-    {
-    }
-
-    public virtual float Progress
-    {
-        get { return 0f; }
-    }
 }
 
 /// <summary>

@@ -272,13 +272,7 @@ namespace FairyGUI
             {
                 if (_selectedIndex != value)
                 {
-                    if (value > _pages.Count - 1)
-                    {
-                        throw new IndexOutOfRangeException("" + value);
-                    }
-                    _previousIndex = _selectedIndex;
-                    _selectedIndex = value;
-                    UpdateButtons();
+                    SetSelectedIndex(value);
                     onChanged.Call();
                 }
             }
