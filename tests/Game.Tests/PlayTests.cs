@@ -51,6 +51,8 @@ namespace Game.Tests
                 GList list = Find("JiangQuan/list").asList;
                 // Drawn, drawing, waiting, free ticket, waiting: the button's page follows the state.
                 Assert.Equal(new[] { 0, 3, 2, 1, 2 }, Enumerable.Range(0, 5).Select(i => list.GetChildAt(i).asCom.GetChild("button").asCom.GetController("c1").selectedIndex));
+                // Only the waiting rows show their ticket total.
+                Assert.Equal(new[] { false, false, true, false, true }, Enumerable.Range(0, 5).Select(i => list.GetChildAt(i).asCom.GetChild("totalnum").effectiveVisible));
                 Assert.Equal("待开奖:02:00:00", Text("JiangQuan/list/3/state"));
                 Assert.Equal("50", Text("JiangQuan/list/3/num"));
                 Assert.True(Find("JiangQuan/jqtip").visible);
@@ -75,6 +77,8 @@ namespace Game.Tests
                 Home(run);
                 OpenTickets(2);
                 Assert.Equal("1张卡券", Text("JiangQuanInfo/buy"));
+                // On sale: the purchase panel without the result.
+                Assert.False(Find("JiangQuanInfo/getaward").effectiveVisible);
                 Assert.False(Find("JiangQuanInfo/min").Click());
                 Assert.True(Find("JiangQuanInfo/plus").Click());
                 Assert.Equal("2张卡券", Text("JiangQuanInfo/buy"));
@@ -121,6 +125,11 @@ namespace Game.Tests
                 OpenTickets(2);
                 RunUntil(() => Text("JiangQuanInfo/name") == "发财猫", "the other winner");
                 Assert.Equal("好运继续", Text("JiangQuanInfo/getaward"));
+                // Drawn: the result without the purchase panel; help shows the tip until it is closed.
+                Assert.False(Find("JiangQuanInfo/buy").effectiveVisible);
+                Assert.True(Find("JiangQuanInfo/help").Click());
+                Assert.True(Find("JiangQuanInfo/closetips").Click());
+                Assert.False(Find("JiangQuanInfo/tipsclose").effectiveVisible);
                 Assert.False(Find("JiangQuanInfo/awardbg").visible);
                 int lists = run.Count("POST /luckyday/api/lottery/period-list");
                 Find("JiangQuanInfo/getaward").Click();

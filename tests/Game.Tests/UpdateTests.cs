@@ -26,6 +26,7 @@ namespace Game.Tests
 
                 GameRun.RunUntil(() => GUIManager.GetView("BtnMessageDialog") != null, "download alert");
                 Assert.Equal(StateEnum.VERSION, GameStateManager.CurrentStateType);
+                Assert.False(GameRun.Find("BtnMessageDialog/toggle").effectiveVisible);
                 GameRun.Find("BtnMessageDialog/RBtn").Click();
 
                 GameRun.RunUntil(() => GUIManager.GetView("Qidong") != null, "login after the update");
