@@ -71,6 +71,12 @@ namespace Game.Tests
                 RunUntil(() => Find("HomeLayer/playlist/1/wanfalist/shu/award").asLoader.url == "ui://HomeLayer/shu6", "the tier's next card");
                 Assert.Equal(1, run.Count("POST /luckyday/api/card/receive"));
                 Assert.Equal("300", Find("HomeLayer/playlist/1/wanfalist/shu/name9").text);
+
+                // A swipe of 500 px flips one tier in its direction.
+                Player.ScreenCommands.Drag("HomeLayer/playlist", 600, 500, 100, 500);
+                Assert.Equal("2", Centred());
+                Player.ScreenCommands.Drag("HomeLayer/playlist", 100, 500, 600, 500);
+                Assert.Equal("1", Centred());
             }
         }
 

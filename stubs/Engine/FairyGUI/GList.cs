@@ -305,6 +305,9 @@ namespace FairyGUI
         bool _dragging;
         bool _eventsPending;
 
+        /// <summary>CancelDragging let go of the current touch: its further moves reach neither this pane nor its owner until a new touch begins.</summary>
+        internal bool letGo;
+
         public ScrollPane(GComponent owner)
         {
             this.owner = owner;
@@ -379,6 +382,7 @@ namespace FairyGUI
         public void CancelDragging()
         {
             _dragging = false;
+            letGo = true;
             if (draggingPane == this)
             {
                 draggingPane = null;
@@ -433,6 +437,7 @@ namespace FairyGUI
             _beginTouchPos = pos;
             _lastTouchPos = pos;
             _dragging = false;
+            letGo = false;
         }
 
         internal void OnTouchMove(Vector2 pos)

@@ -389,7 +389,7 @@ namespace FairyGUI
         {
             Stage.inst.touchTarget = this;
             touchStopped = false;
-            touchStopped = DispatchTouch("onTouchBegin", pos);
+            touchStopped = DispatchTouch("onTouchBegin", pos, this);
             for (GObject p = this; p != null; p = touchStopped ? null : p.parent)
             {
                 GComponent c = p as GComponent;
@@ -403,24 +403,32 @@ namespace FairyGUI
         /// <summary>A handler stopped the touch's onTouchBegin: its moves and end stay with this object and its own scroll pane, as the ancestors never took the touch.</summary>
         bool touchStopped;
 
-        /// <summary>Moves the pressed pointer to pos: drags the scroll panes above, then onTouchMove.</summary>
+        /// <summary>Moves the pressed pointer to pos: drags the scroll panes above, then onTouchMove; a pane that let go of the touch leaves out itself, its owner and what lies below it.</summary>
         public void TouchMove(Vector2 pos)
         {
+            GObject from = this;
             for (GObject p = this; p != null; p = touchStopped ? null : p.parent)
             {
                 GComponent c = p as GComponent;
                 if (c != null && c.scrollPane != null)
                 {
-                    c.scrollPane.OnTouchMove(pos);
+                    if (c.scrollPane.letGo)
+                    {
+                        from = touchStopped ? null : c.parent;
+                    }
+                    else
+                    {
+                        c.scrollPane.OnTouchMove(pos);
+                    }
                 }
             }
-            DispatchTouch("onTouchMove", pos);
+            DispatchTouch("onTouchMove", pos, from);
         }
 
         /// <summary>Lets go at pos: onTouchEnd, then a dragged scroll pane turns a page in the drag's direction.</summary>
         public void TouchEnd(Vector2 pos)
         {
-            DispatchTouch("onTouchEnd", pos);
+            DispatchTouch("onTouchEnd", pos, this);
             for (GObject p = this; p != null; p = touchStopped ? null : p.parent)
             {
                 GComponent c = p as GComponent;
@@ -432,20 +440,21 @@ namespace FairyGUI
             Stage.inst.touchTarget = null;
         }
 
-        bool DispatchTouch(string type, Vector2 pos)
+        /// <summary>Raises type on from (bubbling unless the touch was stopped; none when from is null), then on the Stage.</summary>
+        bool DispatchTouch(string type, Vector2 pos, GObject from)
         {
             EventContext context = new EventContext();
             context.type = type;
             context.initiator = this;
             context.inputEvent.x = pos.x;
             context.inputEvent.y = pos.y;
-            if (touchStopped)
+            if (from != null && touchStopped)
             {
-                DispatchContext(context);
+                from.DispatchContext(context);
             }
-            else
+            else if (from != null)
             {
-                BubbleContext(context);
+                from.BubbleContext(context);
             }
             EventContext stageContext = new EventContext();
             stageContext.type = type;
