@@ -133,6 +133,10 @@ public class AudioManager : ManagerTemplateBase<AudioManager>
             AudioClip ac = CacheManager.Instance.Get<AudioClip>(clipName);
             callback(ac);
         }
+        else
+        {
+            callback(GetSysAudioClipCache(clipName));
+        }
     }
     /// <summary>
     /// 获取系统音效资源 如果不存在缓存 则加载

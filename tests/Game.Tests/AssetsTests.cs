@@ -72,6 +72,9 @@ namespace Game.Tests
             using (var run = new GameRun())
             {
                 run.ToHome();
+                AudioClip loaded = null;
+                AudioManager.Instance.LoadAudioClip("audio-coin", c => loaded = c);
+                Assert.Equal("audio-coin", loaded.name);
                 AudioManager.Instance.Play("audio-coin");
                 AudioSource coin = PlayingCoin();
                 Assert.Equal(1f, coin.volume);
