@@ -41,9 +41,10 @@ public class DragonBonesManager : ManagerTemplateBase<DragonBonesManager>
         AssetBundleLoadAssetOperation request = AssetLoadManager.LoadAssetAsync(resPath, objectname, typeof(GameObject));
         yield return request;
 
-        if (request == null || !request.IsDone())
+        if (request == null || !request.IsDone() || request.GetAsset<GameObject>() == null)
         {
             Debug.LogErrorFormat("error：spine [{0}] not find model [{1}]", objectname, resPath);
+            yield break;
         }
         GameObject skeletonAnimation = request.GetAsset<GameObject>();
 

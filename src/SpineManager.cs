@@ -48,7 +48,8 @@ public class SpineManager : ManagerTemplateBase<SpineManager>
             obj.transform.localPosition = Vector3.zero;
             obj.transform.localScale = Vector3.one * scale;
             var skAnim = obj.GetComponent<Spine.Unity.SkeletonAnimation>();
-            skAnim.state.SetAnimation(0, animName, loop);
+            if (!string.IsNullOrEmpty(animName))
+                skAnim.state.SetAnimation(0, animName, loop);
             // GoWrapper lets the FairyGUI graph display the Spine GameObject.
             var goWrapper = new GoWrapper(obj);
             graph.SetNativeObject(goWrapper);
@@ -104,9 +105,10 @@ public class SpineManager : ManagerTemplateBase<SpineManager>
         string resPath = string.Format("spine/{0}.bundle", objectname);
         var request = AssetLoadManager.LoadAssetAsync(resPath, objectname, typeof(GameObject));
         yield return request;
-        if (request == null || !request.IsDone())
+        if (request == null || !request.IsDone() || request.GetAsset<GameObject>() == null)
         {
             Debug.LogErrorFormat("error：spine [{0}] not find model [{1}]", objectname, resPath);
+            yield break;
         }
         var o = request.GetAsset<GameObject>();
         // Only loads without a callback are cached. Play and PreLoadObj always pass one, so each

@@ -63,6 +63,11 @@ namespace Game.Tests
                 });
                 GameRun.RunUntil(() => completed, "Complete");
                 Assert.Equal("open", played.AnimationName);
+
+                // A spine that no bundle holds loads nothing and throws nothing.
+                SpineManager.Instance.PreLoadObj("none", o => { });
+                GameRun.Run(0.5f);
+                Assert.Empty(EngineLoop.Exceptions);
             }
         }
 
