@@ -12,7 +12,8 @@ public class IconGLoader : GLoader
 
     protected override void LoadExternal()
     {
-        iconObject = IconManager.LoadIcon(url, OnLoadSuccess, OnLoadFail);
+        IconObject icon = null;
+        icon = iconObject = IconManager.LoadIcon(url, texture => OnLoadSuccess(icon, texture), OnLoadFail);
     }
 
     protected override void FreeExternal(FairyGUI.NTexture texture)
@@ -25,11 +26,12 @@ public class IconGLoader : GLoader
         IconManager.DisposeIcon(iconObject);
     }
 
-    private void OnLoadSuccess(NTexture texture)
+    private void OnLoadSuccess(IconObject icon, NTexture texture)
     {
-        // If url was cleared while loading, the result is ignored.
-        if (string.IsNullOrEmpty(url))
+        // If url was cleared or changed while loading, the result is released instead of shown.
+        if (string.IsNullOrEmpty(url) || icon != iconObject)
         {
+            IconManager.DisposeIcon(icon);
             return;
         }
         // If the loader was removed from the UI before loading finished, the reference is released

@@ -132,6 +132,18 @@ namespace Game.Tests
                 GameRun.RunUntil(() => icon.texture != null && award.loadFailed, "icons");
                 Assert.Equal("gold", icon.texture.nativeTexture.name);
                 Assert.Null(award.texture);
+
+                // An icon whose url changes or clears while it loads is released, never shown.
+                File.WriteAllText(Path.Combine(Path.GetDirectoryName(bundle), "tex_coin.bundle"), "{\"assets\":[{\"name\":\"coin\",\"type\":\"Texture2D\"}]}");
+                award.url = "coin.png";
+                award.url = "shop_gold.png";
+                GameRun.Run(0.5f);
+                Assert.Equal("gold", award.texture.nativeTexture.name);
+                Assert.Null(IconManager.GetNTexture("coin.png"));
+                icon.url = "coin.png";
+                icon.url = null;
+                GameRun.Run(0.5f);
+                Assert.Null(IconManager.GetNTexture("coin.png"));
             }
         }
 
