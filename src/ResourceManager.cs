@@ -33,8 +33,6 @@ public class ResourceManager : ManagerTemplateBase<ResourceManager>
     /// <param name="name"></param>
     public void LoadResource(string path, string name, Action<GameObject> callback)
     {
-        // A hit hands out a clone, but a miss hands out the cached template itself, so the first
-        // caller and the cache share one object.
         if (objPrefabs.ContainsKey(name))
         {
             callback(GameObject.Instantiate(objPrefabs[name]));
@@ -70,7 +68,7 @@ public class ResourceManager : ManagerTemplateBase<ResourceManager>
             objPrefabs.Add(name, o);
         }
         
-        callback(o);
+        callback(GameObject.Instantiate(o));
     }
 
     /// <summary>

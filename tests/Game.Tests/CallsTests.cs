@@ -103,15 +103,18 @@ namespace Game.Tests
                 GameRun.RunUntil(() => first != null, "the prefab");
                 Assert.False(first.activeSelf);
                 Assert.Equal(Vector3.one * 1000, first.transform.localPosition);
+                // The first caller's object is its own: showing it leaves later clones as loaded.
+                first.SetActive(true);
 
                 ResourceManager.Instance.LoadResource("fish/fish_jinli.bundle", "fish_jinli", o => second = o);
                 Assert.NotNull(second);
                 Assert.NotSame(first, second);
+                Assert.False(second.activeSelf);
                 GameRun.Run(0.5f);
                 Assert.False(missing);
                 ResourceManager.Instance.OnDispose();
                 GameRun.Run(0.1f);
-                Assert.True(first == null);
+                Assert.True(first != null);
             }
         }
 
