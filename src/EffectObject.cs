@@ -122,10 +122,10 @@ public class EffectObject
             assetLoadOperation.Unload();
             assetLoadOperation = null;
         }
-        if (gameObject != null)
+        if (modelGo != null)
         {
-            GameObject.Destroy(gameObject);
-            gameObject = null;
+            GameObject.Destroy(modelGo);
+            modelGo = null;
         }
     }
 
