@@ -57,7 +57,7 @@ public class SceneManager : ManagerTemplateBase<SceneManager>
 
     public static void ChangeLoginScene()
     {
-        ChangeScene("loginscene");
+        ChangeScene("LoginScene");
     }
 
 
