@@ -264,9 +264,9 @@ public class AccountManager
     private void onHeartBeat(GameEventTypes eventType, params object[] args)
     {
         HttpHeartBeatData heart = args[0] as HttpHeartBeatData;
-        // A zero timestamp from the heartbeat falls back to local clock ticks divided by 1000, so
+        // A zero timestamp from the heartbeat falls back to the local clock in Unix milliseconds, so
         // the value is never left at zero after a heartbeat.
-        _serverTimestamp = heart.timestamp == 0 ? DateTime.Now.Ticks / 1000 : heart.timestamp;
+        _serverTimestamp = heart.timestamp == 0 ? TimerTool.GetUnixTime(DateTime.Now) * 1000 : heart.timestamp;
     }
 
     public long serverTimestamp
@@ -278,9 +278,7 @@ public class AccountManager
             if (_serverTimestamp != 0)
                 return _serverTimestamp;
 
-            // DateTime ticks are 100 ns, so ticks/1000 counts units of 0.1 ms, not milliseconds;
-            // this fallback is not on the same scale as a Unix millisecond timestamp.
-            return DateTime.Now.Ticks / 1000;
+            return TimerTool.GetUnixTime(DateTime.Now) * 1000;
         }
     }
 

@@ -60,6 +60,11 @@ namespace Game.Tests
                 Assert.NotEqual(0, game.accountManager.userInfoData.uid);
                 Assert.Equal(1, BridgeCalls("CheckPermission"));
                 Assert.Equal(1, BridgeCalls("OnLogin"));
+                // Without a heartbeat's time, or with a zero one, the server time is the local clock in Unix ms.
+                long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                Assert.InRange(game.accountManager.serverTimestamp, now - 60000, now + 60000);
+                GameEventManager.RaiseEvent(GameEventTypes.ON_BEAT_HTTP_RECEIVED, new HttpHeartBeatData());
+                Assert.InRange(game.accountManager.serverTimestamp, now - 60000, now + 60000);
 
                 // A second start on the same persistent data goes to login without the guide.
                 GUIManager.DestroyAll();
