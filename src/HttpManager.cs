@@ -52,9 +52,9 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
     {
         StartCoroutine(DownloadForCache(url, path, (error, www) =>
         {
-            // The loader can be gone by the time the download finishes. In that case the texture
-            // is discarded and callback is not invoked.
-            if (null == loader) return;
+            // The loader can be gone by the time the download finishes, or the download can fail.
+            // In either case nothing is set and callback is not invoked.
+            if (null == loader || !error) return;
             loader.texture = new FairyGUI.NTexture(www.texture);
             if (callback != null)
                 callback.Invoke(www);
@@ -71,7 +71,7 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
     {
         StartCoroutine(DownloadForCache(url, path, (error, www) => 
         {
-            if (null == image) return;
+            if (null == image || !error) return;
             image.texture = new FairyGUI.NTexture(www.texture);
             if (callback != null)
                 callback.Invoke(www);
@@ -85,11 +85,12 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
     /// <param name="audio"></param>
     /// <param name="path"></param>
     /// <param name="callback"></param>
-    public void GetAudioFormUrl(string url, AudioClip audio, string path = "", Action<WWW> callback = null)
+    public void GetAudioFormUrl(string url, AudioSource audio, string path = "", Action<WWW> callback = null)
     {
         StartCoroutine(DownloadForCache(url, path, (error, www) =>
         {
-            audio = www.GetAudioClip(false,true,AudioType.OGGVORBIS);
+            if (!error) return;
+            audio.clip = www.GetAudioClip(false,true,AudioType.OGGVORBIS);
             if (callback != null)
             {
                 callback.Invoke(www);

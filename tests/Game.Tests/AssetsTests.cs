@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using FairyGUI;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -141,6 +143,33 @@ namespace Game.Tests
                 Assert.True(File.Exists(Path.Combine(cache, "head", "img.example", "avatar", "10086.png")));
                 string[] written = Directory.GetFiles(run.DataPath, "*.png", SearchOption.AllDirectories);
                 Assert.Single(written);
+            }
+        }
+
+        [Fact]
+        public void DownloadedSoundReachesItsSourceAndAFailedImageNeitherFillsNorCallsBack()
+        {
+            JObject data = GameRun.DefaultData();
+            data["files"] = JObject.Parse("{\"/avatar/gone.png\": \"gone.png\", \"/sound/win.ogg\": \"\"}");
+            using (var run = new GameRun(data.ToString()))
+            {
+                int done = 0;
+                string error = null;
+                GLoader loader = new GLoader();
+                GImage image = new GImage();
+                AudioSource source = new GameObject("sound").AddComponent<AudioSource>();
+                HttpManager.Instance.GetNTextureFromUrl("https://img.example/avatar/gone.png", loader, "", w => done++);
+                HttpManager.Instance.GetNTextureFormUrl("https://img.example/avatar/gone.png", image, "", w => done++);
+                HttpManager.Instance.GetAudioFormUrl("https://img.example/sound/win.ogg", source, "", w => done++);
+                HttpManager.Instance.GetNTextureFormUrl("https://img.example/avatar/gone.png", "", w => error = w.error);
+                GameRun.RunUntil(() => done == 1 && error != null, "the downloads");
+                DateTime end = DateTime.UtcNow.AddSeconds(0.5);
+                GameRun.RunUntil(() => DateTime.UtcNow > end, "a moment more");
+
+                Assert.Equal(1, done);
+                Assert.NotNull(source.clip);
+                Assert.Null(loader.texture);
+                Assert.Null(image.texture);
             }
         }
     }
