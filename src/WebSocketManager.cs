@@ -50,11 +50,11 @@ public class WebSocketManager : ManagerTemplateBase<WebSocketManager>
     }
 
     /// <summary>
-    /// Needs Init first. OnClosed and OnError both set webSocket to null.
+    /// False before Init and after OnClosed or OnError, which both set webSocket to null.
     /// </summary>
     public bool IsOpen
     {
-        get { return webSocket.IsOpen; }
+        get { return webSocket != null && webSocket.IsOpen; }
     }
 
     /// <summary>
@@ -83,12 +83,11 @@ public class WebSocketManager : ManagerTemplateBase<WebSocketManager>
         webSocket.Send(send);
     }
     /// <summary>
-    /// Appends every field, including static and non-public ones, while the reader fills only
-    /// public instance fields. data must be non-null.
+    /// Appends the public fields, the same ones the reader fills. data must be non-null.
     /// </summary>
     private void setObject(ref byte[] source, object data)
     {
-        List<System.Reflection.FieldInfo> keyValues = new List<System.Reflection.FieldInfo>(data.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic));
+        List<System.Reflection.FieldInfo> keyValues = new List<System.Reflection.FieldInfo>(data.GetType().GetFields());
         for (int i = 0; i < keyValues.Count; ++i)
         {
             System.Reflection.FieldInfo item = keyValues[i];
@@ -123,9 +122,9 @@ public class WebSocketManager : ManagerTemplateBase<WebSocketManager>
                 byte sourceByte = (byte)value;
                 return new byte[] { sourceByte };
             // Writes the length in chars, then each UTF-16 unit big-endian: "ab" becomes 00 02 00
-            // 61 00 62.
+            // 61 00 62. A null string goes as an empty one.
             case "String":
-                string sourceStr = (string)value;
+                string sourceStr = (string)value ?? string.Empty;
                 short strLen = (short)sourceStr.Length;
                 byte[] arr = BitConverter.GetBytes(strLen).Reverse().ToArray();
                 char[] chs = sourceStr.ToCharArray();
@@ -139,10 +138,15 @@ public class WebSocketManager : ManagerTemplateBase<WebSocketManager>
             case "Object":
                 return new byte[0];
             // A List is a 2-byte count, then each element's fields with no marker; other generic
-            // types yield no bytes. A custom object is marker 1, then its fields. The reader turns
-            // a count of 0 into null, so an empty list arrives as null.
+            // types yield no bytes. A custom object is marker 1, then its fields; a null list or
+            // object is a 0. The reader turns a count of 0 into null, so an empty list arrives as
+            // null.
             default:
                 //注意：所有自定义对象首先存放 2 bytes object类型作为序列的开始，如果为0表示对象为NULL
+                if (value == null)
+                {
+                    return new byte[2];
+                }
                 byte[] newArr = new byte[0];
                 if (value.GetType().IsGenericType)
                 {
@@ -198,9 +202,9 @@ public class WebSocketManager : ManagerTemplateBase<WebSocketManager>
         }
         catch (Exception)
         {
-            // On a decode failure only the id is shown; the partly filled object still goes to
-            // parseReceive and the event.
+            // On a decode failure only the id is shown; the partly filled object is dropped.
             FPSDisplay.SetText("msgid =" + messageId);
+            return;
         }
         // parseReceive is optional; it is looked up by name and must take no parameters.
         var meth = cobj.GetType().GetMethod("parseReceive");
@@ -343,7 +347,7 @@ public class WebSocketManager : ManagerTemplateBase<WebSocketManager>
         _cbk();
     }
     /// <summary>
-    /// Raises breakoff. OnError clears the socket without raising it.
+    /// Raises breakoff, as OnError does.
     /// </summary>
     void OnClosed(WebSocket ws, UInt16 code, string message)
     {
@@ -361,5 +365,6 @@ public class WebSocketManager : ManagerTemplateBase<WebSocketManager>
             FPSDisplay.SetText("OnError!" + errorMsg) ;
         }
         webSocket = null;        
+        GameEventManager.RaiseEvent(GameEventTypes.breakoff);
     }
 }

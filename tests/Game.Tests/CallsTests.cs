@@ -57,9 +57,22 @@ namespace Game.Tests
                 // An empty list arrives as null.
                 Assert.Null(got._fishes);
                 Assert.Contains(run.Server.Requests, r => r.StartsWith("WS /room binary"));
+                // Null strings, lists and objects go too: a string as empty, the rest as null.
+                got = null;
+                socket.Send(GameEventTypes.EnterRoomMsg, new EnterRoomData { roomid = 13, _roomPlayers = new List<roomPlayers> { new roomPlayers { id = 8 } } });
+                GameRun.RunUntil(() => got != null, "the echoed data with nulls");
+                Assert.Equal(13, got.roomid);
+                Assert.Equal("", got._roomPlayers[0].name);
+                Assert.Null(got.godPlayers);
 
                 socket.Close();
                 GameRun.RunUntil(() => brokeOff, "breakoff after the close");
+                Assert.False(socket.IsOpen);
+                // A connection that fails with an error also breaks off.
+                brokeOff = false;
+                run.Server.Dispose();
+                socket.Init("wss://game-ws.example/room", () => opened = true);
+                GameRun.RunUntil(() => brokeOff, "breakoff after a failed connection");
                 GameEventManager.UnregisterEvent(GameEventTypes.EnterRoomMsg, onRoom);
                 GameEventManager.UnregisterEvent(GameEventTypes.breakoff, onBreakoff);
             }
