@@ -141,8 +141,9 @@ public class WebRequestManager:ManagerTemplateBase<WebRequestManager>
 				else  //下载成功
 				{
 					// Data and text must be read before Dispose, which also disposes the handler
-					// because disposeDownloadHandlerOnDispose is set.
-					var webDownLoaded=new WebDownLoaded(webrequest.downloadHandler.data, webrequest.downloadHandler.text);
+					// because disposeDownloadHandlerOnDispose is set. A file handler has written the
+					// file and has no raw data or text to read.
+					var webDownLoaded=webrequest.downloadHandler is DownloadHandlerFile ? new WebDownLoaded(null, null) : new WebDownLoaded(webrequest.downloadHandler.data, webrequest.downloadHandler.text);
 					m_WebDownLoadeds[pair.Key]=webDownLoaded;
 					m_keysToRemove.Add(pair.Key);
 					webrequest.Dispose();
