@@ -98,5 +98,6 @@ public class BuryingPoint : ManagerTemplateBase<BuryingPoint>
         UnityWebRequest www = UnityWebRequest.Post("https://log-center.example/am/log/v1/json", headersList);
         www.certificateHandler = new AcceptAllCertificatesSignedWithASpecificKeyPublicKey();
         yield return www.SendWebRequest();
+        www.Dispose();
     }
 }

@@ -199,12 +199,14 @@ public class GameUpdaterManager : ManagerTemplateBase<GameUpdaterManager>
         {
             SetState(UpdaterState.Error,www.error);
             DebugLogger.LogError(www.error);
+            www.Dispose();
             yield break;
         }
         else if (www.isDone)
         {
 
             InternalGameConfData = JsonUtility.FromJson<GameConf>(www.downloadHandler.text);
+            www.Dispose();
             if (gameConfData == null || (gameConfData != null && gameConfData.versionCode != InternalGameConfData.versionCode))
             {
                 // A different app versionCode wipes all persistent data, so patches from another

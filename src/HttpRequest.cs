@@ -78,7 +78,7 @@ public class HttpRequest : IDisposable
             {
                 //设置文件流开始写入的位置
                 m_requestState.FileStream.Seek(m_requestState.ReadedSize, SeekOrigin.Current);
-                m_httpWebRequest.AddRange((int)m_requestState.ReadedSize);
+                m_httpWebRequest.AddRange(m_requestState.ReadedSize);
             }
         }
         catch(Exception e)
