@@ -48,7 +48,7 @@ public class BtnMessageDialog : GUIBase
 
         // Toggle row shows only when the caller passed a handler.
         togglegroup.visible = vo.onToggle != null;
-        toggle.onChanged.Add(() => 
+        toggle.onChanged.Set(() => 
         {
             vo.onToggle?.Invoke(toggle.selected);
         });

@@ -58,6 +58,8 @@ class OneBtnMessageDialog : GUIBase
         }
         else
         {
+            title.text = "提示";
+            this.FindChildren<GObject>("paihang").visible = false;
             messageLabel.text = vo.content;
         }
 
