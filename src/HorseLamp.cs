@@ -52,8 +52,6 @@ public class HorseLamp : GUIBase
 		// no extra timers.
 		if(!lastVisible && visible)
 		{
-			// numItems keeps the old count while staying visible; winnerData is replaced but not
-			// re-counted here.
 			horseList.numItems = winnerData.Count;
 			MonoBehaviourSingleton<TimerManager>.Instance.AddRepeatTimer("horse_lamp_swiper", 4f, (object[] args) =>
 			{
@@ -64,6 +62,11 @@ public class HorseLamp : GUIBase
 		{
 			horseList.numItems = 0;
 			MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("horse_lamp_swiper");
+		}
+		else if(visible)
+		{
+			// Still showing: the rows follow the new winners.
+			horseList.numItems = winnerData.Count;
 		}
 		// The full-list button only appears once 20 or more winners are returned.
 		winnerBtn.visible = winnerData.Count >= 20;
@@ -98,6 +101,7 @@ public class HorseLamp : GUIBase
 	{
 		base.OnDestroy();
 		MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("horse_lamp");
+		MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("horse_lamp_swiper");
 		GameEventManager.UnregisterEvent(GameEventTypes.UIOpen, uiOpen);
 		GameEventManager.UnregisterEvent(GameEventTypes.UIClose, uiClose);
 	}
