@@ -57,6 +57,7 @@ public class HomeLayer : GUIBase
 
     EventCallback1 onScrollStart;
     EventCallback1 onScroEnd;
+    EventCallback1 onStageMove;
 
     /// <summary>
     /// Card type of the centred tier, 1 to 3. It is used both as a tier number and, minus one, as
@@ -290,7 +291,7 @@ public class HomeLayer : GUIBase
         GameEventManager.RegisterEvent(GameEventTypes.EVENT_BIND_WECHAT, onWeChatBind);
         lastTime = Time.time;
         // Any drag anywhere on the stage hides the hint hand and restarts the idle wait.
-        Stage.inst.onTouchMove.Add(() =>
+        Stage.inst.onTouchMove.Add(onStageMove = (context) =>
         {
             showHand(false);
         });
@@ -1628,8 +1629,8 @@ public class HomeLayer : GUIBase
     }
 
     /// <summary>
-    /// Hiding stops the hand, the ticket countdowns, the auto-scroll and the rank timer, and clears
-    /// the scratch objects.
+    /// Hiding stops the hand, the ticket countdowns, the auto-scroll, the rank timer and the
+    /// 60 second refresh (OnShown starts it again), and clears the scratch objects.
     /// </summary>
     protected override void OnHide()
     {
@@ -1640,6 +1641,7 @@ public class HomeLayer : GUIBase
         MonoBehaviourSingleton<TimerManager>.Instance.ClearTimerWithPrefix("homeinfo");
         MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("homeinfofour");
         MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("paihangbanghome");
+        MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("homeUpdate");
         Scratch._instance.Clear();
     }
     /// <summary>
@@ -2212,5 +2214,6 @@ public class HomeLayer : GUIBase
         GameEventManager.UnregisterEvent(GameEventTypes.EVENT_BIND_WECHAT, onWeChatBind);
         GameEventManager.UnregisterEvent(GameEventTypes.UIOpen,uiOpen);
         GameEventManager.UnregisterEvent(GameEventTypes.UIClose,uiClose);
+        Stage.inst.onTouchMove.Remove(onStageMove);
     }
 }
