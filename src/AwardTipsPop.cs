@@ -368,6 +368,11 @@ public class AwardTipsPop : GUIBase
             {
                 if (model.IsSuccess)
                 {
+                    // A popup destroyed before the answer gets no countdown timer.
+                    if (isDisposed)
+                    {
+                        return;
+                    }
                     count = GameConvert.IntConvert(model.data);
                     // Server value is milliseconds and the countdown ticks in seconds.
                     count /= 1000;
@@ -493,7 +498,7 @@ public class AwardTipsPop : GUIBase
     }
 
     /// <summary>
-    /// countdown is in milliseconds here; showJiaBei divides it by 1000 for the first display only.
+    /// countdown is in seconds here, as the ticket cell's timer keeps it.
     /// </summary>
     public AwardTipsPop setMultiAward(int countdown, int pos)
     {
@@ -553,11 +558,9 @@ public class AwardTipsPop : GUIBase
     {
         jiabeiaward.visible = true;
         timer.visible = true;
-        timetext.text = TimerTool.GetHHMMSSTime(count / 1000);
+        timetext.text = TimerTool.GetHHMMSSTime(count);
         MonoBehaviourSingleton<TimerManager>.Instance.AddRepeatTimer("awardtips", 1, _ =>
         {
-            // count is decremented as seconds while it was set in milliseconds, so after the first
-            // tick the display jumps from count/1000 to count.
             count--;
             if (count < 0)
             {

@@ -482,7 +482,7 @@ internal class JiangQuanInfo : GUIBase
                             AlertUtils.Instance.OpenFloatAlert(model.message);
                         }
                     });
-            }).showInfo(17, periodData.awNum/100);
+            }).showInfo(17, periodData.awNum);
         }
         else
         {

@@ -34,12 +34,13 @@ public class SimpleAwardTipsPop : GUIBase
     }
 
     /// <summary>
-    /// Icon 17 shows a 元 suffix, 16 shows the bare number, any other icon shows 张.
+    /// Icon 17 shows num in hundredths as yuan with a 元 suffix, 16 shows the bare number, any
+    /// other icon shows 张.
     /// </summary>
     public void showInfo(int icon, int num)
     {
         this.photo.url = $"ui://AwardTipsPop/{icon}";
-        this.number.text = num.ToString();
+        this.number.text = icon == 17 ? (num / 100d).ToString() : num.ToString();
         if (icon == 17)
         {
             number.text = number.text + "元";
