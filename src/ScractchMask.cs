@@ -124,9 +124,9 @@ class ScractchMask : MonoBehaviour
                 num.GetChild(j).gameObject.SetActive(false);
             }
             Debug.Log("set11" + szhuti);
-            // Amounts above 10000 are shown in units of ten thousand, so 50000 shows the digit 5
+            // Amounts from 10000 up are shown in units of ten thousand, so 50000 shows the digit 5
             // followed by the unit sprite.
-            var awardNum = one.themeAwardNum > 10000 ? one.themeAwardNum / 10000 : one.themeAwardNum;
+            var awardNum = one.themeAwardNum >= 10000 ? one.themeAwardNum / 10000 : one.themeAwardNum;
             string str = awardNum.ToString();
             for (int i = 0; i < str.Length; i++)
             {
@@ -137,9 +137,9 @@ class ScractchMask : MonoBehaviour
             Debug.Log("set8" + szhuti);
             if (one.themeAwardNum >= 10000)
             {
-                // The unit sprite (shuzi[10]) overwrites the last active digit slot.
-                num.GetChild(str.Length - 1).gameObject.SetActive(true);
-                num.GetChild(str.Length - 1).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[10];
+                // The unit sprite (shuzi[10]) takes the slot after the last digit.
+                num.GetChild(str.Length).gameObject.SetActive(true);
+                num.GetChild(str.Length).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[10];
             }
             for (int i = 0; i < icons.Length; i++)
             {
@@ -177,7 +177,7 @@ class ScractchMask : MonoBehaviour
                     num.GetChild(m).gameObject.SetActive(false);
                 }
                 Debug.Log("set77" + szhuti);
-                var awardNum = details[j].themeAwardNum > 10000 ? details[j].themeAwardNum / 10000 : details[j].themeAwardNum;
+                var awardNum = details[j].themeAwardNum >= 10000 ? details[j].themeAwardNum / 10000 : details[j].themeAwardNum;
                 string str = awardNum.ToString();
                 for (int i = 0; i < str.Length; i++)
                 {
@@ -188,8 +188,8 @@ class ScractchMask : MonoBehaviour
                 Debug.Log("set9" + szhuti);
                 if (details[j].themeAwardNum >= 10000)
                 {
-                    num.GetChild(str.Length - 1).gameObject.SetActive(true);
-                    num.GetChild(str.Length - 1).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[10];
+                    num.GetChild(str.Length).gameObject.SetActive(true);
+                    num.GetChild(str.Length).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[10];
                 }
                 Debug.Log("set66" + szhuti);
             }
@@ -237,7 +237,7 @@ class ScractchMask : MonoBehaviour
                     num2.GetChild(m).gameObject.SetActive(false);
                 }
                 Debug.Log("set44" + szhuti);
-                var awardNum = details[j].themeAwardNum > 10000 ? details[j].themeAwardNum / 10000 : details[j].themeAwardNum;
+                var awardNum = details[j].themeAwardNum >= 10000 ? details[j].themeAwardNum / 10000 : details[j].themeAwardNum;
                 string str = awardNum.ToString();
                 for (int i = 0; i < str.Length; i++)
                 {
@@ -248,8 +248,8 @@ class ScractchMask : MonoBehaviour
                 Debug.Log("set55" + szhuti);
                 if (details[j].themeAwardNum >= 10000)
                 {
-                    num2.GetChild(str.Length - 1).gameObject.SetActive(true);
-                    num2.GetChild(str.Length - 1).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[10];
+                    num2.GetChild(str.Length).gameObject.SetActive(true);
+                    num2.GetChild(str.Length).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[10];
                 }
             }
         }
@@ -296,9 +296,8 @@ class ScractchMask : MonoBehaviour
     public void SetTexture(int width, int height)
     {
         Sprite bl = AssetLoadManager.LoadAsset(string.Format("brush/{0}.bundle", szhuti), "help", typeof(Sprite)) as Sprite;
-        // The render texture is rebuilt only when both sides change size; a change in just one
-        // side keeps the old texture.
-        if (rt == null || width != rt.width && height != rt.height)
+        // The render texture is rebuilt when either side changes size.
+        if (rt == null || width != rt.width || height != rt.height)
         {
             if (rt != null)
             {
