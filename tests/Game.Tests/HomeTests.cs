@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using FairyGUI;
 using Newtonsoft.Json.Linq;
+using Server;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.GameRun;
@@ -198,6 +200,84 @@ namespace Game.Tests
                 Assert.Equal("no ad", Find("MessageDialog/messageLabel").text);
                 Assert.Equal("500", Find("AwardTipsPop/di/title").text);
                 Assert.Equal(0, run.Count("POST /luckyday/api/card/receive"));
+            }
+        }
+
+        [Fact]
+        public void TheTickerFollowsFewerWinnersAndStopsTurningOnceDestroyed()
+        {
+            using (var run = new GameRun())
+            {
+                Home(run, true);
+                GList list = Find("HorseLamp/horseList").asList;
+                RunUntil(() => list.numItems == 20, "the ticker");
+                JObject data = DefaultData();
+                data["GET /luckyday/api/coin/log-top"]["data"] = new JArray(data["GET /luckyday/api/coin/log-top"]["data"].Take(5));
+                using (ServerHost fewer = ServerHost.Start(run.Write("fewer.json", data.ToString())))
+                {
+                    Environment.SetEnvironmentVariable("SERVER_URL", fewer.Url);
+                    Run(60);
+                    RunUntil(() => list.numItems == 5, "the refreshed winners");
+                    int page = list.scrollPane.currentPageY;
+                    GUIManager.Destroy("HorseLamp");
+                    Run(9);
+                    Assert.Equal(page, list.scrollPane.currentPageY);
+                }
+            }
+        }
+
+        [Fact]
+        public void DestroyedHomeAsksForNoMoreRankOrEggUpdates()
+        {
+            using (var run = new GameRun())
+            {
+                Home(run, true);
+                RunUntil(() => run.Count("GET /luckyday/api/score/rank/icon") == 1, "the rank");
+                GUIManager.Destroy("HomeLayer");
+                Run(61);
+                Wait(1);
+                Assert.Equal(1, run.Count("GET /luckyday/api/score/rank/icon"));
+            }
+        }
+
+        [Fact]
+        public void AwardPopupsShowCashInYuanAndTheFreeTicketsCountdownAsItStands()
+        {
+            JObject data = DefaultData();
+            data["POST /luckyday/api/free-award/receive/gold"]["data"]["awardType"] = 17;
+            data["POST /luckyday/api/free-award/receive/gold"]["data"]["awardNum"] = 250;
+            using (var run = new GameRun(data.ToString()))
+            {
+                Home(run, true);
+                Find("AccountInfo/Diamondbutton").Click();
+                RunUntil(() => GUIManager.GetView("SimpleAwardTipsPop") != null, "the free cash");
+                Assert.Equal("2.5元", Find("SimpleAwardTipsPop/di/title").text);
+                Find("SimpleAwardTipsPop/sure").Click();
+
+                Find("HomeLayer/jiangchi").Click();
+                RunUntil(() => GUIManager.GetView("JiangQuan") != null && Find("JiangQuan/list").asList.numItems > 0, "the ticket periods");
+                Find("JiangQuan/list/3/button").Click();
+                Assert.Equal(Find("JiangQuan/list/3/state").text, "待开奖:" + Find("AwardTipsPop/di/time").text);
+            }
+        }
+
+        [Fact]
+        public void DialogsShownAgainKeepNothingOfTheirEarlierShowing()
+        {
+            using (var run = new GameRun())
+            {
+                run.Start();
+                RunUntil(() => GUIManager.GetView("PrivacyGuide") != null, "the privacy guide");
+                AlertUtils.Instance.OpenOneButtonAlert("每日榜奖励", "确认", false, null, null, new RankMeData { index = 3, awardName = "500" });
+                AlertUtils.Instance.OpenOneButtonAlert("与服务器断开链接，请重新登录", "确定");
+                Assert.Equal("提示", Find("OneBtnMessageDialog/title").text);
+                Assert.False(Find("OneBtnMessageDialog/paihang").visible);
+
+                var flips = new List<string>();
+                AlertUtils.Instance.OpenTwoButtonAlert("发现新版本", "取消", "更新", onToggle: on => flips.Add("first"));
+                AlertUtils.Instance.OpenTwoButtonAlert("发现新版本", "取消", "更新", onToggle: on => flips.Add("second " + on));
+                Find("BtnMessageDialog/toggle").Click();
+                Assert.Equal(new[] { "second True" }, flips);
             }
         }
     }
