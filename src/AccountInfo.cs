@@ -316,7 +316,11 @@ public class AccountInfo : GUIBase
     {
         MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000254");
         // freeCoinsData is set only by InitFreeCoinsBtn's callback, so a tap before that response
-        // arrives finds it null.
+        // arrives does nothing.
+        if (freeCoinsData == null)
+        {
+            return;
+        }
         if (freeCoinsData.state == -1)
         {
             AlertUtils.Instance.OpenFloatAlert("今日免费金币已达上限");

@@ -380,7 +380,11 @@ public class JiangQuan : GUIBase
     private void WatchAdAndGetCoins()
     {
         MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000254");
-        // freeCoinsData must be loaded before this runs; a failed fetch hides the button instead.
+        // A tap before the free-coin status arrives does nothing; a failed fetch hides the button.
+        if (freeCoinsData == null)
+        {
+            return;
+        }
         if (freeCoinsData.state == -1)
         {
             AlertUtils.Instance.OpenFloatAlert("今日免费金币已达上限");

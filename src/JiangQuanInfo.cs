@@ -395,7 +395,8 @@ internal class JiangQuanInfo : GUIBase
         MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000254");
 
         // These checks stop an ad from playing when the server-reported state would reject the
-        // reward. freeCoinsData must already be loaded.
+        // reward. A tap before the state has arrived does nothing.
+        if (freeCoinsData == null) return;
         if (freeCoinsData.state == -1)
         {
             AlertUtils.Instance.OpenFloatAlert("今日免费金币已达上限");

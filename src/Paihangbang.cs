@@ -389,6 +389,11 @@ public class Paihangbang : GUIBase
 
     private void WatchAdAndGetCoins()
     {
+        if (freeCoinsData == null)
+        {
+            return;
+        }
+
         if (freeCoinsData.state == -1)
         {
             AlertUtils.Instance.OpenFloatAlert("今日免费金币已达上限");

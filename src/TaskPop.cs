@@ -273,6 +273,11 @@ public class TaskPop : GUIBase
 
     private void WatchAdAndGetCoins()
     {
+        if (freeCoinsData == null)
+        {
+            return;
+        }
+
         if (freeCoinsData.state == -1)
         {
             AlertUtils.Instance.OpenFloatAlert("今日免费金币已达上限");

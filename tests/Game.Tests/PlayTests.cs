@@ -191,6 +191,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FreeCoinButtonsTappedBeforeTheirStateArrivesDoNothing()
+        {
+            using (var run = new GameRun())
+            {
+                Home(run);
+                GUIManager.Destroy("AccountInfo");
+                GUIManager.Open("AccountInfo", "AccountInfo");
+                Assert.True(Find("AccountInfo/Diamondbutton").Click());
+                Find("HomeLayer/jiangchi").Click();
+                Assert.True(Find("JiangQuan/Diamondbutton").Click());
+                RunUntil(() => Find("JiangQuan/list").asList.numItems > 0, "the ticket periods");
+                Find("JiangQuan/list/2/button").Click();
+                Assert.True(Find("JiangQuanInfo/Diamondbutton").Click());
+                Assert.Null(GUIManager.GetView("MessageDialog"));
+                Assert.Equal(0, run.Count("POST /luckyday/api/ad/apply"));
+            }
+        }
+
+        [Fact]
         public void RewardedAdGoesThroughTheBridgeAndARefusedAdShowsItsMessage()
         {
             using (var run = new GameRun(null, "{\"ShowRewardAd\": {\"success\": 0, \"params\": \"广告加载失败\"}}"))
