@@ -339,7 +339,7 @@ public class CashOut : GUIBase {
         else if (target == btnduihuan)
         {
             // Checks run in order and stop at the first failure, so only one message shows.
-            if (CheckBindWechat() && CheckMoney() && CheckCashOutTimes() && CheckTask() && CheckRemain())
+            if (CheckBindWechat() && curData != null && CheckMoney() && CheckCashOutTimes() && CheckTask() && CheckRemain())
             {
                 CashOutTip t = GUIManager.Open<CashOutTip>("CashOut", "CashOutTip");
                 if (t != null)

@@ -75,6 +75,13 @@ namespace Game.Tests
                 GameRun.Find("CashOutBind/bindBtn").Click();
                 GameRun.RunUntil(() => GameManager.Instance.accountManager.hasBindWechat, "the WeChat binding");
 
+                // Bound, but the options have not arrived yet: nothing opens.
+                GUIManager.Destroy("CashOut");
+                GUIManager.Open("CashOut", "CashOut");
+                GameRun.Find("CashOut/duihuan").Click();
+                Assert.Null(GUIManager.GetView("CashOutTip"));
+                GameRun.RunUntil(() => GameRun.Find("CashOut/jinelist/2/amount2").text == "e", "the options again");
+
                 string[] refused = { "余额不足", "今日提现次数已达上限", "请先完成提现任务", "库存不足，明日再来" };
                 string[] buttons = { "0/amount1", "0/amount2", "0/amount3", "2/amount1" };
                 for (int i = 0; i < refused.Length; i++)
