@@ -148,8 +148,9 @@ public class Paihangbang : GUIBase
     void showPaiHang(int index)
     {
         c1.selectedIndex = index;
-        // Clears the old rows at once; the list count is reset only after the response arrives.
+        // Clears the old rows and the list at once; the new count is set when the response arrives.
         rankListData.Clear();
+        paihangList.numItems = 0;
         if (index == 0)
         {
             MonoBehaviourSingleton<HttpManager>.Instance.GetDataFromRomate<RomateData<RankData>>("https://platform-api.example/luckyday/api/score/today/rank"
@@ -184,8 +185,7 @@ public class Paihangbang : GUIBase
         }
         else
         {
-            // The yesterday response starts no countdown and skips the closed-panel check that the
-            // today branch has.
+            // The yesterday response starts no countdown.
             MonoBehaviourSingleton<HttpManager>.Instance.GetDataFromRomate<RomateData<RankData>>(
                 "https://platform-api.example/luckyday/api/score/yester/rank"
                 , Method.GET
@@ -194,6 +194,11 @@ public class Paihangbang : GUIBase
                 {
                     if (model.IsSuccess)
                     {
+                        if (GUIManager.GetView("Paihangbang") == null)
+                        {
+                            return;
+                        }
+
                         var data = model.Content;
                         rankMe = data.rankMe;
                         rankListData = data.scoreRanks;
@@ -242,6 +247,7 @@ public class Paihangbang : GUIBase
         }
         else
         {
+            commonItem.GetChild("award").visible = true;
             commonItem.GetChild("award").asLoader.url =
                 item_data.awardType == 16 ? "ui://Common/gold" : "ui://Common/quan";
             if (item_data.score >= 100000000)

@@ -270,13 +270,23 @@ namespace Game.Tests
                 Assert.Equal("2000", Text("Paihangbang/self/quannum"));
 
                 Find("Paihangbang/last").Click();
-                RunUntil(() => Text("Paihangbang/list/2/name") == "幸运玩家", "yesterday's ranking");
+                // Today's rows go at once, not only when yesterday's arrive.
+                Assert.Equal(0, Find("Paihangbang/list").asList.numItems);
+                RunUntil(() => Find("Paihangbang/list").asList.numItems > 2 && Text("Paihangbang/list/2/name") == "幸运玩家", "yesterday's ranking");
                 Assert.Equal(1, Find("Paihangbang").asCom.GetController("c1").selectedIndex);
                 Assert.Equal("3", Text("Paihangbang/self/num"));
                 Assert.Equal("3.8元", Text("Paihangbang/self/quannum"));
 
                 Find("Paihangbang/zuori").Click();
-                RunUntil(() => Text("Paihangbang/list/2/name") == "小锦鲤", "today's ranking again");
+                RunUntil(() => Find("Paihangbang/list").asList.numItems > 2 && Text("Paihangbang/list/2/name") == "小锦鲤", "today's ranking again");
+
+                // Closed while yesterday's ranking is on its way: the reply leaves the closed panel alone.
+                Find("Paihangbang/last").Click();
+                Find("Paihangbang/close").Click();
+                RunUntil(() => run.Count("GET /luckyday/api/score/yester/rank") == 2, "yesterday's request");
+                System.Threading.Thread.Sleep(500);
+                Run(0.5f);
+                Assert.Empty(EngineLoop.Exceptions);
             }
         }
 
