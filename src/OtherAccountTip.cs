@@ -43,6 +43,7 @@ public class OtherAccountTip : GUIBase
     protected override void OnDestroy()
     {
         base.OnDestroy();
+        MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("other_account_cd");
     }
 
     public void Init(string code)

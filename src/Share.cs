@@ -121,6 +121,7 @@ public class Share : GUIBase
         GameObject.Destroy(renderTexture);
 
         byte[] bytes = tex.EncodeToPNG();
+        GameObject.Destroy(tex);
         // Always the same file name, so each capture overwrites the previous one.
         string path = Application.persistentDataPath + "/Screenshot.png";
         System.IO.File.WriteAllBytes(path, bytes);
