@@ -191,6 +191,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FreeCoinButtonsTappedBeforeTheirStateArrivesDoNothing()
+        {
+            using (var run = new GameRun())
+            {
+                Home(run);
+                GUIManager.Destroy("AccountInfo");
+                GUIManager.Open("AccountInfo", "AccountInfo");
+                Assert.True(Find("AccountInfo/Diamondbutton").Click());
+                Find("HomeLayer/jiangchi").Click();
+                Assert.True(Find("JiangQuan/Diamondbutton").Click());
+                RunUntil(() => Find("JiangQuan/list").asList.numItems > 0, "the ticket periods");
+                Find("JiangQuan/list/2/button").Click();
+                Assert.True(Find("JiangQuanInfo/Diamondbutton").Click());
+                Assert.Null(GUIManager.GetView("MessageDialog"));
+                Assert.Equal(0, run.Count("POST /luckyday/api/ad/apply"));
+            }
+        }
+
+        [Fact]
         public void RewardedAdGoesThroughTheBridgeAndARefusedAdShowsItsMessage()
         {
             using (var run = new GameRun(null, "{\"ShowRewardAd\": {\"success\": 0, \"params\": \"广告加载失败\"}}"))
@@ -251,13 +270,23 @@ namespace Game.Tests
                 Assert.Equal("2000", Text("Paihangbang/self/quannum"));
 
                 Find("Paihangbang/last").Click();
-                RunUntil(() => Text("Paihangbang/list/2/name") == "幸运玩家", "yesterday's ranking");
+                // Today's rows go at once, not only when yesterday's arrive.
+                Assert.Equal(0, Find("Paihangbang/list").asList.numItems);
+                RunUntil(() => Find("Paihangbang/list").asList.numItems > 2 && Text("Paihangbang/list/2/name") == "幸运玩家", "yesterday's ranking");
                 Assert.Equal(1, Find("Paihangbang").asCom.GetController("c1").selectedIndex);
                 Assert.Equal("3", Text("Paihangbang/self/num"));
                 Assert.Equal("3.8元", Text("Paihangbang/self/quannum"));
 
                 Find("Paihangbang/zuori").Click();
-                RunUntil(() => Text("Paihangbang/list/2/name") == "小锦鲤", "today's ranking again");
+                RunUntil(() => Find("Paihangbang/list").asList.numItems > 2 && Text("Paihangbang/list/2/name") == "小锦鲤", "today's ranking again");
+
+                // Closed while yesterday's ranking is on its way: the reply leaves the closed panel alone.
+                Find("Paihangbang/last").Click();
+                Find("Paihangbang/close").Click();
+                RunUntil(() => run.Count("GET /luckyday/api/score/yester/rank") == 2, "yesterday's request");
+                System.Threading.Thread.Sleep(500);
+                Run(0.5f);
+                Assert.Empty(EngineLoop.Exceptions);
             }
         }
 
