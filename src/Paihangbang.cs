@@ -339,6 +339,11 @@ public class Paihangbang : GUIBase
             {
                 if (model.IsSuccess)
                 {
+                    // The reply can arrive after the panel is closed; its widgets are then left alone.
+                    if (GUIManager.GetView("Paihangbang") == null)
+                    {
+                        return;
+                    }
                     freeCoinsData = model.Content;
                     RefreshFreeBtn();
                 }

@@ -224,6 +224,11 @@ public class TaskPop : GUIBase
             {
                 if (model.IsSuccess)
                 {
+                    // The reply can arrive after the popup is closed; its widgets are then left alone.
+                    if (GUIManager.GetView("TaskPop") == null)
+                    {
+                        return;
+                    }
                     freeCoinsData = model.Content;
                     RefreshFreeBtn();
                 }

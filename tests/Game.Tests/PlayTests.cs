@@ -250,6 +250,16 @@ namespace Game.Tests
 
                 Find("TaskPop/list/1/tasklist/1/go").Click();
                 Assert.Null(GUIManager.GetView("TaskPop"));
+
+                // Closed as soon as it opens: its free-coin reply leaves the closed popup alone.
+                int states = run.Count("GET /luckyday/api/free-award/gold");
+                Find("AccountInfo/task").Click();
+                RunUntil(() => GUIManager.GetView("TaskPop") != null, "the task window again");
+                Find("AccountInfo/guaguaka").Click();
+                RunUntil(() => run.Count("GET /luckyday/api/free-award/gold") == states + 1, "its free-coin state");
+                System.Threading.Thread.Sleep(500);
+                Run(0.5f);
+                Assert.Empty(EngineLoop.Exceptions);
             }
         }
 
@@ -280,8 +290,11 @@ namespace Game.Tests
                 Find("Paihangbang/zuori").Click();
                 RunUntil(() => Find("Paihangbang/list").asList.numItems > 2 && Text("Paihangbang/list/2/name") == "小锦鲤", "today's ranking again");
 
-                // Closed while yesterday's ranking is on its way: the reply leaves the closed panel alone.
+                // Closed while yesterday's ranking, or a new panel's free-coin state, is on its way:
+                // the replies leave the closed panel alone.
                 Find("Paihangbang/last").Click();
+                Find("Paihangbang/close").Click();
+                Find("HomeLayer/meiribang/meiribang").Click();
                 Find("Paihangbang/close").Click();
                 RunUntil(() => run.Count("GET /luckyday/api/score/yester/rank") == 2, "yesterday's request");
                 System.Threading.Thread.Sleep(500);
