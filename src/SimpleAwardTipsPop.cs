@@ -40,10 +40,10 @@ public class SimpleAwardTipsPop : GUIBase
     public void showInfo(int icon, int num)
     {
         this.photo.url = $"ui://AwardTipsPop/{icon}";
-        this.number.text = icon == 17 ? (num / 100d).ToString() : num.ToString();
+        this.number.text = num.ToString();
         if (icon == 17)
         {
-            number.text = number.text + "元";
+            number.text = GetRealCount(icon, num);
         }
         else if (icon != 16 && icon != 17)
         {
