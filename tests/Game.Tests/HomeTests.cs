@@ -254,8 +254,7 @@ namespace Game.Tests
                 Assert.Equal("2.5元", Find("SimpleAwardTipsPop/di/title").text);
                 Find("SimpleAwardTipsPop/sure").Click();
 
-                Find("HomeLayer/jiangchi").Click();
-                RunUntil(() => GUIManager.GetView("JiangQuan") != null && Find("JiangQuan/list").asList.numItems > 0, "the ticket periods");
+                PlayTests.OpenTickets();
                 Find("JiangQuan/list/3/button").Click();
                 Assert.Equal(Find("JiangQuan/list/3/state").text, "待开奖:" + Find("AwardTipsPop/di/time").text);
             }

@@ -30,7 +30,7 @@ namespace Game.Tests
         }
 
         /// <summary>Opens the ticket list from home and, when index >= 0, that period.</summary>
-        private static void OpenTickets(int index = -1)
+        internal static void OpenTickets(int index = -1)
         {
             Find("HomeLayer/jiangchi").Click();
             RunUntil(() => GUIManager.GetView("JiangQuan") != null && Find("JiangQuan/list").asList.numItems > 0, "the ticket periods");
