@@ -47,13 +47,13 @@ public class GameUpdaterManager : ManagerTemplateBase<GameUpdaterManager>
         // runs.
         if (!GameLauncher.Instance.isPublished)
             return;
-        gameConfPath = System.IO.Path.Combine(Utility.persistentDataPath, gameConf);
-        InternalConfPath = System.IO.Path.Combine(Utility.streamingAsset, gameConf);
-        platformPath = System.IO.Path.Combine(Utility.persistentDataPath, Utility.PlatformName);
-        TextAsset t = Resources.Load<TextAsset>("GameConfig");
+        gameConfPath = Path.Combine(Utility.persistentDataPath, gameConf);
+        InternalConfPath = Path.Combine(Utility.streamingAsset, gameConf);
+        platformPath = Path.Combine(Utility.persistentDataPath, Utility.PlatformName);
+        TextAsset gameConfig = Resources.Load<TextAsset>("GameConfig");
         // Message texts come from the GameConfig resource by numeric key. A missing key throws
         // KeyNotFoundException when that message is used.
-        m_logConfig = JsonConvert.DeserializeObject<Dictionary<string, string>>(t.text);
+        m_logConfig = JsonConvert.DeserializeObject<Dictionary<string, string>>(gameConfig.text);
         StartCoroutine(ReadGameConf());
 
 
@@ -276,13 +276,12 @@ public class GameUpdaterManager : ManagerTemplateBase<GameUpdaterManager>
             }
             else
             {
-                WebDownLoaded wdl = operation.data;
-                m_requestInfo = ParseRequestInfo(wdl.text);
+                m_requestInfo = ParseRequestInfo(operation.data.text);
 
-                int num = GameConvert.IntConvert(gameConfData.pack_version);
+                int localPackVersion = GameConvert.IntConvert(gameConfData.pack_version);
                 // Only a maxVersion above the local pack_version queues downloads. The new
                 // pack_version is kept in memory here until Complete saves it.
-                if (m_requestInfo.packversion > num)
+                if (m_requestInfo.packversion > localPackVersion)
                 {
                     ParsePatchesList();
                     gameConfData.pack_version = m_requestInfo.packversion.ToString();
@@ -302,37 +301,37 @@ public class GameUpdaterManager : ManagerTemplateBase<GameUpdaterManager>
     /// </summary>
     void ParsePatchesList()
     {
-        string text = string.Format("{0}{1}", clientConfData.res_url, gameConfData.app_version);
-        string t = Path.Combine(platformPath, gameConfData.app_version);
+        string patchUrl = string.Format("{0}{1}", clientConfData.res_url, gameConfData.app_version);
+        string patchDir = Path.Combine(platformPath, gameConfData.app_version);
         string key;
-        int num = GameConvert.IntConvert(gameConfData.pack_version);
+        int packVersion = GameConvert.IntConvert(gameConfData.pack_version);
         long totalSize = 0L;
-        if (num == 0)
+        if (packVersion == 0)
         {
             key = string.Format("{0}-{1}.zip", 0, m_requestInfo.packversion);
-            RequestFileInfo fi2 = this.m_requestInfo.filelist.Find((RequestFileInfo p) => p.name == key);
-            ZipAssetManager.Enqueue(fi2);
+            RequestFileInfo fileInfo = m_requestInfo.filelist.Find((RequestFileInfo p) => p.name == key);
+            ZipAssetManager.Enqueue(fileInfo);
             // The same file info goes into both queues, so every downloaded archive is later
             // unzipped.
-            HttpRequestManager.EnqueueRequest(fi2, text, t);
+            HttpRequestManager.EnqueueRequest(fileInfo, patchUrl, patchDir);
         }
         else
         {
-            for (int i = num + 1; i <= m_requestInfo.packversion; i++)
+            for (int i = packVersion + 1; i <= m_requestInfo.packversion; i++)
             {
                 key = string.Format("{0}.zip", i);
-                RequestFileInfo fi = m_requestInfo.filelist.Find((RequestFileInfo p) => p.name == key);
-                ZipAssetManager.Enqueue(fi);
-                HttpRequestManager.EnqueueRequest(fi, text, t);
+                RequestFileInfo fileInfo = m_requestInfo.filelist.Find((RequestFileInfo p) => p.name == key);
+                ZipAssetManager.Enqueue(fileInfo);
+                HttpRequestManager.EnqueueRequest(fileInfo, patchUrl, patchDir);
             }
         }
         totalSize = HttpRequestManager.totalSize;
         if (totalSize > 0L)
         {
             // Bytes are shown as MB with two decimals: 3145728 bytes gives 3.
-            double num2 = Math.Round((totalSize / (1024.0 * 1024.0)), 2);
-            double num3 = Math.Round((HttpRequestManager.loadedSize / (1024.0 * 1024.0)), 2);
-            string log = string.Format(m_logConfig["10004"], num3 + "M/" + num2);
+            double totalMB = Math.Round((totalSize / (1024.0 * 1024.0)), 2);
+            double loadedMB = Math.Round((HttpRequestManager.loadedSize / (1024.0 * 1024.0)), 2);
+            string log = string.Format(m_logConfig["10004"], loadedMB + "M/" + totalMB);
             SetState(UpdaterState.ResReady, log);
         }
         else
