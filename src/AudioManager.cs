@@ -40,8 +40,7 @@ public class AudioManager : ManagerTemplateBase<AudioManager>
         {
             if (!mPAudio[i].isPlaying)
             {
-                freeAu = mPAudio[i];
-                return freeAu;
+                return mPAudio[i];
             }
         }
         freeAu = transform.gameObject.AddComponent<AudioSource>();
@@ -148,8 +147,7 @@ public class AudioManager : ManagerTemplateBase<AudioManager>
         {
             return CacheManager.Instance.Get<AudioClip>(clipName);
         }
-        AudioClip ac = null;
-        ac = AssetLoadManager.LoadAsset<AudioClip>("audio/audio.bundle", clipName);
+        AudioClip ac = AssetLoadManager.LoadAsset<AudioClip>("audio/audio.bundle", clipName);
         CacheManager.Instance.Add<AudioClip>(clipName, ac);
         return ac;
     }

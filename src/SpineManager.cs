@@ -76,7 +76,7 @@ public class SpineManager : ManagerTemplateBase<SpineManager>
 
         // For example, "Fish" loads asset "Fish_SkeletonData" from "spine/fish.bundle".
         // LoadSpineObj does not lower-case its path.
-        string resPath = string.Format("spine/{0}.bundle", skeletonname.ToString().ToLower());
+        string resPath = string.Format("spine/{0}.bundle", skeletonname.ToLower());
         Spine.Unity.SkeletonDataAsset skeletonData = AssetLoadManager.LoadAsset<Spine.Unity.SkeletonDataAsset>(resPath,skeletonname + "_SkeletonData");
         if (null == skeletonData)
             return;
