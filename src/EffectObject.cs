@@ -225,7 +225,7 @@ public class EffectObject
     /// <param name="prefab"></param>
     private void InstantiateModel(GameObject prefab, bool have)
     {
-        modelGo = GameObject.Instantiate(prefab) as GameObject;
+        modelGo = GameObject.Instantiate(prefab);
         modelGo.SetActive(true);
         modelTrans = modelGo.transform;
         modelTrans.SetParent(FightWorldState.Layer[50]);

@@ -47,7 +47,7 @@ public class IconObject
             string[] contents = assetName.Split('_');
             if (contents.Length < 2)
             {
-                assetBundlePath = string.Format("ui/tex_{0}.bundle", assetName).ToLower(); ;
+                assetBundlePath = string.Format("ui/tex_{0}.bundle", assetName).ToLower();
                 assetLoadOperation = AssetLoadManager.LoadAssetAsync(assetBundlePath, assetName, typeof(Texture2D));
             }
             else

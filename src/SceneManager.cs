@@ -147,10 +147,10 @@ public class SceneManager : ManagerTemplateBase<SceneManager>
         // For example, "HomeScene" gives "scene/scene_homescene.bundle". UnLoadLastSceneAsset
         // builds the same path, so the two formats must stay in step.
         string resPath = string.Format("scene/scene_{0}.bundle", sceneName.ToLower());
-        AssetLoadOperation m_operation = AssetLoadManager.LoadLevelAsync(resPath, sceneName, false);
-        while (!m_operation.IsDone())
+        AssetLoadOperation operation = AssetLoadManager.LoadLevelAsync(resPath, sceneName, false);
+        while (!operation.IsDone())
         {
-            Progress = m_operation.Progress;
+            Progress = operation.Progress;
             transLayer.SetProgress(Progress, string.Empty);
             yield return null;
         }
