@@ -16,7 +16,7 @@ public class IconGLoader : GLoader
         icon = iconObject = IconManager.LoadIcon(url, texture => OnLoadSuccess(icon, texture), OnLoadFail);
     }
 
-    protected override void FreeExternal(FairyGUI.NTexture texture)
+    protected override void FreeExternal(NTexture texture)
     {
         DisposeIcon();
     }
