@@ -27,9 +27,6 @@ public class ChangeRoomData
             roomPlayers item = _roomPlayers[i];
             if (_playerExtras != null && i < _playerExtras.Count)
             {
-                playerExtras pe = _playerExtras[i];
-                item.isNobe = pe.isNoble;
-                item.skinId = pe.skinid;
                 playerExtras ex = _playerExtras[i];
                 item.isNobe = ex.isNoble;
                 item.skinId = ex.skinid;
