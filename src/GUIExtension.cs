@@ -17,7 +17,6 @@ public class GUIExtension
 
 	public static string UBB_Parser(string content)
 	{
-		string tmp=UBBExtension.inst.Parse(content);
-		return tmp;
+		return UBBExtension.inst.Parse(content);
 	}
 }
