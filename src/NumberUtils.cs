@@ -36,8 +36,8 @@ public class NumberUtils
         {
             // Random.Range with int bounds excludes the upper bound, so every index stays inside
             // the character set.
-            int num = UnityEngine.Random.Range(0, chars.Count());
-            builder.Append(chars.ElementAt(num));
+            int index = UnityEngine.Random.Range(0, chars.Count());
+            builder.Append(chars.ElementAt(index));
         }
 
         return builder.ToString();
@@ -109,8 +109,7 @@ public class NumberUtils
         // and trailing zeros trimmed; 123456789 gives "1.23亿".
         if (coin >= 100000000)
         {
-            double ch = Math.Round((coin / (100000000f)), 2);
-            real = ch.ToString("0.##") + "亿";
+            real = Math.Round((coin / (100000000f)), 2).ToString("0.##") + "亿";
         }
         else if (coin >= 10000)
         {
