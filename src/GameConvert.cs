@@ -38,10 +38,10 @@ public static class GameConvert
     public static double DoubleConvert(object value)
     {
         string text = StringConvert(value).Trim();
-        bool flag;
-        if (bool.TryParse(text, out flag))
+        bool parsed;
+        if (bool.TryParse(text, out parsed))
         {
-            return flag ? 1 : 0;
+            return parsed ? 1 : 0;
         }
         double number;
         if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number)
@@ -57,8 +57,8 @@ public static class GameConvert
     /// </summary>
     public static bool BoolConvert(object value)
     {
-        bool flag;
-        return bool.TryParse(StringConvert(value).Trim(), out flag) ? flag : DoubleConvert(value) != 0;
+        bool parsed;
+        return bool.TryParse(StringConvert(value).Trim(), out parsed) ? parsed : DoubleConvert(value) != 0;
     }
 
     /// <summary>
