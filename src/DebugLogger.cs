@@ -162,7 +162,7 @@ public static class DebugLogger
     }
 
     /// <summary>
-    /// Writes::Warning on the Unity Logger.
+    /// Writes a warning on the Unity Logger.
     /// </summary>
     /// <param name="message"></param>
     /// <param name="context"></param>
@@ -223,7 +223,7 @@ public static class DebugLogger
     }
 
     /// <summary>
-    /// Writes::Warning on the Unity Logger.
+    /// Writes a warning on the Unity Logger.
     /// </summary>
     /// <param name="context"></param>
     /// <param name="format"></param>
