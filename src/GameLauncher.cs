@@ -15,8 +15,7 @@ public class GameLauncher : MonoBehaviour
     {
         get
         {
-            ProtocolEnum protocol = Protocol;
-            switch (protocol)
+            switch (Protocol)
             {
                 case ProtocolEnum.HTTP:
                     return "http://";
