@@ -34,14 +34,14 @@ public class BuryingPoint : ManagerTemplateBase<BuryingPoint>
     public void NewBuryingPoint(string id, object data = null)
     {
         object puserinfo;
-        int locaGoldCoin = MonoBehaviourSingleton<GameManager>.Instance.accountManager == null ? 0 : MonoBehaviourSingleton<GameManager>.Instance.accountManager.goldCoin;
-        string locaRmb = MonoBehaviourSingleton<GameManager>.Instance.accountManager == null ? "" : MonoBehaviourSingleton<GameManager>.Instance.accountManager.coinRmb;
+        int goldCoin = MonoBehaviourSingleton<GameManager>.Instance.accountManager == null ? 0 : MonoBehaviourSingleton<GameManager>.Instance.accountManager.goldCoin;
+        string coinRmb = MonoBehaviourSingleton<GameManager>.Instance.accountManager == null ? "" : MonoBehaviourSingleton<GameManager>.Instance.accountManager.coinRmb;
         if (data == null)
         {
             puserinfo = new
             {
-                coin_value = locaGoldCoin,
-                money_value = locaRmb,
+                coin_value = goldCoin,
+                money_value = coinRmb,
             };
         }
         else
@@ -50,17 +50,15 @@ public class BuryingPoint : ManagerTemplateBase<BuryingPoint>
             {
                 map[kv.Key] = null;
             }
-            PropertyInfo[] propertys = data.GetType().GetProperties();
-            foreach (PropertyInfo Property in propertys)
+            PropertyInfo[] properties = data.GetType().GetProperties();
+            foreach (PropertyInfo property in properties)
             {
-                var key = Property.Name;
-                var value1 = Property.GetValue(data, null);
-                map[key] = value1;
+                map[property.Name] = property.GetValue(data, null);
             }
             puserinfo = new
             {
-                coin_value = locaGoldCoin,
-                money_value = locaRmb,
+                coin_value = goldCoin,
+                money_value = coinRmb,
                 theme_id = map["theme_id"],
                 ticket_id = map["ticket_id"],
                 task_type = map["task_type"],
@@ -92,10 +90,10 @@ public class BuryingPoint : ManagerTemplateBase<BuryingPoint>
     }
     IEnumerator Send(object sendMessage)
     {
-        List<IMultipartFormSection> headersList = new List<IMultipartFormSection>();
-        headersList.Add(new MultipartFormDataSection("appName", "YOUR_APP_NAME"));
-        headersList.Add(new MultipartFormDataSection("json", JsonConvert.SerializeObject(sendMessage)));
-        UnityWebRequest www = UnityWebRequest.Post("https://log-center.example/am/log/v1/json", headersList);
+        List<IMultipartFormSection> formSections = new List<IMultipartFormSection>();
+        formSections.Add(new MultipartFormDataSection("appName", "YOUR_APP_NAME"));
+        formSections.Add(new MultipartFormDataSection("json", JsonConvert.SerializeObject(sendMessage)));
+        UnityWebRequest www = UnityWebRequest.Post(NetUrls.maidian, formSections);
         www.certificateHandler = new AcceptAllCertificatesSignedWithASpecificKeyPublicKey();
         yield return www.SendWebRequest();
         www.Dispose();
