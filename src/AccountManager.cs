@@ -263,10 +263,10 @@ public class AccountManager
 
     private void onHeartBeat(GameEventTypes eventType, params object[] args)
     {
-        HttpHeartBeatData heart = args[0] as HttpHeartBeatData;
+        HttpHeartBeatData heartBeat = args[0] as HttpHeartBeatData;
         // A zero timestamp from the heartbeat falls back to the local clock in Unix milliseconds, so
         // the value is never left at zero after a heartbeat.
-        _serverTimestamp = heart.timestamp == 0 ? TimerTool.GetUnixTime(DateTime.Now) * 1000 : heart.timestamp;
+        _serverTimestamp = heartBeat.timestamp == 0 ? TimerTool.GetUnixTime(DateTime.Now) * 1000 : heartBeat.timestamp;
     }
 
     public long serverTimestamp
@@ -477,8 +477,8 @@ public class AccountManager
                 // Code 104 opens the account choice window instead of a plain alert.
                 if (GameConvert.IntConvert(data["code"]) == 104)
                 {
-                    ChooseAccount cho = GUIManager.Open<ChooseAccount>("BindWechat", "ChooseAccount");
-                    cho?.Init(data["message"]);
+                    ChooseAccount chooseAccount = GUIManager.Open<ChooseAccount>("BindWechat", "ChooseAccount");
+                    chooseAccount?.Init(data["message"]);
                 }else
                     AlertUtils.Instance.OpenFloatAlert(data["message"]);
             }
