@@ -105,7 +105,7 @@ public class GameManager : ManagerTemplateBase<GameManager> {
         // The timestamp is in milliseconds: Unix seconds times 1000.
         var query = new { deviceId = deviceId, adConfigId = id, timeStamp = TimerTool.GetUnixTime(DateTime.Now)*1000 };
         var body = new { token = userInfo.kv, sign = EncyrptUtils.encodeQuery(query) };
-        MonoBehaviourSingleton<HttpManager>.Instance.GetDataFromRomate<RomateData<AdInfoData>>("https://platform-api.example/luckyday/api/ad/apply", Method.POST,body, (model) =>
+        MonoBehaviourSingleton<HttpManager>.Instance.GetDataFromRomate<RomateData<AdInfoData>>(NetUrls.GetAdInfos, Method.POST,body, (model) =>
         {
             if (model.IsSuccess)
             {
@@ -137,7 +137,7 @@ public class GameManager : ManagerTemplateBase<GameManager> {
     /// 检查有没有新版本
     /// </summary>
     public void CheckUpdate(Callback<bool> cbk = null) {
-        MonoBehaviourSingleton<HttpManager>.Instance.GetDataFromRomate<RomateData<UpdateData>>("https://sdk-api.example/platform/api/app/version", Method.POST, new { }, (model) =>
+        MonoBehaviourSingleton<HttpManager>.Instance.GetDataFromRomate<RomateData<UpdateData>>(NetUrls.CheckUpdate, Method.POST, new { }, (model) =>
         {
             if (model.IsSuccess)
             {
