@@ -24,7 +24,7 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
     {
         // Root folder for disk caching. DownloadForCache writes only beneath it, inside the
         // subfolder the caller passes as path.
-        cachePath = UnityEngine.Application.persistentDataPath + "/Cache";
+        cachePath = Application.persistentDataPath + "/Cache";
     }
 
     /// <summary>
@@ -101,9 +101,9 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
     public void GetAudioFormUrl(string url, AudioType type, Action<UnityWebRequest> callback)
     {
         // callback runs only on success; a network or HTTP error is never reported to it.
-        StartCoroutine(DownloadAudio(url, type, (weq) =>
+        StartCoroutine(DownloadAudio(url, type, (request) =>
         {
-            callback.Invoke(weq);
+            callback.Invoke(request);
         }));
     }
 
@@ -142,12 +142,12 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
         {
             string type = url.Split('.')[url.Split('.').Length - 1];
             string resName = url.Substring(0, url.LastIndexOf(".")).Replace("http://", "").Replace("https://", "");
-            string Path = System.IO.Path.Combine(this.cachePath, path);
-            string file_path = System.IO.Path.Combine(Path, string.Format("{0}.{1}", resName, type));
+            string folder = System.IO.Path.Combine(this.cachePath, path);
+            string file_path = System.IO.Path.Combine(folder, string.Format("{0}.{1}", resName, type));
 
             // Nothing is cached when there is no subfolder, or when a rooted or ".." name would
             // land outside cachePath/path. The download still counts as a success.
-            if (string.IsNullOrEmpty(path) || !IsInsideFolder(Path, file_path))
+            if (string.IsNullOrEmpty(path) || !IsInsideFolder(folder, file_path))
                 callback(true, www);
             else
             {
@@ -281,7 +281,7 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
                         www.SetRequestHeader("Repeated-Submission", nonce);
                         // The device number is sent only to one host, matched by a substring of
                         // the url.
-                        if (url.Contains("https://sdk-api.example"))
+                        if (url.Contains(NetUrls.platformUrl))
                         {
                             www.SetRequestHeader("App-DeviceNum", LocalDataManager.Instance.appInfo.deviceId);
                         }
@@ -337,8 +337,8 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
                     {
                         // data always goes out as a JSON body; a null data serializes to the text
                         // "null".
-                        string dd = JsonConvert.SerializeObject(data);
-                        byte[] postBytes = Encoding.UTF8.GetBytes(dd);
+                        string json = JsonConvert.SerializeObject(data);
+                        byte[] postBytes = Encoding.UTF8.GetBytes(json);
                         www.uploadHandler = new UploadHandlerRaw(postBytes);
                         www.downloadHandler = new DownloadHandlerBuffer();
                         
@@ -350,7 +350,7 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
                         www.SetRequestHeader("Authorization", LocalDataManager.Instance.AccessToken);
                         var nonce = TimerTool.GetTimeSpan(DateTime.Now);
                         www.SetRequestHeader("Repeated-Submission", nonce);
-                        if (url.Contains("https://sdk-api.example"))
+                        if (url.Contains(NetUrls.platformUrl))
                         {
                             www.SetRequestHeader("App-DeviceNum", LocalDataManager.Instance.appInfo.deviceId);
                         }
