@@ -41,11 +41,11 @@ public class ProxyManager : ManagerTemplateBase<ProxyManager>
     public void CallBack(string s)
     {
         Dictionary<string, object> data = ParseJavaParam(s);
-        ProxyDefine ProxyDefine = (ProxyDefine)GameConvert.IntConvert(data["code"]);
-        if (callbackdic.ContainsKey(ProxyDefine))
+        ProxyDefine proxyCode = (ProxyDefine)GameConvert.IntConvert(data["code"]);
+        if (callbackdic.ContainsKey(proxyCode))
         {
-            callbackdic[ProxyDefine].Invoke(GameConvert.IntConvert(data["success"]), data["params"].ToString());
-            callbackdic.Remove(ProxyDefine);
+            callbackdic[proxyCode].Invoke(GameConvert.IntConvert(data["success"]), data["params"].ToString());
+            callbackdic.Remove(proxyCode);
         }
     }
 
@@ -77,17 +77,17 @@ public class ProxyManager : ManagerTemplateBase<ProxyManager>
             return;
         }
         GUIManager.DestroyAllExcept(new List<string>() { "HomeLayer", "AccountInfo" });
-        // The string s must look like "first/second", or p[1] throws. The second part picks the
+        // The string s must look like "first/second", or names[1] throws. The second part picks the
         // AccountInfo tab: TaskPop, My, or guaguaka for anything else.
-        string[] p = s.Split('/');
+        string[] names = s.Split('/');
         AccountInfo account = GUIManager.GetView<AccountInfo>("AccountInfo");
         if (account != null)
         {
-            if (p[1] == ("TaskPop"))
+            if (names[1] == "TaskPop")
             {
                 account.task.FireClick(true);
             }
-            else if (p[1] == ("My"))
+            else if (names[1] == "My")
             {
                 account.my.FireClick(true);
 
@@ -97,7 +97,7 @@ public class ProxyManager : ManagerTemplateBase<ProxyManager>
                 account.guaguaka.FireClick(true);
             }
         }
-        GUIManager.Open(p[0], p[1]);
+        GUIManager.Open(names[0], names[1]);
     }
 
 
