@@ -156,7 +156,6 @@ public class WebRequestManager:ManagerTemplateBase<WebRequestManager>
 		// enumerated.
 		foreach(string key in m_keysToRemove)  //正式从字典移除
 		{
-			var task=m_WebDownLoadTasks[key];
 			m_WebDownLoadTasks.Remove(key);
 		}
 		m_keysToRemove.Clear();

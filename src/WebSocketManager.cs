@@ -207,8 +207,8 @@ public class WebSocketManager : ManagerTemplateBase<WebSocketManager>
             return;
         }
         // parseReceive is optional; it is looked up by name and must take no parameters.
-        var meth = cobj.GetType().GetMethod("parseReceive");
-        meth?.Invoke(cobj, null);
+        var parseReceive = cobj.GetType().GetMethod("parseReceive");
+        parseReceive?.Invoke(cobj, null);
         GameEventManager.RaiseEvent((GameEventTypes)messageId, cobj);
     }
 
@@ -283,8 +283,7 @@ public class WebSocketManager : ManagerTemplateBase<WebSocketManager>
                     chs[i] = BitConverter.ToChar(data, readIndex);
                     readIndex += 2;
                 }
-                object str = new string(chs);
-                return str;
+                return new string(chs);
             // Object fields take no bytes and decode as null; they hold values set after decoding,
             // such as in parseReceive.
             case "Object":
