@@ -87,10 +87,10 @@ public class WebSocketManager : ManagerTemplateBase<WebSocketManager>
     /// </summary>
     private void setObject(ref byte[] source, object data)
     {
-        List<System.Reflection.FieldInfo> keyValues = new List<System.Reflection.FieldInfo>(data.GetType().GetFields());
-        for (int i = 0; i < keyValues.Count; ++i)
+        List<System.Reflection.FieldInfo> fields = new List<System.Reflection.FieldInfo>(data.GetType().GetFields());
+        for (int i = 0; i < fields.Count; ++i)
         {
-            System.Reflection.FieldInfo item = keyValues[i];
+            System.Reflection.FieldInfo item = fields[i];
             string type = item.FieldType.Name;
             object objData = item.GetValue(data);
             byte[] arrData = setObject(type, objData);
