@@ -1,60 +1,130 @@
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.Networking;
 
-public class GameLauncher : MonoBehaviour
+public class EngineLauncher : MonoBehaviourSingleton<EngineLauncher>
 {
-    public static GameLauncher Instance;
-    public bool isPublished;
-    public int userid;
-    public string token="";
-
-    public ProtocolEnum Protocol;
-
-    public string prefixProtocol
+    /// <summary>
+    /// Frame rate, background running and screen sleep are set once here before any state runs.
+    /// </summary>
+    protected override void Awake()
     {
-        get
+        base.Awake();
+
+        Application.runInBackground = true;
+        Application.targetFrameRate = 60;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
+        FairyGUI.UIConfig.defaultFont = "defaultTTF";
+    }
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        InitInstance();
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        switch (GameStateManager.CurrentStateType)
         {
-            ProtocolEnum protocol = Protocol;
-            switch (protocol)
-            {
-                case ProtocolEnum.HTTP:
-                    return "http://";
-                case ProtocolEnum.HTTPS:
-                    return "https://";
-                default:
-                    return "http://";
-            }
+            case StateEnum.VERSION:
+                {
+                    // Unpublished builds skip the update check and go straight to config loading.
+                    if (!GameLauncher.Instance.isPublished)
+                    {
+                        GameStateManager.ChangeState(StateEnum.CFGLOAD);
+                        return;
+                    }
+
+                    // Published builds wait in VERSION each frame until the updater reports done.
+                    if (GameUpdaterManager.isDone)
+                    {
+                        GameStateManager.ChangeState(StateEnum.CFGLOAD);
+
+                    }
+                    break;
+                }
+            case StateEnum.CFGLOAD:
+                {
+                    //加载本地缓存配置
+
+                    if (LocalDataManager.Instance.isDone)
+                    {
+                        GameStateManager.ChangeState(StateEnum.LOGIN);
+                        DoNext();
+                    }
+                    break;
+                }
         }
     }
-    [EnumFlags]
-    public DebugLevel debugLevel;
-
-    void Awake()
+    /// <summary>
+    /// Game-level managers are created only after local data is loaded, then the startup window
+    /// opens.
+    /// </summary>
+    void DoNext()
     {
-        // The static Instance is set on every Awake, so the last GameLauncher to wake replaces it.
-        Instance = this;
+        MonoBehaviourSingleton<SpineManager>.CreateInstance();
+        MonoBehaviourSingleton<AudioManager>.CreateInstance();
+        MonoBehaviourSingleton<SceneManager>.CreateInstance();
+        MonoBehaviourSingleton<GameManager>.CreateInstance();
+        MonoBehaviourSingleton<ProxyManager>.Instance.load();
+        GUIManager.Open("Qidong", "Qidong");
+    }
 
-        // Debug level is applied before the engine launcher starts, so its startup logging uses
-        // it.
-        DebugLogger.debugLevel = debugLevel;
+    /// <summary>
+    /// 管理类不依赖于场景，所以直接放到这边初始化了
+    /// </summary>
+    void InitInstance()
+    {
+        // Core managers are created in this order before the asset bundle preload, which relies on
+        // them.
+        ExceptHandler.Init(@"");
+        MonoBehaviourSingleton<GameStateManager>.CreateInstance();
+        MonoBehaviourSingleton<WebRequestManager>.CreateInstance();
+        MonoBehaviourSingleton<HttpRequestManager>.CreateInstance();
+        MonoBehaviourSingleton<ZipAssetManager>.CreateInstance();
+        if (GameLauncher.Instance.isPublished)
+            MonoBehaviourSingleton<GameUpdaterManager>.CreateInstance();
 
-        DontDestroyOnLoad(this);
-        // Creating the engine launcher here starts the manager setup and the startup state loop.
-        MonoBehaviourSingleton<EngineLauncher>.CreateInstance();
+        MonoBehaviourSingleton<GameEventManager>.CreateInstance();
+
+        MonoBehaviourSingleton<AssetLoadManager>.CreateInstance();
+        MonoBehaviourSingleton<GUIManager>.CreateInstance();
+        MonoBehaviourSingleton<IconManager>.CreateInstance();
+
+        //需要设置加载路径
+        GUIManager.PreLoadAssetBundle();
+
+
+        LocalDataManager.Instance.Init();
+        AddApplicationListener();
 
     }
-    public enum ProtocolEnum
+    void AddApplicationListener()
     {
-        /// <summary>
-        /// http
-        /// </summary>
-        HTTP,
-        /// <summary>
-        /// https
-        /// </summary>
-        HTTPS
+        // Kept across scene loads so the FPS panel and reconnect listener persist.
+        var appGO = new GameObject();
+        appGO.name = "appGameObject";
+        appGO.AddComponent<DontDestoryComponent>();
+
+        //添加一个fps面板
+        appGO.AddComponent<FPSDisplay>();
+        GameEventManager.RegisterEvent(GameEventTypes.ReConnect, MessageCallBack);
+    }
+
+    void MessageCallBack(GameEventTypes eventType, params object[] args)
+    {
+        // The only way to close this alert destroys every open window.
+        AlertUtils.Instance.OpenOneButtonAlert(@"与服务器断开链接，请重新登录", @"确定", false, () =>
+        {
+            GUIManager.DestroyAll();
+        });
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        // Unregisters the handler added in AddApplicationListener so a destroyed launcher is not
+        // called back.
+        GameEventManager.UnregisterEvent(GameEventTypes.ReConnect, MessageCallBack);
     }
 }
-
-public class EnumFlagsAttribute : PropertyAttribute { }

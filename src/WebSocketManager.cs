@@ -87,10 +87,10 @@ public class WebSocketManager : ManagerTemplateBase<WebSocketManager>
     /// </summary>
     private void setObject(ref byte[] source, object data)
     {
-        List<System.Reflection.FieldInfo> keyValues = new List<System.Reflection.FieldInfo>(data.GetType().GetFields());
-        for (int i = 0; i < keyValues.Count; ++i)
+        List<System.Reflection.FieldInfo> fields = new List<System.Reflection.FieldInfo>(data.GetType().GetFields());
+        for (int i = 0; i < fields.Count; ++i)
         {
-            System.Reflection.FieldInfo item = keyValues[i];
+            System.Reflection.FieldInfo item = fields[i];
             string type = item.FieldType.Name;
             object objData = item.GetValue(data);
             byte[] arrData = setObject(type, objData);
@@ -207,8 +207,8 @@ public class WebSocketManager : ManagerTemplateBase<WebSocketManager>
             return;
         }
         // parseReceive is optional; it is looked up by name and must take no parameters.
-        var meth = cobj.GetType().GetMethod("parseReceive");
-        meth?.Invoke(cobj, null);
+        var parseReceive = cobj.GetType().GetMethod("parseReceive");
+        parseReceive?.Invoke(cobj, null);
         GameEventManager.RaiseEvent((GameEventTypes)messageId, cobj);
     }
 
@@ -283,8 +283,7 @@ public class WebSocketManager : ManagerTemplateBase<WebSocketManager>
                     chs[i] = BitConverter.ToChar(data, readIndex);
                     readIndex += 2;
                 }
-                object str = new string(chs);
-                return str;
+                return new string(chs);
             // Object fields take no bytes and decode as null; they hold values set after decoding,
             // such as in parseReceive.
             case "Object":
