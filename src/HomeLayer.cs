@@ -142,7 +142,6 @@ public class HomeLayer : GUIBase
         playlist.itemRenderer = playRender;
         playlist.onTouchMove.Add((context) =>
         {
-            GList parent = context.sender as GList;
             // A horizontal drag of more than 200 px flips exactly one tier. The drag is cancelled
             // first so the scroll pane does not also apply its own inertia. For example, a touch
             // that starts at x=500 and moves to x=720 scrolls one page left.
@@ -390,10 +389,7 @@ public class HomeLayer : GUIBase
     {
         if (GameConvert.IntConvert(MonoBehaviourSingleton<GameManager>.Instance.getLocalStorage("IsHaveGuaKa")) == 0)
         {
-            GButton all = allbtn;
-            GButton wanfa = wanfabtn;
-            GButton zhuti = zhutibtn;
-            playlist.scrollPane.touchEffect = playlist.scrollItemToViewOnClick = zhuti.touchable = wanfa.touchable = all.touchable = false;
+            playlist.scrollPane.touchEffect = playlist.scrollItemToViewOnClick = zhutibtn.touchable = wanfabtn.touchable = allbtn.touchable = false;
             for (int i = 0; i < playlist.numChildren; i++)
             {
                 playlist.GetChildAt(i).asCom.GetChild("wanfalist").asList.scrollPane.touchEffect = false;
@@ -916,7 +912,6 @@ public class HomeLayer : GUIBase
     void ScrollStart(EventContext context)
     {
         showHand(false);
-        GList parent = context.sender as GList;
     }
 
     void ScrollEnd(EventContext context)
@@ -1753,10 +1748,7 @@ public class HomeLayer : GUIBase
             //首刮成功
             if (isHaveGua == 0)
             {
-                GButton all = allbtn;
-                GButton wanfa = wanfabtn;
-                GButton zhutiButton = zhutibtn;
-                playlist.scrollPane.touchEffect = playlist.scrollItemToViewOnClick = zhutiButton.touchable = wanfa.touchable = all.touchable = true;
+                playlist.scrollPane.touchEffect = playlist.scrollItemToViewOnClick = zhutibtn.touchable = wanfabtn.touchable = allbtn.touchable = true;
                 for (int i = 0; i < playlist.numChildren; i++)
                 {
                     playlist.GetChildAt(i).asCom.GetChild("wanfalist").asList.scrollPane.touchEffect = true;
@@ -1892,11 +1884,8 @@ public class HomeLayer : GUIBase
         // Integer yuan from cents, used in the animation names. For example, 500 gives 5 and
         // "caidan_huode_chuxian_5".
         int realnum = eggAward.awardNum / 100;
-        GButton all = allbtn;
-        GButton wanfa = wanfabtn;
-        GButton zhuti = zhutibtn;
         playlist.scrollPane.touchEffect = playlist.scrollItemToViewOnClick = false;
-        zhuti.touchable = wanfa.touchable = all.touchable = false;
+        zhutibtn.touchable = wanfabtn.touchable = allbtn.touchable = false;
         for (int i = 0; i < playlist.numChildren; i++)
         {
             playlist.GetChildAt(i).asCom.GetChild("wanfalist").asList.scrollPane.touchEffect = false;
@@ -2018,10 +2007,7 @@ public class HomeLayer : GUIBase
                                 lastTime = Time.time;
                                 gcom.GetController("c1").selectedIndex = 0;
                                 xuanzhuan.texture = null;
-                                GButton allButton = allbtn;
-                                GButton wanfaButton = wanfabtn;
-                                GButton zhutiButton = zhutibtn;
-                                playlist.scrollPane.touchEffect = playlist.scrollItemToViewOnClick = zhutiButton.touchable = wanfaButton.touchable = allButton.touchable = true;
+                                playlist.scrollPane.touchEffect = playlist.scrollItemToViewOnClick = zhutibtn.touchable = wanfabtn.touchable = allbtn.touchable = true;
                                 for (int i = 0; i < playlist.numChildren; i++)
                                 {
                                     playlist.GetChildAt(i).asCom.GetChild("wanfalist").asList.scrollPane.touchEffect = true;
@@ -2039,10 +2025,7 @@ public class HomeLayer : GUIBase
                                 lastTime = Time.time;
                                 gcom.GetController("c1").selectedIndex = 0;
                                 xuanzhuan.texture = null;
-                                GButton allButton = allbtn;
-                                GButton wanfaButton = wanfabtn;
-                                GButton zhutiButton = zhutibtn;
-                                playlist.scrollPane.touchEffect = playlist.scrollItemToViewOnClick = zhutiButton.touchable = wanfaButton.touchable = allButton.touchable = true;
+                                playlist.scrollPane.touchEffect = playlist.scrollItemToViewOnClick = zhutibtn.touchable = wanfabtn.touchable = allbtn.touchable = true;
                                 for (int i = 0; i < playlist.numChildren; i++)
                                 {
                                     playlist.GetChildAt(i).asCom.GetChild("wanfalist").asList.scrollPane.touchEffect = true;
@@ -2199,8 +2182,7 @@ public class HomeLayer : GUIBase
     /// </summary>
     public Vector2 GetGoldPos(GObject b)
     {
-        Vector2 x = jiangquanList.xy;
-        return contentPane.TransformPoint(x, b);
+        return contentPane.TransformPoint(jiangquanList.xy, b);
     }
 
 
