@@ -28,16 +28,16 @@ public class HomeLayer : GUIBase
     GTextField caidanmoney;
     GTextField caidanleft;
     GTextField caidantime;
-    private int time1;
+    private int caidanCountdown;
     GLoader jiangchiloarder;
     GTextField quancount;
     GTextField quantime;
     GList jiangquanList;
-    EventCallback0 callback0;
+    EventCallback0 onTicketClick;
 
     GTextField bangcount;
     GTextField bangtime;
-    private int time;
+    private int bangCountdown;
 
     GList playlist;
     GList wanfa1;
@@ -51,12 +51,12 @@ public class HomeLayer : GUIBase
     /// </summary>
     private string[] zhutiName = new string[3];
 
-    EventCallback1 callback1;
-    EventCallback1 callback2;
+    EventCallback1 onCardTouch;
+    EventCallback1 onHelpClick;
     CardData cardData;
 
     EventCallback1 onScrollStart;
-    EventCallback1 onScroEnd;
+    EventCallback1 onScrollEnd;
     EventCallback1 onStageMove;
 
     /// <summary>
@@ -67,7 +67,7 @@ public class HomeLayer : GUIBase
 
     GComponent shou;
 
-    TypingEffect te1;
+    TypingEffect typing;
 
     GLoader xuanzhuan;
 
@@ -279,11 +279,11 @@ public class HomeLayer : GUIBase
         SetEventListener(zhutibtn, EventListenerType.onClick, onClick);
         SetEventListener(allbtn, EventListenerType.onClick, onClick);
 
-        callback0 = itemloopCallback;
-        callback1 = onBtnTouch;
-        callback2 = helpGua;
+        onTicketClick = itemloopCallback;
+        onCardTouch = onBtnTouch;
+        onHelpClick = helpGua;
         onScrollStart = ScrollStart;
-        onScroEnd = ScrollEnd;
+        onScrollEnd = ScrollEnd;
         // These handlers are removed again in OnDestroy. Anything registered here needs a matching
         // unregister there.
         GameEventManager.RegisterEvent(GameEventTypes.EVENT_GUAKA_FINISH, onFinishGuaKa);
@@ -452,13 +452,13 @@ public class HomeLayer : GUIBase
         accountInfo.showMengBan(true);
         FindChildren("mengbanmeiri/caidanka").visible = false;
         FindChildren("mengbanmeiri/meiribang").visible = true;
-        te1 = new TypingEffect(FindChildren("mengbanmeiri/n60").asTextField);
-        te1.Start();
+        typing = new TypingEffect(FindChildren("mengbanmeiri/n60").asTextField);
+        typing.Start();
         // The explanation is typed out every 0.1 s. The exit buttons become visible only once
         // typing ends, so the player cannot skip before reading.
         MonoBehaviourSingleton<TimerManager>.Instance.AddRepeatTimer("printText", 0.1f, (args) =>
         {
-            bool play = te1.Print();
+            bool play = typing.Print();
             if (!play)
             {
                 MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("printText");
@@ -496,12 +496,12 @@ public class HomeLayer : GUIBase
         });
         FindChildren("mengbanmeiri/caidanka").visible = true;
         FindChildren("mengbanmeiri/meiribang").visible = false;
-        te1 = new TypingEffect(FindChildren("mengbanmeiri/n67").asTextField);
-        te1.Start();
+        typing = new TypingEffect(FindChildren("mengbanmeiri/n67").asTextField);
+        typing.Start();
         // This reuses the "printText" timer name, so only one typing effect can run at a time.
         MonoBehaviourSingleton<TimerManager>.Instance.AddRepeatTimer("printText", 0.1f, (args) =>
         {
-            bool play = te1.Print();
+            bool play = typing.Print();
             if (!play)
             {
                 MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("printText");
@@ -601,8 +601,8 @@ public class HomeLayer : GUIBase
         // gives (720 - 600) / 2 = 60.
         var offsetX = (playlist.width - item.width) / 2;
         playlist.scrollPane.snapItemOffsetX = offsetX;
-        var l = playlist.GetChildAt(cardData.defaultCardType - 1);
-        playlist.scrollPane.ScrollToView(l);
+        var defaultPage = playlist.GetChildAt(cardData.defaultCardType - 1);
+        playlist.scrollPane.ScrollToView(defaultPage);
         playlist.RefreshVirtualList();
         // The first-time lock is applied only after the pages exist, because it walks their theme
         // lists.
@@ -656,21 +656,21 @@ public class HomeLayer : GUIBase
                  // The countdown arrives in milliseconds and is shown in seconds. For example,
                  // 90500 ms becomes 90 s, shown as 00:01:30.
                  caidantime.text = TimerTool.GetHHMMSSTime(time / 1000);
-                 time1 = time / 1000;
+                 caidanCountdown = time / 1000;
                  // The old timer is removed before a new one is added, so repeated refreshes never
                  // leave two timers counting the same field.
                  MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("caidanhome");
                  MonoBehaviourSingleton<TimerManager>.Instance.AddRepeatTimer("caidanhome", 1, (args) =>
                  {
-                     this.time1--;
+                     this.caidanCountdown--;
                      // When the countdown passes zero, the egg info is fetched again. That fetch
                      // replaces this timer.
-                     if (this.time1 < 0)
+                     if (this.caidanCountdown < 0)
                      {
-                         this.time1 = 0;
+                         this.caidanCountdown = 0;
                          this.showCaiDan();
                      }
-                     caidantime.text = TimerTool.GetHHMMSSTime(this.time1);
+                     caidantime.text = TimerTool.GetHHMMSSTime(this.caidanCountdown);
                  });
              }
              else
@@ -700,18 +700,18 @@ public class HomeLayer : GUIBase
                    }
                    var time = data.time;
                    bangtime.text = TimerTool.GetHHMMSSTime(time / 1000);
-                   this.time = time / 1000;
+                   this.bangCountdown = time / 1000;
                    MonoBehaviourSingleton<TimerManager>.Instance.RemoveTimer("paihangbanghome");
                    MonoBehaviourSingleton<TimerManager>.Instance.AddRepeatTimer("paihangbanghome", 1, (args) =>
                     {
-                        this.time--;
+                        this.bangCountdown--;
                         // The rank countdown stops at 0 and does not refetch. The 60 second home
                         // refresh picks up the next period.
-                        if (this.time < 0)
+                        if (this.bangCountdown < 0)
                         {
-                            this.time = 0;
+                            this.bangCountdown = 0;
                         }
-                        this.bangtime.text = TimerTool.GetHHMMSSTime(this.time);
+                        this.bangtime.text = TimerTool.GetHHMMSSTime(this.bangCountdown);
                     });
                }
                else
@@ -830,7 +830,7 @@ public class HomeLayer : GUIBase
         // Item views are reused, so old listeners are cleared before the single click handler is
         // set.
         btn.RemoveEventListeners();
-        btn.OnClick.Set(callback0);
+        btn.OnClick.Set(onTicketClick);
 
 
     }
@@ -853,21 +853,21 @@ public class HomeLayer : GUIBase
                 wanfa1 = list;
                 list.itemRenderer = chujiRender;
                 list.scrollPane.onScroll.Set(onScrollStart);
-                list.scrollPane.onScrollEnd.Set(onScroEnd);
+                list.scrollPane.onScrollEnd.Set(onScrollEnd);
             }
             else if (cardType.cardType == 2)
             {
                 wanfa2 = list;
                 list.itemRenderer = zhongjiRender;
                 list.scrollPane.onScroll.Set(onScrollStart);
-                list.scrollPane.onScrollEnd.Set(onScroEnd);
+                list.scrollPane.onScrollEnd.Set(onScrollEnd);
             }
             else
             {
                 wanfa3 = list;
                 list.itemRenderer = gaojiRender;
                 list.scrollPane.onScroll.Set(onScrollStart);
-                list.scrollPane.onScrollEnd.Set(onScroEnd);
+                list.scrollPane.onScrollEnd.Set(onScrollEnd);
             }
             list.SetVirtualAndLoop();
             list.numItems = cardType.themeCodes.Count;
@@ -972,10 +972,10 @@ public class HomeLayer : GUIBase
             gcom.GetChild("zhui" + i).visible = false;
         }
 
-        string[] arr = details.showIcons.Split(';')[0].Split(',');
-        for (int i = 0; i < arr.Length; i++)
+        string[] iconList = details.showIcons.Split(';')[0].Split(',');
+        for (int i = 0; i < iconList.Length; i++)
         {
-            string[] icon = arr[i].Split('#');
+            string[] icon = iconList[i].Split('#');
             var id = GameConvert.IntConvert(icon[1]);
             // Ids above 10000 are shared icons in the Common package. Smaller ids are
             // theme-specific art named theme code plus id.
@@ -1034,7 +1034,7 @@ public class HomeLayer : GUIBase
         btn.GetChild("help").visible = !graph.visible;
 
         btn.RemoveEventListeners();
-        btn.onTouchBegin.Set(callback1);
+        btn.onTouchBegin.Set(onCardTouch);
         // The first render creates the scratch object and keeps it on btn.data. Later renders
         // redraw into the same object.
         if (go == null)
@@ -1053,7 +1053,7 @@ public class HomeLayer : GUIBase
         GButton help = gcom.GetChild("banggua").asButton;
         // The help button shares the same scratch object, so helpGua acts on this card's mask.
         help.data = btn.data;
-        help.OnClick.Set(callback2);
+        help.OnClick.Set(onHelpClick);
         // The egg card is only shown on the theme in view of the selected tier.
         if (cardData.haveEggAward && selectIndex == 1 && zhutiName[selectIndex - 1] == zhuti)
         {
@@ -1081,7 +1081,7 @@ public class HomeLayer : GUIBase
         gcom.GetChild("prize").asTextField.text = GetRealCount(maxAwards[0].awardType, maxAwards[0].awardNum);
         GButton btn = gcom.GetChild("zhezhaobtn").asButton;
         btn.RemoveEventListeners();
-        btn.onTouchBegin.Set(callback1);
+        btn.onTouchBegin.Set(onCardTouch);
         (gcom.GetController("zhuti")).SetSelectedPage(zhuti);
         GGraph graph = gcom.GetChild("mouse").asGraph;
         GameObject go = btn.data as GameObject;
@@ -1108,22 +1108,22 @@ public class HomeLayer : GUIBase
         for (int i = 0; i < details.Count; i++)
         {
             DetailsData awardInfo = details[i];
-            string[] arr = awardInfo.showIcons.Split(',');
+            string[] iconList = awardInfo.showIcons.Split(',');
             bool zhuiType = true;
-            int si = -1;
-            for (int j = 0; j < arr.Length; j++)
+            int firstId = -1;
+            for (int j = 0; j < iconList.Length; j++)
             {
-                string[] icon = arr[j].Split('#');
+                string[] icon = iconList[j].Split('#');
                 var id = GameConvert.IntConvert(icon[1]);
                 // The first icon id of the row becomes the reference. zhuiType stays true only
                 // while every later id equals it.
-                if (si == -1)
+                if (firstId == -1)
                 {
-                    si = id;
+                    firstId = id;
                 }
                 else if (zhuiType)
                 {
-                    zhuiType = id == si;
+                    zhuiType = id == firstId;
                 }
 
                 // An icon id of 0 lights up the slot for that single icon.
@@ -1166,7 +1166,7 @@ public class HomeLayer : GUIBase
             gcom.GetChild("name" + (10 + i)).asTextField.text = GetRealCount(awardInfo.themeAwardType, awardInfo.themeAwardNum);
             // Prize slots 10 to 12 light up when the row starts with id 0 or when all three icons
             // match.
-            if (si == 0 | zhuiType)
+            if (firstId == 0 | zhuiType)
             {
                 gcom.GetChild("zhui" + (10 + i)).asCom.GetController("zhuti").SetSelectedPage(zhuti);
                 gcom.GetChild("zhui" + (10 + i)).visible = true;
@@ -1187,7 +1187,7 @@ public class HomeLayer : GUIBase
 
         GButton help = gcom.GetChild("banggua").asButton;
         help.data = btn.data;
-        help.OnClick.Set(callback2);
+        help.OnClick.Set(onHelpClick);
 
 
         if (cardData.haveEggAward && selectIndex == 2)
@@ -1213,7 +1213,7 @@ public class HomeLayer : GUIBase
         gcom.GetChild("prize").asTextField.text = GetRealCount(maxAwards[0].awardType, maxAwards[0].awardNum);
         GButton btn = gcom.GetChild("zhezhaobtn").asButton;
         btn.RemoveEventListeners();
-        btn.onTouchBegin.Set(callback1);
+        btn.onTouchBegin.Set(onCardTouch);
         (gcom.GetController("zhuti")).SetSelectedPage(zhuti);
         GGraph graph = gcom.GetChild("mouse").asGraph;
         GameObject go = btn.data as GameObject;
@@ -1291,7 +1291,7 @@ public class HomeLayer : GUIBase
 
         GButton help = gcom.GetChild("banggua").asButton;
         help.data = btn.data;
-        help.OnClick.Set(callback2);
+        help.OnClick.Set(onHelpClick);
 
         if (cardData.haveEggAward && selectIndex == 3)
         {
@@ -1679,12 +1679,12 @@ public class HomeLayer : GUIBase
     }
 
 
-    void EnableBtn(bool disbale)
+    void EnableBtn(bool disable)
     {
         AccountInfo accountInfo = GUIManager.GetView<AccountInfo>("AccountInfo");
         if (accountInfo != null)
         {
-            accountInfo.enableMask(disbale);
+            accountInfo.enableMask(disable);
         }
     }
 
@@ -1827,18 +1827,18 @@ public class HomeLayer : GUIBase
             pool = new ObjectPool<FlipCoin>(50);
             coinPools.Add(type, pool);
         }
-        FlipCoin b;
+        FlipCoin coin;
         if (pool.PoolCount() > 0)
         {
-            b = pool.Fetch();
-            b.visible = true;
+            coin = pool.Fetch();
+            coin.visible = true;
         }
         else
         {
-            b = UIPackage.CreateObject("HomeLayer", type, typeof(FlipCoin)) as FlipCoin;
-            contentPane.AddChild(b);
+            coin = UIPackage.CreateObject("HomeLayer", type, typeof(FlipCoin)) as FlipCoin;
+            contentPane.AddChild(coin);
         }
-        return b;
+        return coin;
     }
 
     public void ReclaimCoin(FlipCoin item, string type)
@@ -1922,21 +1922,21 @@ public class HomeLayer : GUIBase
         {
             FindChildren("guakamengban").visible = false;
             showHand(false);
-            int time = GameConvert.IntConvert(gcom.GetChild("clickDan").data);
+            int clicks = GameConvert.IntConvert(gcom.GetChild("clickDan").data);
 
             // The first two taps shake the egg, the third claims it, and any later taps are
             // ignored.
-            if (time > 2)
+            if (clicks > 2)
             {
                 return;
             }
-            else if (time == 2)
+            else if (clicks == 2)
             {
                 showHand(false);
                 lastTime = -1;
                 // The counter moves past 2 before the request is sent, so extra taps cannot send a
                 // second claim.
-                gcom.GetChild("clickDan").data = time + 1;
+                gcom.GetChild("clickDan").data = clicks + 1;
 
                 var getdata = new
                 {
@@ -2046,11 +2046,11 @@ public class HomeLayer : GUIBase
             }
             else
             {
-                if(eggAward.free&&time==0){
+                if(eggAward.free&&clicks==0){
 
                 MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000237", null);
             }
-            gcom.GetChild("clickDan").data = time + 1;
+            gcom.GetChild("clickDan").data = clicks + 1;
             // A shake plays once, then idle is queued to loop again.
             sa.state.SetAnimation(0, "caidan_yaohuang", false);
 
@@ -2089,18 +2089,18 @@ public class HomeLayer : GUIBase
                 {
                     GameEventManager.RaiseEvent(GameEventTypes.EVENT_RECEIVE_CARD);
                     MonoBehaviourSingleton<GameManager>.Instance.accountManager.RefreshAccount();
-                    ReceiveCardData cardData = model.Content;
-                    this.cardData.openDiff = cardData.openDiff;
+                    ReceiveCardData received = model.Content;
+                    this.cardData.openDiff = received.openDiff;
                     // The new card replaces the card of its own tier, indexed by card type minus
                     // one.
-                    this.cardData.cardTypeList[cardData.cardInfo.cardType - 1].cardInfo = cardData.cardInfo;
-                    this.cardData.haveEggAward = cardData.hitEggCard;
-                    this.cardData.eggAward = cardData.eggAward;
+                    this.cardData.cardTypeList[received.cardInfo.cardType - 1].cardInfo = received.cardInfo;
+                    this.cardData.haveEggAward = received.hitEggCard;
+                    this.cardData.eggAward = received.eggAward;
 
                      playlist.RefreshVirtualList();
-                    if (cardData.hitEggCard)
+                    if (received.hitEggCard)
                     {
-                        showDan(sm.gcom, cardData.eggAward);
+                        showDan(sm.gcom, received.eggAward);
                     }
                     var awardTipsPop = GUIManager.Open<AwardTipsPop>("AwardTipsPop", "AwardTipsPop");
                     if (awardTipsPop != null)
@@ -2178,11 +2178,11 @@ public class HomeLayer : GUIBase
     }
 
     /// <summary>
-    /// Position of the ticket list, converted into the space of b.
+    /// Position of the ticket list, converted into the space of target.
     /// </summary>
-    public Vector2 GetGoldPos(GObject b)
+    public Vector2 GetGoldPos(GObject target)
     {
-        return contentPane.TransformPoint(jiangquanList.xy, b);
+        return contentPane.TransformPoint(jiangquanList.xy, target);
     }
 
 
