@@ -117,25 +117,25 @@ public class AwardTipsPop : GUIBase
     /// </summary>
     void FlyGold(int type)
     {
-        var manager = GUIManager.GetView<AccountInfo>("AccountInfo");
-        if (manager != null)
+        var accountInfo = GUIManager.GetView<AccountInfo>("AccountInfo");
+        if (accountInfo != null)
         {
             string flyType = "AwardDrop" + type;
-            var end = manager.GetGoldPos(contentPane, type);
+            var end = accountInfo.GetGoldPos(contentPane, type);
             var start = di.xy;
             // Emits 10 coins 0.1 s apart from the card position; each one returns to its pool when
             // its flight ends.
             MonoBehaviourSingleton<TimerManager>.Instance.AddCountTimer("flyRangeCoins", 0.1f, _ =>
            {
-               var e = ProduceCoin(flyType);
-               e.AnimateEmitFly(
+               var coin = ProduceCoin(flyType);
+               coin.AnimateEmitFly(
                    0,
                    start,
                    end,
                    0.6f,
                    () =>
                    {
-                       ReclaimCoin(e, flyType);
+                       ReclaimCoin(coin, flyType);
                    });
            }, 10);
         }
@@ -143,24 +143,24 @@ public class AwardTipsPop : GUIBase
 
     void FlayJiangQuan()
     {
-        var manager = GUIManager.GetView<HomeLayer>("HomeLayer");
-        if (manager != null)
+        var homeLayer = GUIManager.GetView<HomeLayer>("HomeLayer");
+        if (homeLayer != null)
         {
             string flyType = "AwardDropQuan";
-            var end = manager.GetGoldPos(contentPane);
+            var end = homeLayer.GetGoldPos(contentPane);
             var start = di.xy;
             MonoBehaviourSingleton<TimerManager>.Instance.AddCountTimer("flyRangeCoins", 0.1f, _ =>
             {
-                var e = ProduceCoin(flyType);
-                e.pic.url = photo.url;
-                e.AnimateEmitFly(
+                var coin = ProduceCoin(flyType);
+                coin.pic.url = photo.url;
+                coin.AnimateEmitFly(
                     50,
                     start,
                     end,
                     0.2f,
                     () =>
                     {
-                        ReclaimCoin(e, flyType);
+                        ReclaimCoin(coin, flyType);
                     });
             }, 10);
         }
@@ -180,13 +180,13 @@ public class AwardTipsPop : GUIBase
     /// </summary>
     private void PlayDongHua(int type)
     {
-        double num;
+        double amount;
         if (type == 0 || type == 1)
         {
-            var e = GUIManager.GetView<AccountInfo>("AccountInfo");
-            if (e != null)
+            var accountInfo = GUIManager.GetView<AccountInfo>("AccountInfo");
+            if (accountInfo != null)
             {
-                var end = e.GetGoldPos(contentPane, type);
+                var end = accountInfo.GetGoldPos(contentPane, type);
                 donghua.visible = true;
                 donghuaicon.xy = end;
             }
@@ -198,10 +198,10 @@ public class AwardTipsPop : GUIBase
         }
         else
         {
-            var manager = GUIManager.GetView<HomeLayer>("HomeLayer");
-            if (manager != null)
+            var homeLayer = GUIManager.GetView<HomeLayer>("HomeLayer");
+            if (homeLayer != null)
             {
-                var end = manager.GetGoldPos(contentPane);
+                var end = homeLayer.GetGoldPos(contentPane);
                 donghua.visible = true;
                 donghuaicon.xy = end;
             }
@@ -210,8 +210,8 @@ public class AwardTipsPop : GUIBase
         }
 
         // Cash is stored in cents, so type 1 divides by 100: 150 shows as +1.5.
-        num = type == 1 ? (GameConvert.IntConvert(number.data) / 100d): GameConvert.IntConvert(number.data);
-        donghuamove.text = "+" + num;
+        amount = type == 1 ? (GameConvert.IntConvert(number.data) / 100d): GameConvert.IntConvert(number.data);
+        donghuamove.text = "+" + amount;
         donghuamove.TweenMoveY(donghuamove.y + 30, 2).OnComplete(() =>
         {
             donghua.visible = false;
@@ -424,7 +424,7 @@ public class AwardTipsPop : GUIBase
                                         // text shows how many remain.
                                         if (convertList[0].extParam.needCardCount > count)
                                         {
-                                            FindChildren<GTextField>("di/money").asTextField.text = "再刮[color=#FF9900]" + (convertList[0].extParam.needCardCount - count) + "[/color]张卡提现[color=#FF9900]" + convertList[0].rmbAmount + "[/color]元";
+                                            FindChildren<GTextField>("di/money").text = "再刮[color=#FF9900]" + (convertList[0].extParam.needCardCount - count) + "[/color]张卡提现[color=#FF9900]" + convertList[0].rmbAmount + "[/color]元";
                                         }
                                         else
                                         {
@@ -443,7 +443,7 @@ public class AwardTipsPop : GUIBase
                         else
                         {
                             var money = convertList[0].rmbAmount - (GameConvert.FloatConvert(MonoBehaviourSingleton<GameManager>.Instance.accountManager.coinRmb) + GameConvert.FloatConvert(num) / 100);
-                            FindChildren<GTextField>("di/money").asTextField.text = "还差[color=#FF9900]" + money + "[/color]元可提现";
+                            FindChildren<GTextField>("di/money").text = "还差[color=#FF9900]" + money + "[/color]元可提现";
                             cancashout = false;
                         }
                     }
@@ -470,9 +470,9 @@ public class AwardTipsPop : GUIBase
                    // Only a watched ad doubles the amount shown.
                    if (code == 1)
                    {
-                       var a = GameConvert.IntConvert(number.data);
-                       number.text = GetRealCount(awardType, a * 2);
-                       number.data = a * 2;
+                       var amount = GameConvert.IntConvert(number.data);
+                       number.text = GetRealCount(awardType, amount * 2);
+                       number.data = amount * 2;
                        cbk?.Invoke(adid);
                        FindChildren("getaward").visible = false;
                    }
@@ -529,8 +529,8 @@ public class AwardTipsPop : GUIBase
 
     public void onClick(EventContext context)
     {
-        var obj = context.sender as GButton;
-        if (obj == jiabei)
+        var button = context.sender as GButton;
+        if (button == jiabei)
         {
             // pos selects the ad placement; a failed or skipped ad closes the popup without
             // calling cbk.
@@ -548,7 +548,7 @@ public class AwardTipsPop : GUIBase
             });
            
         }
-        else if (obj == putong)
+        else if (button == putong)
         {
             cbk?.Invoke(0);
         }
