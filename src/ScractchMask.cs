@@ -62,12 +62,12 @@ class ScractchMask : MonoBehaviour
     }
     void SetSprite()
     {
-        Sprite bl = AssetLoadManager.LoadAsset(string.Format("brush/{0}.bundle", szhuti), "help", typeof(Sprite)) as Sprite;
-        help.GetComponent<SpriteRenderer>().sprite = bl;
+        Sprite helpSprite = AssetLoadManager.LoadAsset(string.Format("brush/{0}.bundle", szhuti), "help", typeof(Sprite)) as Sprite;
+        help.GetComponent<SpriteRenderer>().sprite = helpSprite;
     }
     /// <summary>
     /// Shows only the child of di that matches the theme, then fills icons and prize digits from
-    /// ninfo by cardType; a theme outside the switch leaves me null.
+    /// ninfo by cardType; a theme code outside the switch leaves theme null.
     /// </summary>
     void SetGameObjectSprite()
     {
@@ -76,25 +76,25 @@ class ScractchMask : MonoBehaviour
             di.transform.GetChild(i).gameObject.SetActive(false);
         }
         Debug.Log("set1" + szhuti);
-        Transform me = null;
+        Transform theme = null;
         switch (szhuti)
         {
             case "shu":
-                me = di.transform.Find("shu");
+                theme = di.transform.Find("shu");
                 break;
             case "zhu":
-                me = di.transform.Find("zhu");
+                theme = di.transform.Find("zhu");
                 break;
             case "shizi":
             case "quantou":
-                me = di.transform.Find("gaoji");
+                theme = di.transform.Find("gaoji");
                 break;
             case "huangguan":
             case "haidao":
-                me = di.transform.Find("zhongji");
+                theme = di.transform.Find("zhongji");
                 break;
         }
-        me.gameObject.SetActive(true);
+        theme.gameObject.SetActive(true);
         Debug.Log("set2" + szhuti);
         string url = string.Format("brush/{0}.bundle", szhuti);
         Sprite[] icons = null;
@@ -118,10 +118,10 @@ class ScractchMask : MonoBehaviour
                 }
             }
             // Child 8 of the theme object holds the prize digit sprites.
-            var num = me.GetChild(8);
-            for (int j = 0; j < num.childCount; j++)
+            var digits = theme.GetChild(8);
+            for (int j = 0; j < digits.childCount; j++)
             {
-                num.GetChild(j).gameObject.SetActive(false);
+                digits.GetChild(j).gameObject.SetActive(false);
             }
             Debug.Log("set11" + szhuti);
             // Amounts from 10000 up are shown in units of ten thousand, so 50000 shows the digit 5
@@ -131,19 +131,19 @@ class ScractchMask : MonoBehaviour
             for (int i = 0; i < str.Length; i++)
             {
                 int jishus = System.Convert.ToInt32(str.Substring(i, 1));
-                num.GetChild(i).gameObject.SetActive(true);
-                num.GetChild(i).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[jishus];
+                digits.GetChild(i).gameObject.SetActive(true);
+                digits.GetChild(i).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[jishus];
             }
             Debug.Log("set8" + szhuti);
             if (one.themeAwardNum >= 10000)
             {
                 // The unit sprite (shuzi[10]) takes the slot after the last digit.
-                num.GetChild(str.Length).gameObject.SetActive(true);
-                num.GetChild(str.Length).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[10];
+                digits.GetChild(str.Length).gameObject.SetActive(true);
+                digits.GetChild(str.Length).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[10];
             }
             for (int i = 0; i < icons.Length; i++)
             {
-                me.GetChild(i).GetComponent<SpriteRenderer>().sprite = icons[i];
+                theme.GetChild(i).GetComponent<SpriteRenderer>().sprite = icons[i];
             }
         }
         else if (ninfo.cardType == 2)
@@ -152,7 +152,7 @@ class ScractchMask : MonoBehaviour
             var details = ninfo.details;
             // Three cards of three icons each, stored in order at j * 3 + i.
             icons = new Sprite[9];
-            var content = me.Find("right");
+            var content = theme.Find("right");
             for (int j = 0; j < details.Count; j++)
             {
                 var tag = details[j].showIcons.Split(',');
@@ -167,14 +167,14 @@ class ScractchMask : MonoBehaviour
                         icons[j * 3 + i] = AssetLoadManager.LoadAsset(url, tag[i].Split('#')[1], typeof(Sprite)) as Sprite;
                     }
                 }
-                var num = content.GetChild(j);
+                var digits = content.GetChild(j);
                 // Award type 16 uses the gold background; every other type uses the coupon
                 // background.
                 var urlname = details[j].themeAwardType == 16 ? "gold" : "quan";
-                num.GetComponent<SpriteRenderer>().sprite = AssetLoadManager.LoadAsset("brush/shu.bundle", urlname, typeof(Sprite)) as Sprite;
-                for (int m = 0; m < num.childCount; m++)
+                digits.GetComponent<SpriteRenderer>().sprite = AssetLoadManager.LoadAsset("brush/shu.bundle", urlname, typeof(Sprite)) as Sprite;
+                for (int m = 0; m < digits.childCount; m++)
                 {
-                    num.GetChild(m).gameObject.SetActive(false);
+                    digits.GetChild(m).gameObject.SetActive(false);
                 }
                 Debug.Log("set77" + szhuti);
                 var awardNum = details[j].themeAwardNum >= 10000 ? details[j].themeAwardNum / 10000 : details[j].themeAwardNum;
@@ -182,20 +182,20 @@ class ScractchMask : MonoBehaviour
                 for (int i = 0; i < str.Length; i++)
                 {
                     int jishus = System.Convert.ToInt32(str.Substring(i, 1));
-                    num.GetChild(i).gameObject.SetActive(true);
-                    num.GetChild(i).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[jishus];
+                    digits.GetChild(i).gameObject.SetActive(true);
+                    digits.GetChild(i).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[jishus];
                 }
                 Debug.Log("set9" + szhuti);
                 if (details[j].themeAwardNum >= 10000)
                 {
-                    num.GetChild(str.Length).gameObject.SetActive(true);
-                    num.GetChild(str.Length).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[10];
+                    digits.GetChild(str.Length).gameObject.SetActive(true);
+                    digits.GetChild(str.Length).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[10];
                 }
                 Debug.Log("set66" + szhuti);
             }
             for (int i = 0; i < icons.Length; i++)
             {
-                me.GetChild(i).GetComponent<SpriteRenderer>().sprite = icons[i];
+                theme.GetChild(i).GetComponent<SpriteRenderer>().sprite = icons[i];
             }
         }
         else
@@ -214,27 +214,27 @@ class ScractchMask : MonoBehaviour
                     int num = GameConvert.IntConvert(tag[i]);
                     bool hongse = details[j].awardSource == 31 || details[j].awardSource == 32;
                     // For award sources 31 and 32 the first number uses the winning digit set.
-                    me.GetChild(j * 2 + i).GetComponent<SpriteRenderer>().sprite = hongse && i == 0? yingshuzi[num / 10] : shuzi[num / 10];
-                    me.GetChild(j * 2 + i).GetChild(0).GetComponent<SpriteRenderer>().sprite = hongse && i == 0 ? yingshuzi[num % 10] : shuzi[num % 10];
+                    theme.GetChild(j * 2 + i).GetComponent<SpriteRenderer>().sprite = hongse && i == 0? yingshuzi[num / 10] : shuzi[num / 10];
+                    theme.GetChild(j * 2 + i).GetChild(0).GetComponent<SpriteRenderer>().sprite = hongse && i == 0 ? yingshuzi[num % 10] : shuzi[num % 10];
                 }
                 Debug.Log("set10" + szhuti);
-                var tag2 = details[j].showIcons.Split(';')[1].Split('#')[1];
-                if (GameConvert.IntConvert(tag2) > 10000)
+                var iconId = details[j].showIcons.Split(';')[1].Split('#')[1];
+                if (GameConvert.IntConvert(iconId) > 10000)
                 {
                     // Children 6 onward hold each row's icon, and children 9 onward hold each
                     // row's prize.
-                    me.GetChild(6 + j).GetComponent<SpriteRenderer>().sprite = AssetLoadManager.LoadAsset("brush/jq.bundle", tag2, typeof(Sprite)) as Sprite;
+                    theme.GetChild(6 + j).GetComponent<SpriteRenderer>().sprite = AssetLoadManager.LoadAsset("brush/jq.bundle", iconId, typeof(Sprite)) as Sprite;
                 }
                 else
                 {
-                    me.GetChild(6 + j).GetComponent<SpriteRenderer>().sprite = AssetLoadManager.LoadAsset(url, tag2, typeof(Sprite)) as Sprite;
+                    theme.GetChild(6 + j).GetComponent<SpriteRenderer>().sprite = AssetLoadManager.LoadAsset(url, iconId, typeof(Sprite)) as Sprite;
                 }
-                var num2 = me.GetChild(9 + j);
+                var digits = theme.GetChild(9 + j);
                 var urlname = details[j].themeAwardType == 16 ? "gold" : "quan";
-                num2.GetComponent<SpriteRenderer>().sprite = AssetLoadManager.LoadAsset("brush/shu.bundle", urlname, typeof(Sprite)) as Sprite;
-                for (int m =0; m< num2.childCount; m++)
+                digits.GetComponent<SpriteRenderer>().sprite = AssetLoadManager.LoadAsset("brush/shu.bundle", urlname, typeof(Sprite)) as Sprite;
+                for (int m =0; m< digits.childCount; m++)
                 {
-                    num2.GetChild(m).gameObject.SetActive(false);
+                    digits.GetChild(m).gameObject.SetActive(false);
                 }
                 Debug.Log("set44" + szhuti);
                 var awardNum = details[j].themeAwardNum >= 10000 ? details[j].themeAwardNum / 10000 : details[j].themeAwardNum;
@@ -242,14 +242,14 @@ class ScractchMask : MonoBehaviour
                 for (int i = 0; i < str.Length; i++)
                 {
                     int jishus = System.Convert.ToInt32(str.Substring(i, 1));
-                    num2.GetChild(i).gameObject.SetActive(true);
-                    num2.GetChild(i).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[jishus];
+                    digits.GetChild(i).gameObject.SetActive(true);
+                    digits.GetChild(i).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[jishus];
                 }
                 Debug.Log("set55" + szhuti);
                 if (details[j].themeAwardNum >= 10000)
                 {
-                    num2.GetChild(str.Length).gameObject.SetActive(true);
-                    num2.GetChild(str.Length).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[10];
+                    digits.GetChild(str.Length).gameObject.SetActive(true);
+                    digits.GetChild(str.Length).GetComponent<SpriteRenderer>().sprite = Scratch._instance.shuzi[10];
                 }
             }
         }
@@ -263,7 +263,7 @@ class ScractchMask : MonoBehaviour
         this.gcom = gc;
         // Sizes the orthographic view so the card's height in UI pixels, scaled by the FairyGUI
         // scale factor, fills the mask camera.
-        cameraMain.orthographicSize = 5.0f / (Screen.height / (float)(height * UIContentScaler.scaleFactor));
+        cameraMain.orthographicSize = 5.0f / (Screen.height / (height * UIContentScaler.scaleFactor));
         SetTexture(width, height);
         SetSprite();
 
@@ -288,14 +288,12 @@ class ScractchMask : MonoBehaviour
         help.SetActive(true);
         if (null != rt)
         {
-            int width = rt.width;
-            int height = rt.height;
             rt.Release();
         }
     }
     public void SetTexture(int width, int height)
     {
-        Sprite bl = AssetLoadManager.LoadAsset(string.Format("brush/{0}.bundle", szhuti), "help", typeof(Sprite)) as Sprite;
+        Sprite helpSprite = AssetLoadManager.LoadAsset(string.Format("brush/{0}.bundle", szhuti), "help", typeof(Sprite)) as Sprite;
         // The render texture is rebuilt when either side changes size.
         if (rt == null || width != rt.width || height != rt.height)
         {
@@ -319,7 +317,7 @@ class ScractchMask : MonoBehaviour
         }
         // The cover material reads the scratched area from rt through _Mask.
         help.GetComponent<SpriteRenderer>().material.SetTexture("_Mask", rt);
-        help.GetComponent<SpriteRenderer>().material.SetTexture("_MaskTex", bl.texture);
+        help.GetComponent<SpriteRenderer>().material.SetTexture("_MaskTex", helpSprite.texture);
     }
     int count;
     Vector2 start, end;
