@@ -19,13 +19,13 @@ public class BtnMessageDialog : GUIBase
         sortingOrder = int.MaxValue;
         // Follows root size so the backdrop covers the whole screen.
         AddRelation(root, RelationType.Size);
-        messageLabel = this.FindChildren<GTextField>("messageLabel").asTextField;
-        closeBtn = this.FindChildren<GButton>("closeBtn").asButton;
-        LButton = this.FindChildren<GButton>("Lbtn").asButton;
-        RButton = this.FindChildren<GButton>("RBtn").asButton;
+        messageLabel = this.FindChildren<GTextField>("messageLabel");
+        closeBtn = this.FindChildren<GButton>("closeBtn");
+        LButton = this.FindChildren<GButton>("Lbtn");
+        RButton = this.FindChildren<GButton>("RBtn");
 
         togglegroup = FindChildren("togglegroup").asGroup;
-        toggle = this.FindChildren<GButton>("toggle").asButton;
+        toggle = this.FindChildren<GButton>("toggle");
     }
     protected override void OnShown()
     {

@@ -22,7 +22,7 @@ public class EggList : GUIBase
         ruleBtn = FindChildren("ruleBtn").asButton;
         backBtn.OnClick.Add(() => {
             MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000298");
-            GUIManager.Destroy(this); ;
+            GUIManager.Destroy(this);
         });
         ruleBtn.OnClick.Add(() => {
             MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000299");

@@ -21,7 +21,7 @@ public class HorseLamp : GUIBase
 		winnerBtn.OnClick.Add(() =>
 		{
 			GUIManager.Open("WinnerList", "WinnerList");
-			(MonoBehaviourSingleton<BuryingPoint>.Instance).NewBuryingPoint("A_HYXYX0006000255");
+			MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000255");
 		});
 		GameEventManager.RegisterEvent(GameEventTypes.UIOpen, uiOpen);
 		GameEventManager.RegisterEvent(GameEventTypes.UIClose, uiClose);

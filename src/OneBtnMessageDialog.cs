@@ -21,7 +21,7 @@ class OneBtnMessageDialog : GUIBase
     {
         displayObject.gameObject.transform.localPosition = new Vector3(displayObject.gameObject.transform.localPosition.x, displayObject.gameObject.transform.localPosition.y, -120);
         sortingOrder = int.MaxValue;
-        messageLabel = this.FindChildren<GTextField>("messageLabel"); ;
+        messageLabel = this.FindChildren<GTextField>("messageLabel");
 
         RButton = this.FindChildren<GButton>("button");
         title = this.FindChildren<GTextField>("title");

@@ -38,7 +38,6 @@ public class TransferLayer : GUIBase
     public void SetProgress(float progress, string msg)
     {
         this.gProgressBar.value = progress * 100f;
-        string.IsNullOrEmpty(msg);
     }
 
     public void SetVisible(bool value)
