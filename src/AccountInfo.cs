@@ -30,7 +30,7 @@ public class AccountInfo : GUIBase
     {
         // Kept near the int maximum so the bar draws above ordinary views; AwardTipsPop uses the
         // next value up so its popup covers this bar.
-        sortingOrder = 2147483641;
+        sortingOrder = int.MaxValue - 6;
 
         userGoldAmount = FindChildren<GTextField>("userGoldAmount");
         userRmbAmount = FindChildren<GTextField>("userDiamondAmount");

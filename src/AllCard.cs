@@ -19,7 +19,7 @@ public class AllCard : GUIBase
     /// </summary>
     protected override void OnCreate()
     {
-        sortingOrder = 2147483642;
+        sortingOrder = int.MaxValue - 5;
         cardData = data as CardData;
         close = this.FindChildren<GButton>("close");
         SetEventListener(close, EventListenerType.onClick, onClick);

@@ -39,7 +39,7 @@ public class CashOut : GUIBase {
 
     protected override void OnCreate()
     {
-        sortingOrder = 2147483642;
+        sortingOrder = int.MaxValue - 5;
         back = FindChildren<GButton>("back");
         record = FindChildren<GButton>("record");
         cashRecord = FindChildren<GButton>("cashrecord");

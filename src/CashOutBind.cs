@@ -11,7 +11,7 @@ public class CashOutBind : GUIBase
     protected override void OnCreate()
     {
         // Shown above the cash-out screen that opens it.
-        sortingOrder = 2147483642;
+        sortingOrder = int.MaxValue - 5;
 
         bindBtn = FindChildren("bindBtn").asButton;
         cancelBtn = FindChildren("cancelBtn").asButton;

@@ -11,7 +11,7 @@ public class CashOutTip : GUIBase
 
     protected override void OnCreate()
     {
-        sortingOrder = 2147483642;
+        sortingOrder = int.MaxValue - 5;
 
         closeBtn = FindChildren("closeBtn").asButton;
         cashOutBtn = FindChildren("cashOutBtn").asButton;

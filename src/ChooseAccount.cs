@@ -11,7 +11,7 @@ public class ChooseAccount : GUIBase
     protected override void OnCreate()
     {
         // Same high sorting order as the other popups so it opens over the main UI.
-        sortingOrder = 2147483642;
+        sortingOrder = int.MaxValue - 5;
 
         this.backBtn = FindChildren("backBtn").asButton;
         this.otherBtn = FindChildren("otherBtn").asButton;

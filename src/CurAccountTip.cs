@@ -6,7 +6,7 @@ public class CurAccountTip : GUIBase
     protected override void OnCreate()
     {
         // Matches other popups so the tip shows above the account chooser.
-        sortingOrder = 2147483642;
+        sortingOrder = int.MaxValue - 5;
 
         var sureBtn = FindChildren("sureBtn").asButton;
 

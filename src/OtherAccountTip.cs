@@ -14,7 +14,7 @@ public class OtherAccountTip : GUIBase
 
     protected override void OnCreate()
     {
-        sortingOrder = 2147483642;
+        sortingOrder = int.MaxValue - 5;
 
         var closeBtn = FindChildren("closeBtn").asButton;
         closeBtn.OnClick.Add(() => 
