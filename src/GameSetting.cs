@@ -63,7 +63,7 @@ internal class GameSetting : GUIBase
 
     private void OnToggleMusic()
     {
-        MonoBehaviourSingleton<AudioManager>.Instance.SetBgmVolume((int)(MonoBehaviourSingleton<AudioManager>.Instance.musicvolume == 0 ? 1 : 0));
+        MonoBehaviourSingleton<AudioManager>.Instance.SetBgmVolume(MonoBehaviourSingleton<AudioManager>.Instance.musicvolume == 0 ? 1 : 0);
         MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000318");
     }
 

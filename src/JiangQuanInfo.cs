@@ -504,13 +504,13 @@ internal class JiangQuanInfo : GUIBase
             // Large balances are shortened with a Chinese unit and up to two decimals. For
             // example, 123456789 becomes 1.23亿 and 56700 becomes 5.67万. The float division can be
             // off in the last digit.
-            double resValue = System.Math.Round((double)(goldCoin / 1.0e8f), 2);
+            double resValue = System.Math.Round(goldCoin / 1.0e8f, 2);
 
             userGoldAmount.text = resValue.ToString("0.##") + "亿";
 
         }else if (goldCoin >= 10000)
         {
-            double resValue = System.Math.Round((double)(goldCoin / 1.0e4f), 2);
+            double resValue = System.Math.Round(goldCoin / 1.0e4f, 2);
             
             userGoldAmount.text = resValue.ToString("0.##") + "万";
             

@@ -123,12 +123,12 @@ public class My : GUIBase
             // 2.5万.
             if (coin >= 100000000)
             {
-                double resValue = System.Math.Round((double)(coin / 1.0e8f), 2);
+                double resValue = System.Math.Round(coin / 1.0e8f, 2);
                 coinValue.text = resValue.ToString("0.##") + "亿";
             }
             else if (coin >= 10000)
             {
-                double resValue = System.Math.Round((double)(coin / 1.0e4f), 2);
+                double resValue = System.Math.Round(coin / 1.0e4f, 2);
                 coinValue.text = resValue.ToString("0.##") + "万";
             }
             else

@@ -105,12 +105,12 @@ public class Paihangbang : GUIBase
             if (rankMe.score >= 100000000)
             {
                 // The float cast can lose precision on very large scores before rounding.
-                double decimals = Math.Round((double) ((float) rankMe.score / 100000000), 2);
+                double decimals = Math.Round((float) rankMe.score / 100000000, 2);
                 playerself.GetChild("awardnum").asTextField.text = decimals.ToString("0.##") + "亿";
             }
             else if (rankMe.score >= 10000)
             {
-                double decimals = Math.Round((double) ((float) rankMe.score / 10000), 2);
+                double decimals = Math.Round((float) rankMe.score / 10000, 2);
                 playerself.GetChild("awardnum").asTextField.text = decimals.ToString("0.##") + "万";
             }
             else
@@ -252,12 +252,12 @@ public class Paihangbang : GUIBase
                 item_data.awardType == 16 ? "ui://Common/gold" : "ui://Common/quan";
             if (item_data.score >= 100000000)
             {
-                double score = Math.Round((double) (item_data.score / 100000000f), 2);
+                double score = Math.Round(item_data.score / 100000000f, 2);
                 commonItem.GetChild("awardnum").asTextField.text = score.ToString("0.##") + "亿";
             }
             else if (item_data.score >= 10000)
             {
-                double score = Math.Round((double) (item_data.score / 10000f), 2);
+                double score = Math.Round(item_data.score / 10000f, 2);
                 commonItem.GetChild("awardnum").asTextField.text = score.ToString("0.##") + "万";
             }
             else
