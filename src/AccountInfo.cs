@@ -188,9 +188,8 @@ public class AccountInfo : GUIBase
                     if (model.IsSuccess)
                     {
                         GUIManager.Destroy("My");
-                        var gui = GUIManager.Open<TaskPop>("TaskPop", "TaskPop");
-                        var data = model.Content;
-                        gui.onRefreshTask(data);
+                        var taskPop = GUIManager.Open<TaskPop>("TaskPop", "TaskPop");
+                        taskPop.onRefreshTask(model.Content);
                     }
                     else
                     {

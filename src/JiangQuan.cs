@@ -230,8 +230,7 @@ public class JiangQuan : GUIBase
     private void showStatus(object data)
     {
         GButton button = data as GButton;
-        PeriodInfoData value = button.data as PeriodInfoData;
-        PeriodInfoData info = value;
+        PeriodInfoData info = button.data as PeriodInfoData;
         // Status 1 is drawn, 2 is drawing (click does nothing), anything else is waiting.
         if (info.status == 1)
         {

@@ -162,8 +162,7 @@ public class Paihangbang : GUIBase
                     {
                         // The request may finish after the panel is closed, so the panel is looked
                         // up again before its widgets are touched.
-                        var temp = GUIManager.GetView("Paihangbang");
-                        if (temp == null)
+                        if (GUIManager.GetView("Paihangbang") == null)
                         {
                             //页面已关闭，实测大厅加载数据较慢，有可能回调过来已经关了
                             return;

@@ -55,8 +55,7 @@ public class Qidong : GUIBase
             {
                 if (model.IsSuccess)
                 {
-                    var content = model.Content;
-                    RefreshToken(content.requestToken);
+                    RefreshToken(model.Content.requestToken);
                 }
                 else
                 {
@@ -81,10 +80,9 @@ public class Qidong : GUIBase
             {
                 if (model.IsSuccess)
                 {
-                    var dicKeyValue = model.dicKeyValue;
                     // Hands the response key/value map to GameManager; this screen does not read
                     // the token itself.
-                    MonoBehaviourSingleton<GameManager>.Instance.OnGetToken(dicKeyValue);
+                    MonoBehaviourSingleton<GameManager>.Instance.OnGetToken(model.dicKeyValue);
                 }
                 else
                 {

@@ -45,8 +45,7 @@ public class TaskPop : GUIBase
                 {
                     // The response may arrive after the popup has closed, so it is looked up again
                     // before the list is touched.
-                    var taskPop = GUIManager.GetView<TaskPop>("TaskPop");
-                    if (taskPop == null)
+                    if (GUIManager.GetView<TaskPop>("TaskPop") == null)
                     {
                         return;
                     }
