@@ -81,13 +81,13 @@ public class AccountInfo : GUIBase
             {
                 if (model.IsSuccess)
                 {
-                    var x = model.Content;
-                    if (x.newUserTask)
+                    var taskProgress = model.Content;
+                    if (taskProgress.newUserTask)
                     {
                         jindu.visible = jindudi.visible = true;
                         // Server time is in milliseconds and the countdown ticks in whole seconds,
                         // e.g. 90500 becomes 90.
-                        count = x.timer / 1000;
+                        count = taskProgress.timer / 1000;
                         task.title = TimerTool.GetHHMMSSTime72(count);
 
                         // Removed before adding so a repeated refresh never leaves two timers both
@@ -118,10 +118,10 @@ public class AccountInfo : GUIBase
 
                     // The first step with status 1 or 2 decides the badge and ends the callback,
                     // so earlier steps take precedence over later ones.
-                    for (int i = 0; i < x.taskStep.Count; i++)
+                    for (int i = 0; i < taskProgress.taskStep.Count; i++)
                     {
-                        var xx = x.taskStep[i];
-                        if (xx.status == 1)
+                        var step = taskProgress.taskStep[i];
+                        if (step.status == 1)
                         {
                             jindu.text = "领奖";
                             jindu.color = Color.red;
@@ -129,11 +129,11 @@ public class AccountInfo : GUIBase
                             return;
                         }
 
-                        if (xx.status == 2)
+                        if (step.status == 2)
                         {
                             jindu.color = Color.black;
                             // Shows overall progress against this step's target, e.g. 3/5.
-                            jindu.text = $"{x.progress}/{xx.finish}";
+                            jindu.text = $"{taskProgress.progress}/{step.finish}";
                             jindu.visible = jindudi.visible = true;
                             return;
                         }
@@ -162,23 +162,23 @@ public class AccountInfo : GUIBase
 
     void onClick(EventContext context)
     {
-        var obj = context.sender as GButton;
+        var button = context.sender as GButton;
         // rmbBtn is the free-coin button, while goldBtn opens the cash-out screen.
-        if (obj == rmbBtn)
+        if (button == rmbBtn)
         {
             WatchAdAndGetCoins();
         }
-        else if (obj == goldBtn)
+        else if (button == goldBtn)
         {
             onRmbOpenPop();
         }
-        else if (obj == guaguaka)
+        else if (button == guaguaka)
         {
             MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000250");
             GUIManager.Destroy("TaskPop");
             GUIManager.Destroy("My");
         }
-        else if (obj == task)
+        else if (button == task)
         {
             MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000251");
             MonoBehaviourSingleton<HttpManager>.Instance.GetDataFromRomate<RomateData<List<groupInfoData>>>("https://platform-api.example/luckyday/api/task/group-info", Method.GET,
@@ -197,7 +197,7 @@ public class AccountInfo : GUIBase
                     }
                 }), null);
         }
-        else if (obj == my)
+        else if (button == my)
         {
             MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000252");
             GUIManager.Open("My", "My");
@@ -235,13 +235,13 @@ public class AccountInfo : GUIBase
         {
             // Float division keeps two decimals; "0.##" then drops trailing zeros, so 2.50 shows
             // as 2.5.
-            var num = System.Math.Round(count / 100000000f, 2);
-            userGoldAmount.text = num.ToString("0.##") + "亿";
+            var amount = System.Math.Round(count / 100000000f, 2);
+            userGoldAmount.text = amount.ToString("0.##") + "亿";
         }
         else if (count >= 10000)
         {
-            var num = System.Math.Round(count / 10000f, 2);
-            userGoldAmount.text = num.ToString("0.##") + "万";
+            var amount = System.Math.Round(count / 10000f, 2);
+            userGoldAmount.text = amount.ToString("0.##") + "万";
         }
         else
         {
@@ -346,10 +346,10 @@ public class AccountInfo : GUIBase
                     {
                         if (model.IsSuccess)
                         {
-                            var rmb1 = GUIManager.Open("AwardTipsPop", "SimpleAwardTipsPop") as SimpleAwardTipsPop;
-                            if (rmb1 != null)
+                            var awardPop = GUIManager.Open("AwardTipsPop", "SimpleAwardTipsPop") as SimpleAwardTipsPop;
+                            if (awardPop != null)
                             {
-                                rmb1.showInfo(model.Content.awardType, model.Content.awardNum);
+                                awardPop.showInfo(model.Content.awardType, model.Content.awardNum);
                             }
 
                             // Refetches the state so the button shows the new cooldown or the

@@ -72,10 +72,10 @@ public class AllCard : GUIBase
         GComponent wrapper = item.asCom;
         string zhuti = cardData.cardTypeList[0].themeCodes[index];
         item.name = zhuti;
-        int isFree = cardData.cardTypeList[0].consume;
-        wrapper.GetChild("noFree").visible = isFree != 0;
-        wrapper.GetChild("free").visible =  isFree==0;
-        wrapper.GetChild("cost").asTextField.text = NumberUtils.getRealGold(isFree);
+        int consume = cardData.cardTypeList[0].consume;
+        wrapper.GetChild("noFree").visible = consume != 0;
+        wrapper.GetChild("free").visible =  consume==0;
+        wrapper.GetChild("cost").asTextField.text = NumberUtils.getRealGold(consume);
         List<Awards> awards = cardData.cardTypeList[0].maxAwards;
         wrapper.GetChild("awardtype").asLoader.url = GetRealImage(awards[0].awardType);
         wrapper.GetChild("prize").asTextField.text = GetRealCount(awards[0].awardType, awards[0].awardNum);
@@ -94,10 +94,10 @@ public class AllCard : GUIBase
         GComponent wrapper = item.asCom;
         string zhuti = cardData.cardTypeList[1].themeCodes[index];
         item.name = zhuti;
-        int isFree = cardData.cardTypeList[1].consume;
-        wrapper.GetChild("noFree").visible = isFree != 0;
-        wrapper.GetChild("free").visible =  isFree==0;
-        wrapper.GetChild("cost").asTextField.text = NumberUtils.getRealGold(isFree);
+        int consume = cardData.cardTypeList[1].consume;
+        wrapper.GetChild("noFree").visible = consume != 0;
+        wrapper.GetChild("free").visible =  consume==0;
+        wrapper.GetChild("cost").asTextField.text = NumberUtils.getRealGold(consume);
         List<Awards> awards = cardData.cardTypeList[1].maxAwards;
         wrapper.GetChild("awardtype").asLoader.url = GetRealImage(awards[0].awardType);
         wrapper.GetChild("prize").asTextField.text = GetRealCount(awards[0].awardType, awards[0].awardNum);
@@ -112,11 +112,11 @@ public class AllCard : GUIBase
         GComponent wrapper = item.asCom;
         string zhuti = cardData.cardTypeList[2].themeCodes[index];
         item.name = zhuti;
-        int isFree = cardData.cardTypeList[2].consume;
+        int consume = cardData.cardTypeList[2].consume;
         
-        wrapper.GetChild("noFree").visible = isFree!=0;
-        wrapper.GetChild("free").visible =  isFree==0;
-        wrapper.GetChild("cost").asTextField.text = NumberUtils.getRealGold(isFree);
+        wrapper.GetChild("noFree").visible = consume!=0;
+        wrapper.GetChild("free").visible =  consume==0;
+        wrapper.GetChild("cost").asTextField.text = NumberUtils.getRealGold(consume);
         List<Awards> awards = cardData.cardTypeList[2].maxAwards;
         wrapper.GetChild("awardtype").asLoader.url = GetRealImage(awards[0].awardType);
         wrapper.GetChild("prize").asTextField.text = GetRealCount(awards[0].awardType,awards[0].awardNum);
@@ -131,36 +131,36 @@ public class AllCard : GUIBase
     /// </summary>
     private void onItemClick(EventContext context)
     {
-        GComponent gc = context.data as GComponent;
-        GComponent wrapper = context.sender as GComponent;
+        GComponent themeItem = context.data as GComponent;
+        GComponent list = context.sender as GComponent;
         
-        HomeLayer HL = GUIManager.GetView<HomeLayer>("HomeLayer");
-        if (HL != null)
+        HomeLayer homeLayer = GUIManager.GetView<HomeLayer>("HomeLayer");
+        if (homeLayer != null)
         {
             // A non-numeric parent name is parsed through GameConvert; the resulting type picks
             // the tracking event.
-            int cardType = GameConvert.IntConvert(wrapper.parent.name) ;
-            string thememmm = gc.name;
-            HL.Jump(cardType, thememmm);
+            int cardType = GameConvert.IntConvert(list.parent.name) ;
+            string theme = themeItem.name;
+            homeLayer.Jump(cardType, theme);
             if (cardType == 1)
             {
                 MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000276", new
                 {
-                    zhuti = thememmm
+                    zhuti = theme
                 });
             }
             else if (cardType == 2)
             {
                 MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000277", new
                 {
-                    zhuti = thememmm
+                    zhuti = theme
                 });
             }
             else
             {
                 MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000278", new
                 {
-                    zhuti = thememmm
+                    zhuti = theme
                 });
             }
         }

@@ -106,14 +106,14 @@ public class TaskPop : GUIBase
     /// Returns the group id holding the task config id, or 0 if none does; this is a linear scan
     /// over all tasks.
     /// </summary>
-    int getGroupData(int id)
+    int getGroupId(int id)
     {
         for (int i = 0; i < groupData.Count; i++)
         {
-            var data = groupData[i].taskInfo;
-            for (int j = 0; j < data.Count; j++)
+            var tasks = groupData[i].taskInfo;
+            for (int j = 0; j < tasks.Count; j++)
             {
-                if (id == data[j].taskConfig.id)
+                if (id == tasks[j].taskConfig.id)
                 {
                     return groupData[i].id;
                 }
@@ -126,8 +126,8 @@ public class TaskPop : GUIBase
     void taskRender(int index, GObject item)
     {
         GComponent gc = item.asCom;
-        var data = gc.parent.data as List<taskInfoData>;
-        taskConfigData config = data[index].taskConfig;
+        var tasks = gc.parent.data as List<taskInfoData>;
+        taskConfigData config = tasks[index].taskConfig;
         gc.GetChild("desc").asTextField.text = config.awardName;
         gc.GetChild("taskdesc").asTextField.text = config.taskName;
         gc.GetChild("jindu").asTextField.text = "(" + config.progress + "/" + config.finish + ")";
@@ -141,9 +141,9 @@ public class TaskPop : GUIBase
         gc.GetChild("go").asButton.RemoveEventListeners();
         gc.GetChild("get").asButton.RemoveEventListeners();
 
-        int groupid = getGroupData(config.id);
+        int groupid = getGroupId(config.id);
 
-        gc.GetChild("go").asButton.data = data[index].goUrl;
+        gc.GetChild("go").asButton.data = tasks[index].goUrl;
         gc.GetChild("go").asButton.OnClick.Add(context =>
         {
             MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000305", new
