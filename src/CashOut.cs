@@ -16,10 +16,10 @@ public class CashOut : GUIBase {
     private GButton btnduihuan;
     private GButton quan;
     private GList jinelist;
-    private GComponent gc1;
-    private GComponent gc2;
-    private GComponent gc3;
-    private GComponent gc4;
+    private GComponent topOptions;
+    private GComponent topInfo;
+    private GComponent bottomOptions;
+    private GComponent bottomInfo;
     private convertListData curData;
 
     // 提现记录相关
@@ -74,12 +74,12 @@ public class CashOut : GUIBase {
 
         
         
-        // Fixed rows: gc1 holds options 0-2, gc2 their task info, gc3 options 3-5, gc4 their task
-        // info.
-        gc1 = jinelist.GetChildAt(0).asCom;
-        gc2 = jinelist.GetChildAt(1).asCom;
-        gc3 = jinelist.GetChildAt(2).asCom;
-        gc4 = jinelist.GetChildAt(3).asCom;
+        // Fixed rows: topOptions holds options 0-2, topInfo their task info, bottomOptions options
+        // 3-5, bottomInfo their task info.
+        topOptions = jinelist.GetChildAt(0).asCom;
+        topInfo = jinelist.GetChildAt(1).asCom;
+        bottomOptions = jinelist.GetChildAt(2).asCom;
+        bottomInfo = jinelist.GetChildAt(3).asCom;
 
 
 
@@ -120,11 +120,11 @@ public class CashOut : GUIBase {
         var c1 = comp.GetController("c1");
         var data = recordListData[index];
         // Expects createTime as "date time" separated by one space.
-        var arr = data.createTime.Split(' ');
+        var parts = data.createTime.Split(' ');
         // Background on even rows only, for alternating stripes.
         comp.GetChild("bg").visible = index % 2 == 0;
-        comp.GetChild("day").asTextField.text = arr[0];
-        comp.GetChild("time").asTextField.text = arr[1];
+        comp.GetChild("day").asTextField.text = parts[0];
+        comp.GetChild("time").asTextField.text = parts[1];
         comp.GetChild("type").asTextField.text = data.awardsType == 113 ? "现金提取" : (data.awardsType == 3 ? "话费代充" : "京东E卡");
         comp.GetChild("money").asTextField.text = data.awardsName;
         // receiveStatus 2 maps to controller page 0; the help button shows only on page 2, status
@@ -161,34 +161,34 @@ public class CashOut : GUIBase {
     {
         var data = convertList[index];
         curData = data;
-        gc2.visible = gc4.visible = false;
-        var gcinfo = index >= 3 ? gc4 : gc2;
+        topInfo.visible = bottomInfo.visible = false;
+        var infoRow = index >= 3 ? bottomInfo : topInfo;
         // Task info shows only when the option needs cards and the user has fewer than required.
-        gcinfo.visible = data.extParam.needCardCount != 0 && cardCnt < data.extParam.needCardCount;
+        infoRow.visible = data.extParam.needCardCount != 0 && cardCnt < data.extParam.needCardCount;
         //隐藏所有勾选
         if (index >= 3)
         {
-            gc1.GetChildAt(0).asButton.selected = false;
-            gc1.GetChildAt(1).asButton.selected = false;
-            gc1.GetChildAt(2).asButton.selected = false;
+            topOptions.GetChildAt(0).asButton.selected = false;
+            topOptions.GetChildAt(1).asButton.selected = false;
+            topOptions.GetChildAt(2).asButton.selected = false;
         }
         else
         {
-            gc3.GetChildAt(0).asButton.selected = false;
-            gc3.GetChildAt(1).asButton.selected = false;
-            gc3.GetChildAt(2).asButton.selected = false;
+            bottomOptions.GetChildAt(0).asButton.selected = false;
+            bottomOptions.GetChildAt(1).asButton.selected = false;
+            bottomOptions.GetChildAt(2).asButton.selected = false;
         }
         MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000334",
             new { data.awardsId, data.rmbAmount });
         if (data.extParam.needCardCount != 0)
         {
-            gcinfo.GetChild("desc").asTextField.text = data.awardsName;
-            gcinfo.GetChild("count").asTextField.text = "(" + cardCnt + "/" + data.extParam.needCardCount + ")";
+            infoRow.GetChild("desc").asTextField.text = data.awardsName;
+            infoRow.GetChild("count").asTextField.text = "(" + cardCnt + "/" + data.extParam.needCardCount + ")";
             // Progress text hides once the count matches the need exactly.
-            gcinfo.GetChild("count").visible = cardCnt != data.extParam.needCardCount;
-            gcinfo.GetChild("n48").visible = cardCnt != data.extParam.needCardCount;
-            gcinfo.GetChild("go").asButton.RemoveEventListeners();
-            gcinfo.GetChild("go").asButton.OnClick.Add((context) =>
+            infoRow.GetChild("count").visible = cardCnt != data.extParam.needCardCount;
+            infoRow.GetChild("n48").visible = cardCnt != data.extParam.needCardCount;
+            infoRow.GetChild("go").asButton.RemoveEventListeners();
+            infoRow.GetChild("go").asButton.OnClick.Add((context) =>
             {
                 GUIManager.Destroy(this);
                 AccountInfo.BackToGuaGua();
@@ -204,49 +204,49 @@ public class CashOut : GUIBase {
         if (convertList.Count <= 0)
             return;
         jinelist.visible = true;
-        gc2.visible = convertList[0].extParam.needCardCount != 0;
+        topInfo.visible = convertList[0].extParam.needCardCount != 0;
         showDesc(0);
-        gc3.visible = convertList.Count > 3;
-        gc4.visible = false;
+        bottomOptions.visible = convertList.Count > 3;
+        bottomInfo.visible = false;
         // Only the first six options can be shown; the index is kept in data for the click
         // handler.
         for (var i = 0; i < 3; i++)
         {
-            gc1.GetChildAt(i).visible = convertList.Count > i;
-            if (gc1.GetChildAt(i).visible)
+            topOptions.GetChildAt(i).visible = convertList.Count > i;
+            if (topOptions.GetChildAt(i).visible)
             {
-                var tempItem = convertList[i];
-                var temp1 = gc1.GetChildAt(i).asButton;
-                temp1.data = i;
-                temp1.GetChild("icon").visible = !string.IsNullOrEmpty(tempItem.cornerDesc);
-                temp1.title = tempItem.awardsName;
+                var option = convertList[i];
+                var optionBtn = topOptions.GetChildAt(i).asButton;
+                optionBtn.data = i;
+                optionBtn.GetChild("icon").visible = !string.IsNullOrEmpty(option.cornerDesc);
+                optionBtn.title = option.awardsName;
                 // Handlers are removed before adding so repeated reloads do not stack clicks.
-                temp1.RemoveEventListeners();
-                temp1.OnClick.Add(context =>
+                optionBtn.RemoveEventListeners();
+                optionBtn.OnClick.Add(context =>
                     {
                         var target = context.sender as GButton;
                         showDesc((int)target.data);
                     });
                 if (i == 0)
                 {
-                    temp1.selected = true;
+                    optionBtn.selected = true;
                 }
             }
         }
         for (var i = 3; i < 6; i++)
         {
-            gc3.GetChildAt(i - 3).visible = convertList.Count > i;
-            if (gc3.GetChildAt(i - 3).visible)
+            bottomOptions.GetChildAt(i - 3).visible = convertList.Count > i;
+            if (bottomOptions.GetChildAt(i - 3).visible)
             {
-                var item = convertList[i];
-                gc3.GetChildAt(i - 3).asButton.GetChild("icon").visible = !string.IsNullOrEmpty(item.cornerDesc);
-                gc3.GetChildAt(i - 3).asButton.title = item.awardsName;
-                var temp1 = gc3.GetChildAt(i - 3).asButton;
-                temp1.data = i;
-                temp1.GetChild("icon").visible = !string.IsNullOrEmpty(item.cornerDesc);
-                temp1.title = item.awardsName;
-                temp1.RemoveEventListeners();
-                temp1.OnClick.Add(context =>
+                var option = convertList[i];
+                bottomOptions.GetChildAt(i - 3).asButton.GetChild("icon").visible = !string.IsNullOrEmpty(option.cornerDesc);
+                bottomOptions.GetChildAt(i - 3).asButton.title = option.awardsName;
+                var optionBtn = bottomOptions.GetChildAt(i - 3).asButton;
+                optionBtn.data = i;
+                optionBtn.GetChild("icon").visible = !string.IsNullOrEmpty(option.cornerDesc);
+                optionBtn.title = option.awardsName;
+                optionBtn.RemoveEventListeners();
+                optionBtn.OnClick.Add(context =>
                 {
                     var target = context.sender as GButton;
                     showDesc((int)target.data);
@@ -341,10 +341,10 @@ public class CashOut : GUIBase {
             // Checks run in order and stop at the first failure, so only one message shows.
             if (CheckBindWechat() && curData != null && CheckMoney() && CheckCashOutTimes() && CheckTask() && CheckRemain())
             {
-                CashOutTip t = GUIManager.Open<CashOutTip>("CashOut", "CashOutTip");
-                if (t != null)
+                CashOutTip tip = GUIManager.Open<CashOutTip>("CashOut", "CashOutTip");
+                if (tip != null)
                 {
-                    t.Init(curData);
+                    tip.Init(curData);
                 }
             }
             MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000335");

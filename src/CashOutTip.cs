@@ -27,11 +27,11 @@ public class CashOutTip : GUIBase
         coinRmb.text = GameManager.Instance.accountManager.coinRmb;
     }
 
-    public void Init(convertListData data1)
+    public void Init(convertListData option)
     {
-        convertData = data1;
+        convertData = option;
         // Shows the amount to be deducted with a minus sign.
-        rmbAmount.text = $"-{data1.rmbAmount}";
+        rmbAmount.text = $"-{option.rmbAmount}";
     }
 
     public void OnCashOutClick()

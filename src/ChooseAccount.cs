@@ -28,10 +28,10 @@ public class ChooseAccount : GUIBase
             // only shows a notice.
             if (otherBtn.selected)
             {
-                OtherAccountTip t =  GUIManager.Open<OtherAccountTip>("BindWechat", "OtherAccountTip");
-                if (t != null)
+                OtherAccountTip tip =  GUIManager.Open<OtherAccountTip>("BindWechat", "OtherAccountTip");
+                if (tip != null)
                 {
-                    t.Init(wxCode);
+                    tip.Init(wxCode);
                 }
             }
             else
