@@ -200,8 +200,8 @@ public class JiangQuan : GUIBase
             jiangquanList.data = gc;
             jiangquanList.scrollPane.onScroll.Add((EventContext context) =>
             {
-                GComponent data = jiangquanList.data as GComponent;
-                Vector2 scrolledPos = data.TransformPoint(data.GetChild("pos").position, this);
+                GComponent tipCell = jiangquanList.data as GComponent;
+                Vector2 scrolledPos = tipCell.TransformPoint(tipCell.GetChild("pos").position, this);
                 FindChildren("jqtip").position = scrolledPos;
             });
         }
@@ -212,17 +212,17 @@ public class JiangQuan : GUIBase
         {
             MonoBehaviourSingleton<TimerManager>.Instance.AddRepeatTimer("info" + value.period, 1f, delegate (object[] args)
             {
-                GTextField btn = args[0] as GTextField;
+                GTextField stateText = args[0] as GTextField;
                 // Decrements the value stored in the field's data and clamps at zero so the
                 // display never goes negative.
-                int remain = GameConvert.IntConvert(btn.data);
+                int remain = GameConvert.IntConvert(stateText.data);
                 remain--;
                 if (remain <= 0)
                 {
                     remain = 0;
                 }
-                btn.data = remain;
-                btn.text = "待开奖:" + TimerTool.GetHHMMSSTime(remain);
+                stateText.data = remain;
+                stateText.text = "待开奖:" + TimerTool.GetHHMMSSTime(remain);
             }, gc.GetChild("state"));
         }
     }
@@ -258,13 +258,13 @@ public class JiangQuan : GUIBase
             else
             {
                 MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000285", new { info.period });
-                GTextField gTextField = button.parent.GetChild("state").asTextField;
+                GTextField stateText = button.parent.GetChild("state").asTextField;
                 AwardTipsPop awardPop = GUIManager.Open("AwardTipsPop", "AwardTipsPop") as AwardTipsPop;
                 if (awardPop != null)
                 {
                     // Passes the cell's current remaining seconds, as kept by the tick timer, to
                     // the popup.
-                    int lastTime = GameConvert.IntConvert(gTextField.data);
+                    int lastTime = GameConvert.IntConvert(stateText.data);
                     awardPop.setMultiAward(lastTime, 13).showInfo(info.kind.ToString(), info.kind, 1, delegate (int adid)
                     {
                         // An adid of 0 sends the request without an adid field.
@@ -281,8 +281,8 @@ public class JiangQuan : GUIBase
                                 mills = TimerTool.GetUnixTime(DateTime.Now)*1000
                             };
                         string sign = EncyrptUtils.encodeQuery(query);
-                        var eData = new { kv = MonoBehaviourSingleton<GameManager>.Instance.accountManager.userInfoData.kv, sign = sign };
-                        MonoBehaviourSingleton<HttpManager>.Instance.GetDataFromRomate<RomateData<FreeLotteryRspData>>("https://platform-api.game.example/luckyday/api/lottery/free-lottery", Method.POST, eData, delegate (RomateData<FreeLotteryRspData> model)
+                        var requestBody = new { kv = MonoBehaviourSingleton<GameManager>.Instance.accountManager.userInfoData.kv, sign = sign };
+                        MonoBehaviourSingleton<HttpManager>.Instance.GetDataFromRomate<RomateData<FreeLotteryRspData>>("https://platform-api.game.example/luckyday/api/lottery/free-lottery", Method.POST, requestBody, delegate (RomateData<FreeLotteryRspData> model)
                         {
                             if (model.IsSuccess)
                             {

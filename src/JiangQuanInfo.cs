@@ -157,18 +157,18 @@ internal class JiangQuanInfo : GUIBase
     
 
     /// <summary>
-    /// The ticket count only changes when the player can afford _count tickets, so count never
+    /// The ticket count only changes when the player can afford newCount tickets, so count never
     /// exceeds what the gold balance covers. The cost label still shows the requested amount. For
     /// example, with useCoin 50 and 120 gold, asking for 3 keeps count at 2 but the label shows
     /// 150.
     /// </summary>
-    private void onRefreshKaQuan(int _count)
+    private void onRefreshKaQuan(int newCount)
     {
         int goldCoin = MonoBehaviourSingleton<GameManager>.Instance.accountManager.goldCoin;
 
-        if (goldCoin >= _count * periodData.useCoin)
+        if (goldCoin >= newCount * periodData.useCoin)
         {
-            count = _count;
+            count = newCount;
             kaquan.title = count+"张卡券";
             // kaquan.data selects the buy action: 0 buys tickets and 1 sends the player to earn
             // more coins (see buyKaQuan).
@@ -177,9 +177,9 @@ internal class JiangQuanInfo : GUIBase
     
         // Plus is only enabled when one more ticket is also affordable. With useCoin 50 and 100
         // gold, plus is disabled at count 2.
-        plus.enabled = goldCoin >= (_count + 1) * periodData.useCoin;
+        plus.enabled = goldCoin >= (newCount + 1) * periodData.useCoin;
 
-        this.FindChildren("cost").asTextField.text = "花费" + _count * periodData.useCoin + "金币";
+        this.FindChildren("cost").asTextField.text = "花费" + newCount * periodData.useCoin + "金币";
     
         minus.enabled = count > 1;
 
@@ -288,8 +288,8 @@ internal class JiangQuanInfo : GUIBase
 
     public void onClick(EventContext context)
     {
-        GButton obj = context.sender as GButton;
-        if (obj == closebtn)
+        GButton button = context.sender as GButton;
+        if (button == closebtn)
         {
             // The analytics event differs depending on whether the result panel (chaxun) or the
             // purchase panel was showing when the screen closed.
@@ -299,37 +299,37 @@ internal class JiangQuanInfo : GUIBase
                 MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000292");
             GUIManager.Destroy(this);
         }
-        else if (obj == helpbtn)
+        else if (button == helpbtn)
         {
             tips.visible = true;
         }
-        else if (obj == closetips || obj == tipsclose)
+        else if (button == closetips || button == tipsclose)
         {
             tips.visible = false;
         }
-        else if (obj == winbtn)
+        else if (button == winbtn)
         {
             goWin();
         }
-        else if (obj == rmbBtn)  // 看广告领取金币
+        else if (button == rmbBtn)  // 看广告领取金币
         {
             onGoldOpenPop();
         }
-        else if (obj == goldBtn)  // 进入到提现页面
+        else if (button == goldBtn)  // 进入到提现页面
         {
             onRmbOpenPop();
         }
-        else if (obj == plus)
+        else if (button == plus)
         {
             MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000293");
             // Plus and minus pass a target count. onRefreshKaQuan decides whether that count is
             // accepted.
             onRefreshKaQuan(count+1);
-        }else if (obj == minus)
+        }else if (button == minus)
         {
             MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000294");
             onRefreshKaQuan(count-1);
-        }else if (obj == kaquan)
+        }else if (button == kaquan)
         {
             buyKaQuan();
         }
@@ -362,8 +362,8 @@ internal class JiangQuanInfo : GUIBase
                             return;
                         // The server returns the player's total ticket count for the round, not
                         // just the number bought now.
-                        int allCunt = GameConvert.IntConvert(model.data);
-                        FindChildren("mycount").asTextField.text = allCunt.ToString();
+                        int totalCount = GameConvert.IntConvert(model.data);
+                        FindChildren("mycount").asTextField.text = totalCount.ToString();
                         MonoBehaviourSingleton<BuryingPoint>.Instance.NewBuryingPoint("A_HYXYX0006000296");
                         // After the account refresh, the count is reset to 1 so affordability is
                         // checked again against the new, lower balance.
@@ -433,11 +433,11 @@ internal class JiangQuanInfo : GUIBase
                     {
                         if (model.IsSuccess)
                         {
-                            SimpleAwardTipsPop tips =
+                            SimpleAwardTipsPop awardPop =
                                 GUIManager.Open("AwardTipsPop", "SimpleAwardTipsPop") as SimpleAwardTipsPop;
-                            if (tips != null)
+                            if (awardPop != null)
                             {
-                                tips.showInfo(model.Content.awardType, model.Content.awardNum);
+                                awardPop.showInfo(model.Content.awardType, model.Content.awardNum);
                             }
 
                             // The free-coin state is fetched again so the button enters the new
