@@ -105,12 +105,12 @@ public class Paihangbang : GUIBase
             if (rankMe.score >= 100000000)
             {
                 // The float cast can lose precision on very large scores before rounding.
-                double decimals = Math.Round((double) ((float) rankMe.score / 100000000), 2);
+                double decimals = Math.Round((float) rankMe.score / 100000000, 2);
                 playerself.GetChild("awardnum").asTextField.text = decimals.ToString("0.##") + "亿";
             }
             else if (rankMe.score >= 10000)
             {
-                double decimals = Math.Round((double) ((float) rankMe.score / 10000), 2);
+                double decimals = Math.Round((float) rankMe.score / 10000, 2);
                 playerself.GetChild("awardnum").asTextField.text = decimals.ToString("0.##") + "万";
             }
             else
@@ -162,8 +162,7 @@ public class Paihangbang : GUIBase
                     {
                         // The request may finish after the panel is closed, so the panel is looked
                         // up again before its widgets are touched.
-                        var temp = GUIManager.GetView("Paihangbang");
-                        if (temp == null)
+                        if (GUIManager.GetView("Paihangbang") == null)
                         {
                             //页面已关闭，实测大厅加载数据较慢，有可能回调过来已经关了
                             return;
@@ -252,12 +251,12 @@ public class Paihangbang : GUIBase
                 item_data.awardType == 16 ? "ui://Common/gold" : "ui://Common/quan";
             if (item_data.score >= 100000000)
             {
-                double score = Math.Round((double) (item_data.score / 100000000f), 2);
+                double score = Math.Round(item_data.score / 100000000f, 2);
                 commonItem.GetChild("awardnum").asTextField.text = score.ToString("0.##") + "亿";
             }
             else if (item_data.score >= 10000)
             {
-                double score = Math.Round((double) (item_data.score / 10000f), 2);
+                double score = Math.Round(item_data.score / 10000f, 2);
                 commonItem.GetChild("awardnum").asTextField.text = score.ToString("0.##") + "万";
             }
             else
