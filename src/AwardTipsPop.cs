@@ -46,7 +46,7 @@ public class AwardTipsPop : GUIBase
         displayObject.gameObject.transform.localPosition = new Vector3(displayObject.gameObject.transform.localPosition.x,
             displayObject.gameObject.transform.localPosition.y, -120);
         // One above the AccountInfo top bar so this popup covers it.
-        sortingOrder = 2147483642;
+        sortingOrder = int.MaxValue - 5;
         di = FindChildren<GComponent>("di");
         photo = FindChildren<GLoader>("di/photo");
         number = FindChildren<GTextField>("di/title");

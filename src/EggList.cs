@@ -17,7 +17,7 @@ public class EggList : GUIBase
     GTextField countdownText;
     protected override void OnCreate()
     {
-        sortingOrder = 2147483642;
+        sortingOrder = int.MaxValue - 5;
         backBtn = FindChildren("backBtn").asButton;
         ruleBtn = FindChildren("ruleBtn").asButton;
         backBtn.OnClick.Add(() => {

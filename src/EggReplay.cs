@@ -30,7 +30,7 @@ public class EggReplay : GUIBase
 
     protected override void OnCreate()
     {
-        sortingOrder = 2147483642;
+        sortingOrder = int.MaxValue - 5;
 
         photo = FindChildren("head").asCom.GetChild("photo").asLoader ;
         username = FindChildren("name").asTextField;

@@ -5,7 +5,7 @@ public class EggRule : GUIBase
 {
     protected override void OnCreate()
     {
-        sortingOrder = 2147483642;
+        sortingOrder = int.MaxValue - 5;
         GButton ok = FindChildren("okBtn").asButton;
 
         ok.OnClick.Add(() => {

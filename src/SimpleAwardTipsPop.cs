@@ -13,7 +13,7 @@ public class SimpleAwardTipsPop : GUIBase
     {
         // Near int.MaxValue so the popup stacks above ordinary windows but stays under dialogs
         // using int.MaxValue.
-        sortingOrder = 2147483642;
+        sortingOrder = int.MaxValue - 5;
 
         GComponent chouJiang = FindChildren("di").asCom;
         photo = chouJiang.GetChild("photo").asLoader;
