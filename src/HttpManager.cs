@@ -35,7 +35,7 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
     /// <param name="callback"></param>
     public void GetNTextureFormUrl(string url, string path = "", Action<WWW> callback = null)
     {
-        StartCoroutine(DownloadForCache(url, path, (error, www) =>
+        StartCoroutine(DownloadForCache(url, path, (success, www) =>
         {
             if (callback != null)
                 callback.Invoke(www);
@@ -50,11 +50,11 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
     /// <param name="callback"></param>
     public void GetNTextureFromUrl(string url, FairyGUI.GLoader loader, string path = "", Action<WWW> callback = null)
     {
-        StartCoroutine(DownloadForCache(url, path, (error, www) =>
+        StartCoroutine(DownloadForCache(url, path, (success, www) =>
         {
             // The loader can be gone by the time the download finishes, or the download can fail.
             // In either case nothing is set and callback is not invoked.
-            if (null == loader || !error) return;
+            if (null == loader || !success) return;
             loader.texture = new FairyGUI.NTexture(www.texture);
             if (callback != null)
                 callback.Invoke(www);
@@ -69,9 +69,9 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
     /// <param name="callback"></param>
     public void GetNTextureFormUrl(string url, FairyGUI.GImage image, string path = "", Action<WWW> callback = null)
     {
-        StartCoroutine(DownloadForCache(url, path, (error, www) => 
+        StartCoroutine(DownloadForCache(url, path, (success, www) => 
         {
-            if (null == image || !error) return;
+            if (null == image || !success) return;
             image.texture = new FairyGUI.NTexture(www.texture);
             if (callback != null)
                 callback.Invoke(www);
@@ -87,9 +87,9 @@ public class HttpManager : ManagerTemplateBase<HttpManager>
     /// <param name="callback"></param>
     public void GetAudioFormUrl(string url, AudioSource audio, string path = "", Action<WWW> callback = null)
     {
-        StartCoroutine(DownloadForCache(url, path, (error, www) =>
+        StartCoroutine(DownloadForCache(url, path, (success, www) =>
         {
-            if (!error) return;
+            if (!success) return;
             audio.clip = www.GetAudioClip(false,true,AudioType.OGGVORBIS);
             if (callback != null)
             {
