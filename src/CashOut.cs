@@ -239,8 +239,6 @@ public class CashOut : GUIBase {
             if (bottomOptions.GetChildAt(i - 3).visible)
             {
                 var option = convertList[i];
-                bottomOptions.GetChildAt(i - 3).asButton.GetChild("icon").visible = !string.IsNullOrEmpty(option.cornerDesc);
-                bottomOptions.GetChildAt(i - 3).asButton.title = option.awardsName;
                 var optionBtn = bottomOptions.GetChildAt(i - 3).asButton;
                 optionBtn.data = i;
                 optionBtn.GetChild("icon").visible = !string.IsNullOrEmpty(option.cornerDesc);
